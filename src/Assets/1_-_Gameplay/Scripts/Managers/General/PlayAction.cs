@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PlayAction : MonoBehaviour {
+
+    public AreaActionBase receiver;
+
+    public void objectSelected()
+    {
+        receiver.act();
+    }
+}

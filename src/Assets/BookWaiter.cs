@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class BookWaiter : MonoBehaviour
+{
+	public void startWait ()
+	{
+
+	}
+
+	public void stopWait ()
+	{
+
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Reference : MonoBehaviour
+{
+    public int reference;
+    public Transform referenced;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+[RequireComponent(typeof(GUITexture))]
+public class CentralBox : MonoBehaviour
+{
+
+    public void OnEnable()
+    {
+    }
+
+
+}

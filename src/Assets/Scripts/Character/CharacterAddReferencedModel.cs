@@ -1,0 +1,63 @@
+using UnityEngine;
+
+public class CharacterAddReferencedModel : CharacterModifier
+{
+    public string model;
+    protected GameObject _reference;    
+    public GameObject reference
+    {
+        get
+        {
+            enable();
+            return _reference;
+        }
+        protected set
+        {
+            _reference = value;
+        }
+    }
+
+    protected Character character;
+    protected bool firstTime = true;
+
+    protected void enable()
+    {
+        if (!firstTime)
+        {
+            return;
+        }
+        if (!matched)
+        {
+            return;
+        }
+        if (_reference == null)
+        {
+            reference = Instantiate(Resources.Load(model)) as GameObject;
+            reference.SetActive(true);
+            reference.transform.parent = transform;
+            reference.transform.localPosition = Vector3.zero;
+            reference.transform.localRotation = Quaternion.identity;
+            reference.transform.localScale = Vector3.one;
+        }
+        if (character == null)
+        {
+            return;
+        }
+        firstTime = false;
+        character.addModel(reference.GetComponent<Animation>());
+    }
+
+    protected void OnEnable()
+    {
+        enable();
+    }
+
+    public override void initialize(Character _character)
+    {
+        character = _character;
+        if (enabled)
+        {
+            enable();
+        }
+    }
+}

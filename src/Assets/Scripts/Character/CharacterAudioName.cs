@@ -1,0 +1,7 @@
+using UnityEngine;
+public class CharacterAudioName : MonoBehaviour
+{
+    public string audioName;
+    public AudioClip audioClip;
+    public bool loop;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public abstract class GenerateChildrenOperation : MonoBehaviour {
+
+	public abstract void operate ();
+
+}

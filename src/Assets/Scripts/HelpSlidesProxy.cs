@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class HelpSlidesProxy : MonoBehaviour, TouchGesture.ITouchGesture {
+
+	// Conteúdo
+	public HelpSlides helpSlides;
+		
+	void TouchGesture.ITouchGesture.act ()
+	{
+		helpSlides.ButtonClicked ();
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class MilkReference : MonoBehaviour {
+
+	private void Start() {
+		
+	}
+	
+	private void Update() {
+		
+	}
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class EnableOnDraggedObject : MonoBehaviour {
+    public GameObject objectToEnable;
+
+    protected void draggedObject() {
+        objectToEnable.SetActive(true);
+    }
+}

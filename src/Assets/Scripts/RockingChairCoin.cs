@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class RockingChairCoin : MonoBehaviour {
+	public bool front;
+	public float coinPosition = 0.9f;
+}

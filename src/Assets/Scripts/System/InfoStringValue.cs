@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public abstract class InfoStringValue : MonoBehaviour{
+    public abstract string computeValue(ObjectViewerInfo info);
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public abstract class InfoValue : MonoBehaviour{
+    public abstract int computeValue(ObjectViewerInfo info);
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/* This is an example class which just sets the sprite material mainTexture. */
+public class ChangeTexture : MonoBehaviour {
+	
+	public Texture texture;
+	public Renderer [] renderers;
+	public bool onlyNight;
+	
+	// Use this for initialization
+	protected void Start () {
+		if ( onlyNight && ! GenerateChildren.isNight ){
+			return;
+		}
+		
+		foreach ( Renderer renderer in renderers ){
+			renderer.material.mainTexture = texture;
+		}
+	}
+}

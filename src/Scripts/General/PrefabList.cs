@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class PrefabList : MonoBehaviour {
+	public GameObject [] list;
+}

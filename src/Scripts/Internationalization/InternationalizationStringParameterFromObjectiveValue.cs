@@ -1,0 +1,47 @@
+using UnityEngine;
+
+public class InternationalizationStringParameterFromObjectiveValue : InternationalizationStringParameter
+{
+    public int @dynamic = -1;
+    public int managerReference;
+    public string objectiveName;
+    public SwapScene scene;
+    public ObjectiveManager manager;
+    public Objective objective;
+
+    public override string ToString()
+    {
+        if (scene == null)
+            scene = SwapScene.GetScene(transform);
+
+        if (manager == null)
+        {
+            foreach (var reference in scene.GetComponents<Reference>())
+            {
+                if (reference.reference == managerReference)
+                {
+                    manager = reference.referenced.GetComponent<ObjectiveManager>();
+
+                    break;
+                }
+            }
+        }
+
+        manager.initialize();
+
+        if (objective == null)
+        {
+            if (@dynamic >= 0)
+                objective = manager.dynamicObjectives[@dynamic];
+            else if (objective == null)
+                objective = manager.objectives[objectiveName];
+        }
+
+        return objective.ToString();
+    }
+
+    public void changeScene(SwapScene newScene)
+    {
+        scene = newScene;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SignalClickToSequence : MonoBehaviour {
+public SequenceCameraMovements action;
+
+public void clickAction() {
+	action.startMovements();
+}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SkipMaterialSettings : MonoBehaviour {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public abstract class PlayerGenerator : MonoBehaviour {
+    public abstract void Create( CharacterAnimator obj );
+}

@@ -1,0 +1,36 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class FrameworkTests : GameTest
+{
+	[Fact]
+	public void J09_AutomataRunsItsStatesInOrderWhenItsObjectStarts()
+	{
+		Host.build(() => new GameObject("automata").AddComponent<testAutomata>());
+		Host.frame();
+
+		Assert.Equal(new[] { "s1", "s2", "s3" }, lines().Where(l => l.StartsWith("s")).ToArray());
+	}
+
+	[Fact]
+	public void J08_TouchBecomesDragCallsOnTheInputController()
+	{
+		Host.build(() =>
+		{
+			GameObject input = new GameObject("input");
+			InputGeneratorChain chain = input.AddComponent<InputGeneratorChain>();
+			chain.generators = new[] { input.AddComponent<InputGenerator>() };
+			new GameObject("controller").AddComponent<InputTest>().transform.parent = input.transform;
+		});
+		Host.frame();
+		Host.touch(0, TouchPhase.Began, new Vector2(100, 100));
+		Host.frame();
+		Host.touch(0, TouchPhase.Moved, new Vector2(160, 100));
+		Host.frame();
+		Host.touch(0, TouchPhase.Ended, new Vector2(200, 100));
+		Host.frame();
+
+		Assert.Equal(2, lines().Count(l => l == "Drag"));
+	}
+}

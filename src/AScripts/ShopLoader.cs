@@ -47,7 +47,7 @@ public class ShopLoader : MonoBehaviour {
 		if(retrieve) {
 			yield return StartCoroutine(setupButtons(false));
 			scene.waiter.startWait(false);
-			inputStack.disableInputs(null, true);
+			inputStack.disableInputs((List<InputObject>) null, true);
 			result=false;
 			yield return StartCoroutine(scene.shop.updateInformations((bool s) => {result=s;}));
 

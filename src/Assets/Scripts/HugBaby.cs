@@ -258,7 +258,7 @@ public class HugBaby : AreaActionBase, IBackStack {
 			inputStack = SwapScene.GetScene().inputStack;
 		}
 		
-		inputStack.disableInputs(null, true);
+		inputStack.disableInputs((System.Collections.Generic.List<InputObject>) null, true);
 		
 		hideObjects(true);
 		
@@ -653,7 +653,7 @@ public class HugBaby : AreaActionBase, IBackStack {
 			inputStack = SwapScene.GetScene().inputStack;
 		}
 		
-		inputStack.disableInputs(null, true);
+		inputStack.disableInputs((System.Collections.Generic.List<InputObject>) null, true);
 		
 		backStack.locked = true;
 		

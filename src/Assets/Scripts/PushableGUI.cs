@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using TouchGesture;
+using static TouchGesture;
 
 [RequireComponent(typeof(DropAreaRect), typeof(DragGesture), typeof(GUITexture))]
 public class PushableGUI : MonoBehaviour, DragGesture.IDragGesture {

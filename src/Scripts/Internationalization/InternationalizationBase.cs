@@ -4,11 +4,11 @@ public abstract class InternationalizationBase : MonoBehaviour
 {
     public Material font;
 
-    public abstract string getValue(string propertyName, Language language, string[] tags);
-    public abstract bool match(string propertyName, Language language, string[] tags);
+    public abstract string getValue(string propertyName, Language language = null, string[] tags = null);
+    public abstract bool match(string propertyName, Language language = null, string[] tags = null);
     public abstract Material getFont(string propertyName, Language language, string[] tags);
 
-    public virtual Parameters genericParameters(string propertyName, Language language, string[] tags)
+    public virtual Parameters genericParameters(string propertyName, Language language = null, string[] tags = null)
     {
         var parameters = new Parameters();
 

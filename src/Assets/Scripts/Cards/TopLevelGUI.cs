@@ -74,7 +74,7 @@ public class TopLevelGUI : MonoBehaviour, DragGesture.IDragGesture
 
 		if(info.stop)
 		{
-			BroadcastMessage("generateRect", SendMessageOptions.DontRequireReceiver);
+			BroadcastMessage("generateRect", false, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

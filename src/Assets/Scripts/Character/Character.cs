@@ -23,7 +23,7 @@ public class Character : MonoBehaviour
     protected AnimationState currentState;
     protected List<AnimationState> currentStates = new List<AnimationState>();
 
-    public enum Environment { None = 0, Nursery = 1, Room = 2, Outdoor = 3};
+    public enum Environment { None = 0, Nursery = 1, Room = 2, Outdoor = 3, Everywhere = 4};
     public Environment environment = Environment.Nursery;
     protected bool firstAnimation = true;
 

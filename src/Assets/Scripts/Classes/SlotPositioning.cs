@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using DllSmart;
 using HedgehogTeam.EasyTouch;
 
 [RequireComponent(typeof(AreaSelector))]

@@ -141,6 +141,7 @@ public class CharacterBase : CharacterModifier {
         public bool peluche;
         public bool awake;
         public int touched;
+        public static class eTouched { public const int Non = 0, ByGame = 1; }
         public bool outdoor;
         public bool outdoorCrying;
 

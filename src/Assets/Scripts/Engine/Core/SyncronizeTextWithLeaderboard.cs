@@ -1,5 +1,5 @@
 using UnityEngine;
-using PlayGames;
+using static PlayGames;
 
 public class SyncronizeTextWithLeaderboard: MonoBehaviour {
     //0 position, 1 name, 2 points.

@@ -401,7 +401,7 @@ public class PlayAnimation : AreaActionBase, IBackStack, TriggerActionSprite.Act
             endReceiver = gameObject;
         }
 
-        inputStack.disableInputs(null, true);
+        inputStack.disableInputs((System.Collections.Generic.List<InputObject>) null, true);
         endReceiver.SendMessage("startPlayAnimation", reversing, SendMessageOptions.DontRequireReceiver);
 
         CancelInvoke();

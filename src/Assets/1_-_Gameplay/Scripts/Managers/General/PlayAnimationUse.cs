@@ -279,7 +279,7 @@ public class PlayAnimationUse : AreaActionBase, IBackStack
             endReceiver = gameObject;
         }
 
-        inputStack.disableInputs(null, true);
+        inputStack.disableInputs((System.Collections.Generic.List<InputObject>) null, true);
         endReceiver.SendMessage("startPlayAnimationUse", reversing, SendMessageOptions.DontRequireReceiver);
 
         CancelInvoke();

@@ -63,6 +63,7 @@ namespace UnityEngine
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.attachTo(this);
+			Cloner.initialize(c);
 			if (activeInHierarchy) World.awaken(c);
 			return c;
 		}

@@ -57,7 +57,7 @@ namespace UnityEngine
 				if (go.destroyed || !go.activeInHierarchy) continue;
 				if (type.IsAssignableFrom(typeof(GameObject))) { found.Add(go); continue; }
 				foreach (Component c in go.components)
-					if (type.IsInstanceOfType(c) && !(c is Behaviour b && !b.enabled)) found.Add(c);
+					if (type.IsInstanceOfType(c)) found.Add(c);
 			}
 			return found.ToArray();
 		}
@@ -107,6 +107,7 @@ namespace UnityEngine
 				if (c is Transform) continue;
 				Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
 				cc.attachTo(clone);
+				initialize(cc);
 				map[c] = cc;
 			}
 			foreach (Transform child in go.transform.children.ToArray()) cloneHierarchy(child.gameObject, clone.transform, map);
@@ -135,6 +136,25 @@ namespace UnityEngine
 				{
 					if (!serialized(f)) continue;
 					f.SetValue(to, copyValue(f.GetValue(from), f.FieldType, map));
+				}
+			}
+		}
+
+		// As the engine's serializer leaves a new component: no serialized field is null but object references.
+		internal static void initialize(object o, int depth = 0)
+		{
+			if (depth > 7) return;
+			for (Type t = o.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!serialized(f) || f.GetValue(o) != null || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+					Type ft = f.FieldType;
+					object v = ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0)
+						: ft.IsClass && ft.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(ft) : null;
+					if (v == null) continue;
+					if (!(v is string) && !(v is Array) && !(v is IList)) initialize(v, depth + 1);
+					f.SetValue(o, v);
 				}
 			}
 		}

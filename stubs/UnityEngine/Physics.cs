@@ -148,7 +148,7 @@ namespace UnityEngine
 		public RenderTexture targetTexture;
 		[NonSerialized] float m_aspect = -1;
 
-		public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); } }
+		public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); } }
 		public static Camera current { get { return main; } }
 
 		public int pixelWidth { get { return (int)(rect.width * (targetTexture != null ? targetTexture.width : Screen.width)); } }

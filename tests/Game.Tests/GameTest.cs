@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using HedgehogTeam.EasyTouch;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +17,7 @@ public abstract class GameTest : IDisposable
 	{
 		Host.reset();
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", folder);
+		Environment.SetEnvironmentVariable("GAME_CLOUD_SAVE_PATH", Path.Combine(folder, "cloud"));
 		Console.SetOut(log);
 	}
 
@@ -26,4 +28,51 @@ public abstract class GameTest : IDisposable
 	}
 
 	protected string[] lines() { return log.ToString().Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries); }
+
+	// What the game's first scene holds: the "SceneManager" object with its services and a first SwapScene,
+	// which fill adds to; the TouchManager prefab. Runs the first frame.
+	protected MySceneManager startGame(string sceneName, Action<GameObject> fill = null)
+	{
+		Host.prefab("TouchManager", go => go.AddComponent<EasyTouch>());
+		MySceneManager manager = null;
+		Host.build(() =>
+		{
+			GameObject root = new GameObject("SceneManager");
+			manager = root.AddComponent<MySceneManager>();
+			manager.dataSync = root.AddComponent<DataSync>();
+			service<Data>(root, "data");
+			service<BackStack>(root, "backStack");
+			service<Wait>(root, "waiter");
+			service<Destroyer>(root, "destroyer");
+			service<InputManager>(root, "input");
+			LanguageSelector i18n = service<LanguageSelector>(root, "internationalization");
+			Language english = service<Language>(i18n.gameObject, "English");
+			english.lang = "English";
+			LanguageEntry entry = i18n.GetComponent<LanguageEntry>();
+			entry.language = english;
+			entry.defaultLanguage = true;
+			entry.branch = english.gameObject.AddComponent<InternationalizationGroup>();
+			manager.firstScene = scene(sceneName, fill);
+		});
+		Host.frame();
+		return manager;
+	}
+
+	protected static SwapScene scene(string sceneName, Action<GameObject> fill)
+	{
+		GameObject go = new GameObject(sceneName);
+		go.tag = "scene";
+		SwapScene scene = go.AddComponent<SwapScene>();
+		scene.sceneName = sceneName;
+		go.AddComponent<InputStack>();
+		if (fill != null) fill(go);
+		return scene;
+	}
+
+	protected static T service<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go.AddComponent<T>();
+	}
 }

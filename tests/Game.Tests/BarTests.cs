@@ -1,0 +1,67 @@
+using UnityEngine;
+using Xunit;
+
+public class BarTests : GameTest
+{
+	BarDragInfo bar;
+	AreaSelector selector;
+	GameObject shown;
+	SequenceWait accessory, observe;
+
+	void build(GameObject s)
+	{
+		bar = new GameObject("bar").AddComponent<BarDragInfo>();
+		bar.transform.parent = s.transform;
+		GameObject button = new GameObject("button");
+		button.transform.parent = bar.transform;
+		button.transform.position = new Vector3(0.05f, 0.5f, 0f);
+		button.AddComponent<MyButton>();
+		button.AddComponent<ButtonInput>();
+		button.AddComponent<TouchGesture>();
+		button.AddComponent<DragGesture>();
+		InputHighlighterButton highlighter = button.AddComponent<InputHighlighterButton>();
+		highlighter.type = InputHighlighterButton.DraggingType.SlotAccessories;
+		highlighter.bar = bar;
+
+		GameObject area = new GameObject("area");
+		area.transform.parent = s.transform;
+		area.AddComponent<DropAreaRect>().rect = new Rect(500, 200, 300, 300);
+		bar.dropArea = area.GetComponent<DropAreaRect>();
+		selector = area.AddComponent<AreaSelector>();
+		area.AddComponent<AreaActionDispatcher>();
+		shown = new GameObject("accessory");
+		shown.SetActive(false);
+		ShowObjectDragged show = area.AddComponent<ShowObjectDragged>();
+		show.target = shown;
+		show.wait = accessory = s.AddComponent<SequenceWait>();
+		GameObject look = new GameObject("look");
+		look.SetActive(false);
+		LookAtBaby lookAt = area.AddComponent<LookAtBaby>();
+		lookAt.lookAt = look.AddComponent<SmoothLookAt>();
+		lookAt.wait = observe = s.AddComponent<SequenceWait>();
+	}
+
+	[Fact]
+	public void J11_AButtonDraggedOutOfItsBarHighlightsTheAreaAndRunsTheActionOfItsType()
+	{
+		startGame("room", build);
+		Host.frames(2);
+		Host.touch(0, TouchPhase.Began, new Vector2(64, 360));
+		Host.frame();
+		foreach (float x in new[] { 200f, 400f, 600f })
+		{
+			Host.touch(0, TouchPhase.Moved, new Vector2(x, 360));
+			Host.frame();
+		}
+		Assert.True(selector.selected);
+		Assert.False(shown.activeSelf);
+
+		Host.touch(0, TouchPhase.Ended, new Vector2(600, 360));
+		Host.frames(2);
+
+		Assert.False(selector.selected);
+		Assert.True(shown.activeSelf);
+		Assert.True(accessory.terminated);
+		Assert.False(observe.terminated);
+	}
+}

@@ -10,7 +10,7 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		[NonSerialized] GameObject m_gameObject;
-		[NonSerialized] internal bool awoken, started;
+		[NonSerialized] internal bool awoken, started, onEnabled;
 
 		internal void attachTo(GameObject go) { m_gameObject = go; go.components.Add(this); }
 
@@ -56,7 +56,8 @@ namespace UnityEngine
 			{
 				if (m_enabled == value) return;
 				m_enabled = value;
-				if (awoken && gameObject.activeInHierarchy) World.call(this, value ? "OnEnable" : "OnDisable");
+				if (!awoken || !gameObject.activeInHierarchy) return;
+				if (value) World.enable(this); else World.disable(this);
 			}
 		}
 		public bool isActiveAndEnabled { get { return m_enabled && gameObject.activeInHierarchy; } }

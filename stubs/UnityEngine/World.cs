@@ -42,12 +42,27 @@ namespace UnityEngine
 			if (result is IEnumerator e && !c.destroyed) ((MonoBehaviour)c).StartCoroutine(e);
 		}
 
+		// OnDisable follows only an OnEnable, as in the engine (a behaviour disabled in its Awake gets neither).
+		internal static void enable(Component c)
+		{
+			if (c.onEnabled) return;
+			c.onEnabled = true;
+			call(c, "OnEnable");
+		}
+
+		internal static void disable(Component c)
+		{
+			if (!c.onEnabled) return;
+			c.onEnabled = false;
+			call(c, "OnDisable");
+		}
+
 		internal static void awaken(Component c)
 		{
 			if (c.awoken || c.destroyed) return;
 			c.awoken = true;
 			call(c, "Awake");
-			if (c is Behaviour b && b.enabled && !c.destroyed && c.gameObject.activeInHierarchy) call(c, "OnEnable");
+			if (c is Behaviour b && b.enabled && !c.destroyed && c.gameObject.activeInHierarchy) enable(c);
 		}
 
 		internal static void activated(GameObject go, bool active)
@@ -58,11 +73,11 @@ namespace UnityEngine
 				if (active)
 				{
 					if (!c.awoken) awaken(c);
-					else if (c is Behaviour b && b.enabled) call(c, "OnEnable");
+					else if (c is Behaviour b && b.enabled) enable(c);
 				}
 				else if (c.awoken)
 				{
-					if (c is Behaviour b && b.enabled) call(c, "OnDisable");
+					disable(c);
 					stopCoroutines(c);
 				}
 			}
@@ -92,7 +107,7 @@ namespace UnityEngine
 			Component comp = obj as Component;
 			if (comp != null)
 			{
-				if (comp.awoken && comp.gameObject.activeInHierarchy && comp is Behaviour b && b.enabled) call(comp, "OnDisable");
+				disable(comp);
 				if (comp.awoken) call(comp, "OnDestroy");
 				stopCoroutines(comp);
 				invokes.RemoveAll(i => i.owner == comp);

@@ -65,3 +65,32 @@ public class BarTests : GameTest
 		Assert.False(observe.terminated);
 	}
 }
+
+public class AreaActionTests : GameTest
+{
+	[Fact]
+	public void OnlyEnabledActionsOfTheDroppedTypeOnAnActiveAreaRun()
+	{
+		ShowObjectDragged show = null;
+		startGame("room", s =>
+		{
+			show = s.AddComponent<ShowObjectDragged>();
+			show.target = new GameObject("shown");
+			show.target.SetActive(false);
+			show.wait = s.AddComponent<SequenceWait>();
+		});
+		AreaActionDispatcher dispatcher = show.gameObject.AddComponent<AreaActionDispatcher>();
+
+		dispatcher.dispatchAction(InputHighlighterButton.DraggingType.Food);
+		show.enabled = false;
+		dispatcher.dispatchAction(InputHighlighterButton.DraggingType.SlotAccessories);
+		show.enabled = true;
+		show.activedArea = false;
+		dispatcher.dispatchAction(InputHighlighterButton.DraggingType.SlotAccessories);
+		Assert.False(show.target.activeSelf);
+
+		show.activedArea = true;
+		dispatcher.dispatchAction(InputHighlighterButton.DraggingType.SlotAccessories);
+		Assert.True(show.target.activeSelf);
+	}
+}

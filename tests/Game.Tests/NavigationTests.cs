@@ -57,3 +57,46 @@ public class NavigationTests : GameTest
 			lines().Where(l => l.EndsWith("opens") || l.EndsWith("closes")).ToArray());
 	}
 }
+
+// A layer that logs its closing, and may refuse it.
+class Layer : IBackStack
+{
+	public string name;
+	public bool refuses;
+	public bool back() { Debug.Log(name + (refuses ? " stays" : " closes")); return !refuses; }
+}
+
+public class BackStackTests : GameTest
+{
+	[Fact]
+	public void GoingBackToALowerLayerClosesTheOnesAboveFirstAndARefusingLayerStays()
+	{
+		startGame("room");
+		BackStack stack = BackStack.getBackStack();
+		Layer bottom = new Layer { name = "bottom", refuses = true }, middle = new Layer { name = "middle" }, top = new Layer { name = "top" };
+		stack.addToStack(bottom);
+		stack.addToStack(middle);
+		stack.addToStack(top);
+
+		stack.goBack(bottom);
+		stack.goBackOnTop();
+
+		Assert.Equal(new[] { "top closes", "middle closes", "bottom stays", "bottom stays" }, lines());
+	}
+
+	[Fact]
+	public void ALayerClosingCanCloseTheNextOneAfterIt()
+	{
+		startGame("room");
+		BackStack stack = BackStack.getBackStack();
+		Layer hug = new Layer { name = "hug" }, feed = new Layer { name = "feed" };
+		stack.addToStack(hug);
+		stack.addToStack(feed);
+		stack.removeNextElement = hug;
+
+		stack.goBackOnTop();
+
+		Assert.Equal(new[] { "feed closes", "hug closes" }, lines());
+		Assert.False(stack.goBackOnTop());
+	}
+}

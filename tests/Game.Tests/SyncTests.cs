@@ -96,3 +96,19 @@ public class SyncTests : GameTest
 		Assert.True(DataSync.atLeastOneLoad);
 	}
 }
+
+public class AutoSyncTests : GameTest
+{
+	[Fact]
+	public void WithoutAutoSyncOnlyAForcedSyncReachesTheCloud()
+	{
+		DataSync sync = startGame("room").dataSync;
+		(MySceneManager.getCurrent().data["game"].data as GameData).autoSync = false;
+		string cloud = Path.Combine(folder, "cloud", "game.json");
+
+		sync.startDataSync(false);
+		Assert.False(File.Exists(cloud));
+		sync.startDataSync(true);
+		Assert.True(File.Exists(cloud));
+	}
+}

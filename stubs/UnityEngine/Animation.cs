@@ -80,7 +80,6 @@ namespace UnityEngine
 		public AnimationState this[string name] { get { AnimationState s; return states.TryGetValue(name, out s) ? s : null; } }
 		public IEnumerator GetEnumerator() { return states.Values.ToList().GetEnumerator(); }
 		public bool isPlaying { get { return states.Values.Any(s => s.enabled); } }
-		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 
 		public void AddClip(AnimationClip c, string newName)
 		{
@@ -96,8 +95,8 @@ namespace UnityEngine
 		}
 
 		public bool Play() { return clip != null && Play(clip.name); }
-		public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
-		public bool Play(string name, PlayMode mode)
+		public bool Play(string name) { return play(name, PlayMode.StopSameLayer); }
+		bool play(string name, PlayMode mode)
 		{
 			AnimationState s = this[name];
 			if (s == null) return false;
@@ -107,15 +106,12 @@ namespace UnityEngine
 			s.weight = 1f;
 			return true;
 		}
-		public void CrossFade(string name) { Play(name); }
-		public void CrossFade(string name, float fadeLength) { Play(name); }
-		public AnimationState PlayQueued(string name) { return PlayQueued(name, QueueMode.CompleteOthers); }
 		public AnimationState PlayQueued(string name, QueueMode mode) { return CrossFadeQueued(name, 0f, mode, PlayMode.StopSameLayer); }
 		public AnimationState CrossFadeQueued(string name, float fadeLength, QueueMode mode, PlayMode playMode)
 		{
 			AnimationState s = this[name];
 			if (s == null) return null;
-			if (mode == QueueMode.PlayNow || !isPlaying) { s.time = 0; Play(name, playMode); }
+			if (mode == QueueMode.PlayNow || !isPlaying) { s.time = 0; play(name, playMode); }
 			else queue.Add(s);
 			return s;
 		}

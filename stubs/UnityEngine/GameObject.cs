@@ -16,8 +16,7 @@ namespace UnityEngine
 		public int layer;
 
 		public GameObject() : this("New Game Object") { }
-		public GameObject(string name) : this(name, true) { }
-		internal GameObject(string name, bool root)
+		public GameObject(string name)
 		{
 			this.name = name;
 			isAsset = World.buildingAsset;
@@ -45,7 +44,6 @@ namespace UnityEngine
 			if (was != activeInHierarchy) World.activated(this, !was);
 		}
 
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)

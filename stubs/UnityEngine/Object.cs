@@ -39,12 +39,6 @@ namespace UnityEngine
 			if (isNull(obj)) return;
 			World.destroyQueue.Add(new KeyValuePair<float, Object>(Time.time + t, obj));
 		}
-		public static void DestroyImmediate(Object obj) { World.destroyNow(obj); }
-		public static void DontDestroyOnLoad(Object obj)
-		{
-			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject.sceneName = "DontDestroyOnLoad";
-		}
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
@@ -94,7 +88,7 @@ namespace UnityEngine
 	{
 		internal static GameObject cloneHierarchy(GameObject go, Transform parent, Dictionary<Object, Object> map)
 		{
-			GameObject clone = new GameObject(go.name, parent == null);
+			GameObject clone = new GameObject(go.name);
 			clone.tag = go.tag;
 			clone.layer = go.layer;
 			clone.activeSelfField = go.activeSelf;

@@ -83,10 +83,10 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public Vector3 centerOfMass, velocity, angularVelocity;
-		public float drag, angularDrag = 0.05f, mass = 1f;
-		public void AddForce(Vector3 force) { velocity += force / mass * Time.deltaTime; }
-		public void AddTorque(float x, float y, float z) { angularVelocity += new Vector3(x, y, z) / mass * Time.deltaTime; }
+		public Vector3 centerOfMass;
+		public float drag, angularDrag = 0.05f;
+		public void AddForce(Vector3 force) { }
+		public void AddTorque(float x, float y, float z) { }
 	}
 
 	public class Collision
@@ -148,7 +148,7 @@ namespace UnityEngine
 		public RenderTexture targetTexture;
 		[NonSerialized] float m_aspect = -1;
 
-		public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); } }
+		public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera"); } }
 		public static Camera current { get { return main; } }
 
 		public int pixelWidth { get { return (int)(rect.width * (targetTexture != null ? targetTexture.width : Screen.width)); } }

@@ -113,7 +113,7 @@ namespace UnityEngine
 				pixelInset.width + s.x * Screen.width, pixelInset.height + s.y * Screen.height);
 		}
 	}
-	public class GUIText : GUIElement { public string text = ""; public int fontSize; }
+	public class GUIText : GUIElement { public int fontSize; }
 
 	public class GUIStyle { }
 	public class GUISkin : Object { public GUIStyle textField = new GUIStyle(); }

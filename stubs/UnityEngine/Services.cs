@@ -109,7 +109,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine(message); }
 		public static void LogError(object message) { Console.Error.WriteLine(message); }
 		public static void LogException(Exception e) { Console.Error.WriteLine(e); }
 	}
@@ -149,7 +148,7 @@ namespace UnityEngine.SceneManagement
 			if (mode == LoadSceneMode.Single)
 			{
 				foreach (GameObject go in World.objects.ToArray())
-					if (go.transform.parent == null && go.sceneName != "DontDestroyOnLoad") World.destroyNow(go);
+					if (go.transform.parent == null) World.destroyNow(go);
 				activeScene = name;
 			}
 			World.load(name, build);

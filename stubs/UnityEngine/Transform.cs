@@ -15,31 +15,28 @@ namespace UnityEngine
 		Vector3 m_localScale = Vector3.one;
 		[NonSerialized] public bool hasChanged = true;
 
-		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-		public Transform root { get { return m_parent == null ? this : m_parent.root; } }
+		public Transform parent { get { return m_parent; } set { setParent(value); } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-		public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.children.IndexOf(this); }
 
-		public void SetParent(Transform p) { SetParent(p, true); }
-		public void SetParent(Transform p, bool worldPositionStays)
+				// Keeps the world position, rotation and scale, as the engine's parent setter does.
+		void setParent(Transform p)
 		{
 			if (p == m_parent) return;
 			Vector3 pos = position, scale = lossyScale;
 			Quaternion rot = rotation;
 			bool was = gameObject.activeInHierarchy;
+			Transform root = this;
+			while (root.m_parent != null) root = root.m_parent;
 			string scene = root.gameObject.sceneName;
 			detach();
 			gameObject.sceneName = scene;
 			if (p != null) attach(p);
-			if (worldPositionStays)
-			{
-				position = pos;
-				rotation = rot;
-				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-				m_localScale = new Vector3(div(scale.x, ps.x), div(scale.y, ps.y), div(scale.z, ps.z));
-			}
+			position = pos;
+			rotation = rot;
+			Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+			m_localScale = new Vector3(div(scale.x, ps.x), div(scale.y, ps.y), div(scale.z, ps.z));
 			hasChanged = true;
 			if (was != gameObject.activeInHierarchy) World.activated(gameObject, !was);
 		}
@@ -86,12 +83,10 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; hasChanged = true; } }
 		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; hasChanged = true; } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; hasChanged = true; } }
-		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{

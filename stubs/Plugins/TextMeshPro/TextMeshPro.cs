@@ -7,12 +7,12 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-	public struct TMP_WordInfo { public int firstCharacterIndex, lastCharacterIndex; }
-	public struct TMP_PageInfo { public int firstCharacterIndex, lastCharacterIndex; }
+	public struct TMP_WordInfo { public int lastCharacterIndex; }
+	public struct TMP_PageInfo { public int lastCharacterIndex; }
 
 	public class TMP_TextInfo
 	{
-		public int characterCount, wordCount, pageCount;
+		public int characterCount, pageCount;
 		public TMP_WordInfo[] wordInfo = new TMP_WordInfo[0];
 		public TMP_PageInfo[] pageInfo = new TMP_PageInfo[1];
 	}
@@ -37,14 +37,12 @@ namespace TMPro
 			for (int i = 0; i < shown.Length; i++)
 			{
 				if (char.IsWhiteSpace(shown[i])) continue;
-				int first = i;
 				while (i + 1 < shown.Length && !char.IsWhiteSpace(shown[i + 1])) i++;
-				words.Add(new TMP_WordInfo { firstCharacterIndex = first, lastCharacterIndex = i });
+				words.Add(new TMP_WordInfo { lastCharacterIndex = i });
 			}
 			info.wordInfo = words.ToArray();
-			info.wordCount = words.Count;
 			info.pageCount = shown.Length > 0 ? 1 : 0;
-			info.pageInfo[0] = new TMP_PageInfo { firstCharacterIndex = 0, lastCharacterIndex = shown.Length - 1 };
+			info.pageInfo[0] = new TMP_PageInfo { lastCharacterIndex = shown.Length - 1 };
 			m_textInfo = info;
 		}
 	}

@@ -1,5 +1,5 @@
 // The host's side of the engine stand-in (Unity's player loop and device): advances frames, feeds touches, keys
-// and acceleration, registers prefabs, assets and scene builders, and resets the world between runs.
+// and acceleration, registers prefabs and scene builders, and resets the world between runs.
 // Nothing in src/ calls it; example/ and the tests do.
 using System;
 using System.Collections.Generic;
@@ -75,8 +75,6 @@ namespace UnityEngine
 			}
 			finally { World.buildingAsset = false; }
 		}
-
-		public static void asset(string path, Object asset) { asset.name = path.Split('/').Last(); Resources.assets[path] = asset; }
 
 		public static AnimationClip animationClip(string name, float length) { return new AnimationClip { name = name, m_length = length }; }
 		public static AudioClip audioClip(string name, float length) { return new AudioClip { name = name, m_length = length }; }

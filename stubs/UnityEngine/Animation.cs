@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: legacy Animation with clips whose states advance with the frames and send
-// their AnimationEvents as messages, Animator (records the state played), and AudioSource playing for its clip's length.
+// Stand-in for the Unity engine: legacy Animation with clips whose states advance with the frames, pose the
+// transforms their curves name and send their AnimationEvents as messages, Animator (records the state played),
+// and AudioSource playing for its clip's length.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,13 +14,78 @@ namespace UnityEngine
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
+	public struct Keyframe
+	{
+		public float time, value, inTangent, outTangent;
+		public Keyframe(float time, float value) : this(time, value, 0, 0) { }
+		public Keyframe(float time, float value, float inTangent, float outTangent)
+		{
+			this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
+		}
+	}
+
+	// Keys joined by Hermite segments with their tangents, held at the first and last key outside them.
+	public class AnimationCurve
+	{
+		public Keyframe[] keys;
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys.OrderBy(k => k.time).ToArray(); }
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			float slope = timeEnd == timeStart ? 0 : (valueEnd - valueStart) / (timeEnd - timeStart);
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, slope), new Keyframe(timeEnd, valueEnd, slope, 0));
+		}
+		public float Evaluate(float time)
+		{
+			if (keys.Length == 0) return 0;
+			if (time <= keys[0].time) return keys[0].value;
+			for (int i = 1; i < keys.Length; i++)
+			{
+				Keyframe a = keys[i - 1], b = keys[i];
+				if (time > b.time) continue;
+				float dt = b.time - a.time, t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
+				return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * dt * a.outTangent + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+			}
+			return keys[keys.Length - 1].value;
+		}
+	}
+
 	public class AnimationClip : Object
 	{
 		internal float m_length;
 		internal List<AnimationEvent> events = new List<AnimationEvent>();
+		internal List<KeyValuePair<string, KeyValuePair<string, AnimationCurve>>> curves = new List<KeyValuePair<string, KeyValuePair<string, AnimationCurve>>>();
 		public WrapMode wrapMode;
 		public float length { get { return m_length; } }
 		public void AddEvent(AnimationEvent evt) { events.Add(evt); }
+		// A Transform's "localPosition.x", "localEulerAngles.y" or "localScale.z" on the object at relativePath.
+		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+		{
+			curves.Add(new KeyValuePair<string, KeyValuePair<string, AnimationCurve>>(relativePath, new KeyValuePair<string, AnimationCurve>(propertyName, curve)));
+			if (curve.keys.Length > 0) m_length = Math.Max(m_length, curve.keys[curve.keys.Length - 1].time);
+		}
+
+		internal void sample(Transform root, float time)
+		{
+			foreach (var group in curves.GroupBy(c => c.Key))
+			{
+				Transform t = group.Key == "" ? root : root.Find(group.Key);
+				if (t == null) continue;
+				Vector3 position = t.localPosition, euler = t.localRotation.eulerAngles, scale = t.localScale;
+				bool rotated = false;
+				foreach (var c in group)
+				{
+					string[] parts = c.Value.Key.Split('.');
+					int axis = parts[1] == "x" ? 0 : parts[1] == "y" ? 1 : 2;
+					float v = c.Value.Value.Evaluate(time);
+					if (parts[0] == "localPosition") position[axis] = v;
+					else if (parts[0] == "localScale") scale[axis] = v;
+					else { euler[axis] = v; rotated = true; }
+				}
+				t.localPosition = position;
+				t.localScale = scale;
+				if (rotated) t.localRotation = Quaternion.Euler(euler);
+			}
+		}
 	}
 
 	public sealed class AnimationEvent
@@ -121,25 +187,31 @@ namespace UnityEngine
 		static void stop(AnimationState s) { s.enabled = false; s.time = 0; }
 		public void Rewind() { foreach (AnimationState s in states.Values) s.time = 0; }
 		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0; }
-		public void Sample() { }
+		public void Sample() { foreach (AnimationState s in states.Values.ToArray()) if (s.enabled) pose(s); }
 
+		// The clip's pose at the state's time: held at the end, or wrapped for Loop and PingPong.
+		void pose(AnimationState s)
+		{
+			float t = s.time, length = s.length;
+			if (length > 0 && t > length && s.wrapMode == WrapMode.Loop) t %= length;
+			else if (length > 0 && t > length && s.wrapMode == WrapMode.PingPong) t = Mathf.Abs(length - Math.Abs(t % (2 * length) - length));
+			s.clip.sample(transform, Mathf.Clamp(t, 0, length));
+		}
+
+		// Time goes on growing past the clip's end, as in the engine: ClampForever holds the last pose, Loop and
+		// PingPong repeat it (their events each time round), and any other mode stops at the end.
 		internal override void engineUpdate()
 		{
 			foreach (AnimationState s in states.Values.ToArray())
 			{
 				if (!s.enabled) continue;
 				float before = s.time, length = s.length;
+				bool repeats = s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong;
 				s.time += Time.deltaTime * s.speed;
-				fire(s, before, s.time);
+				fire(s, before, s.time, repeats && s.speed > 0);
 				if (s.speed < 0 && s.time <= 0) s.time = s.wrapMode == WrapMode.Loop ? length + s.time : 0;
-				if (s.time < length || s.speed < 0) continue;
-				if (s.wrapMode == WrapMode.ClampForever) { s.time = length; continue; }
-				if (s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong)
-				{
-					s.time = length > 0 ? s.time % length : 0;
-					fire(s, -1f, s.time);
-				}
-				else stop(s);
+				pose(s);
+				if (s.time >= length && s.speed >= 0 && !repeats && s.wrapMode != WrapMode.ClampForever) stop(s);
 			}
 			if (queue.Count > 0 && !isPlaying)
 			{
@@ -150,10 +222,13 @@ namespace UnityEngine
 			}
 		}
 
-		void fire(AnimationState s, float from, float to)
+		void fire(AnimationState s, float from, float to, bool repeats)
 		{
-			foreach (AnimationEvent e in s.clip.events.ToArray())
-				if (e.time > from && e.time <= to && !destroyed) send(e);
+			float length = s.length;
+			int first = repeats && length > 0 ? (int)Math.Floor(from / length) : 0, last = repeats && length > 0 ? (int)Math.Floor(to / length) : 0;
+			for (int k = first; k <= last; k++)
+				foreach (AnimationEvent e in s.clip.events.ToArray())
+					if (e.time + k * length > from && e.time + k * length <= to && !destroyed) send(e);
 		}
 
 		void send(AnimationEvent e)

@@ -40,7 +40,16 @@ namespace UnityEngine
 			if (down) Input.keys.Add(key); else Input.keys.Remove(key);
 		}
 
-		public static void acceleration(Vector3 a) { Input.acceleration = a; }
+		public static void acceleration(Vector3 a) { Input.acceleration = a; SystemInfo.supportsAccelerometer = true; }
+
+		// The user types text and presses done: into the on-screen keyboard the game opened last while it is open,
+		// else into the GUI control that has the focus.
+		public static void type(string text)
+		{
+			TouchScreenKeyboard k = TouchScreenKeyboard.last;
+			if (k != null && k.active && !k.done) { k.text += text; k.done = true; k.active = false; }
+			else GUI.typed += text;
+		}
 		public static void screen(int width, int height) { Screen.width = width; Screen.height = height; }
 		public static void platform(RuntimePlatform p) { Application.platform = p; }
 
@@ -102,6 +111,10 @@ namespace UnityEngine
 			Input.keys.Clear();
 			Input.keysBefore.Clear();
 			Input.acceleration = Vector3.zero;
+			SystemInfo.supportsAccelerometer = false;
+			TouchScreenKeyboard.last = null;
+			GUI.typed = "";
+			GUI.focused = GUI.nextName = null;
 			Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;

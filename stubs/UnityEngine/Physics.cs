@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: colliders with ray casts against spheres and boxes, trigger messages from
-// overlapping bounds, Rigidbody as plain data, and the Camera's perspective and orthographic projections.
+// overlapping bounds, Rigidbody moved by its forces and torques, and the Camera's perspective and orthographic projections.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -81,12 +81,26 @@ namespace UnityEngine
 
 	public class WheelCollider : Collider { }
 
+	// Forces and torques (ForceMode.Force: by mass, over the frame) change the velocities, which move the body
+	// every frame, slowed by its drags.
 	public class Rigidbody : Component
 	{
 		public Vector3 centerOfMass;
 		public float drag, angularDrag = 0.05f;
-		public void AddForce(Vector3 force) { }
-		public void AddTorque(float x, float y, float z) { }
+		internal float mass = 1f;
+		internal Vector3 velocity, angularVelocity;
+		public void AddForce(Vector3 force) { velocity += force / mass * Time.deltaTime; }
+		public void AddTorque(float x, float y, float z) { angularVelocity += new Vector3(x, y, z) / mass * Time.deltaTime; }
+
+		internal override void engineUpdate()
+		{
+			float dt = Time.deltaTime;
+			transform.position += velocity * dt;
+			if (angularVelocity.sqrMagnitude > 0)
+				transform.rotation = Quaternion.AngleAxis(angularVelocity.magnitude * dt * Mathf.Rad2Deg, angularVelocity.normalized) * transform.rotation;
+			velocity *= Mathf.Clamp01(1 - drag * dt);
+			angularVelocity *= Mathf.Clamp01(1 - angularDrag * dt);
+		}
 	}
 
 	public class Collision

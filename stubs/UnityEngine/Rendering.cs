@@ -2,6 +2,7 @@
 // elements as plain data (colours, textures, text, rects, enabled). Nothing is drawn.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -15,7 +16,14 @@ namespace UnityEngine
 			get { if (sharedMaterial == null) sharedMaterial = new Material(); return sharedMaterial; }
 			set { sharedMaterial = value; }
 		}
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(transform.lossyScale, Vector3.one)); } }
+		public Bounds bounds
+		{
+			get
+			{
+				TextMesh text = GetComponent<TextMesh>();
+				return new Bounds(transform.position, Vector3.Scale(transform.lossyScale, text == null ? Vector3.one : text.size));
+			}
+		}
 	}
 	public class MeshRenderer : Renderer { }
 	public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
@@ -94,6 +102,18 @@ namespace UnityEngine
 		public bool richText = true;
 		public float characterSize = 1f, lineSpacing = 1f, offsetZ, tabSize = 4f;
 		public int fontSize;
+
+		// The text's size before the object's scale: each character shown (rich-text tags left out) half an em
+		// wide, each line an em high; an em is a tenth of the font size (13 when 0) by the character size.
+		internal Vector3 size
+		{
+			get
+			{
+				string[] lines = (richText ? System.Text.RegularExpressions.Regex.Replace(text ?? "", "<[^>]*>", "") : text ?? "").Split('\n');
+				float em = characterSize * (fontSize > 0 ? fontSize : 13) / 10f;
+				return new Vector3(lines.Max(l => l.Length) * em / 2, lines.Length * em * lineSpacing, 0);
+			}
+		}
 	}
 
 	public class GUIElement : Behaviour
@@ -120,9 +140,16 @@ namespace UnityEngine
 	public static class GUI
 	{
 		public static GUISkin skin = new GUISkin();
-		internal static string focused, nextName;
+		internal static string focused, nextName, typed = "";
 		public static void DrawTexture(Rect position, Texture image) { }
-		public static string TextField(Rect position, string text, GUIStyle style) { return text; }
+		// The control named next takes what the host typed while it has the focus.
+		public static string TextField(Rect position, string text, GUIStyle style)
+		{
+			if (nextName == null || nextName != focused || typed == "") return text;
+			text += typed;
+			typed = "";
+			return text;
+		}
 		public static void SetNextControlName(string name) { nextName = name; }
 		public static void FocusControl(string name) { focused = name; }
 	}
@@ -141,7 +168,8 @@ namespace UnityEngine
 		public static Rect area { get { return new Rect(0, 0, 0, 0); } }
 		public string text;
 		public bool active, done, wasCanceled;
-		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type, bool autocorrection) { return new TouchScreenKeyboard { text = text, active = true }; }
+		internal static TouchScreenKeyboard last;
+		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type, bool autocorrection) { return last = new TouchScreenKeyboard { text = text, active = true }; }
 	}
 
 	public class Canvas : Behaviour

@@ -121,6 +121,7 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
+		// A device the host feeds acceleration has an accelerometer.
 		public static bool supportsAccelerometer { get; internal set; }
 	}
 

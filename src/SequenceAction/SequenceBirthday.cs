@@ -17,6 +17,8 @@ public class SequenceBirthday : SequenceDialogue {
 		int days = (DateTime.Now - babyStatusData.creationTime).Days;
 		if ((days >= birthdayDays && !babyStatusData.hadBirthday) || test) {
 			birthdayObject.SetActive (true);
+			babyStatusData.hadBirthday = true;
+			babyStatusData.change ();
 			yield return StartCoroutine (showDrLive (scene));
 		}
 	}

@@ -33,4 +33,26 @@ public class FrameworkTests : GameTest
 
 		Assert.Equal(2, lines().Count(l => l == "Drag"));
 	}
+
+	[Fact]
+	public void J08_TwoTapsFarApartAreTwoSingleTaps()
+	{
+		Host.build(() =>
+		{
+			GameObject input = new GameObject("input");
+			input.AddComponent<InputGeneratorChain>().generators = new[] { input.AddComponent<InputGenerator>() };
+			new GameObject("controller").AddComponent<InputTest>().transform.parent = input.transform;
+		});
+		Host.frame();
+		foreach (Vector2 p in new[] { new Vector2(100, 100), new Vector2(600, 400) })
+		{
+			Host.touch(0, TouchPhase.Began, p);
+			Host.frame();
+			Host.touch(0, TouchPhase.Ended, p);
+			Host.frames(2);
+		}
+		Host.frames(30);
+
+		Assert.Equal(new[] { "PartialTouch 1 True", "PartialTouch 1 True" }, lines().Where(l => l.StartsWith("PartialTouch")).ToArray());
+	}
 }

@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// A button of an icon bar. A tap toggles it (clicked) and sends clickAction to its object. Dragged out of the
+// A button of an icon bar. A tap, unless its bar has disabled it, toggles it (clicked) and sends clickAction and
+// ButtonClicked to its object; the bar's ButtonClicked(button) does the same for that button. Dragged out of the
 // bar, the button follows the finger: its object gets ButtonContinueDragging while it moves and ButtonDragged
 // where it is let go, then the button goes back to its place.
 [RequireComponent(typeof(MyButton))]
@@ -76,10 +77,12 @@ public class ButtonInput : MonoBehaviour, TouchGesture.ITouchGesture, DragGestur
 
 	void TouchGesture.ITouchGesture.act()
 	{
-		if (!clickable)
+		BarDragInfo b = bar;
+		if (!clickable || (b != null && b.disabledButtons.Contains(gameObject)))
 			return;
 		clicked = !_clicked;
 		SendMessage("clickAction", SendMessageOptions.DontRequireReceiver);
+		SendMessage("ButtonClicked", SendMessageOptions.DontRequireReceiver);
 	}
 
 	void DragGesture.IDragGesture.drag(DragGesture.DragInfo info)

@@ -67,6 +67,7 @@ public class HelpAction : MonoBehaviour {
             options[r.Next(options.Count)].execute(this);
             break;
         }
+        if (executed) terminated();
     }
     public void startHelpElement(HelpElement element) {
         if (!executed) {

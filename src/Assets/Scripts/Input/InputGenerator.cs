@@ -170,7 +170,6 @@ public class InputGenerator : MonoBehaviour
                             touchTime = Time.time;
                             dragStart = touch.position;
                             dt = 0;
-                            touchSquaredDist = 0;
                             dragSquaredDist = 0;
                             partialDragInfo.start = dragStart;
                             partialDragInfo.delta = Vector2.zero;

@@ -52,7 +52,7 @@ public class HideDrLive : MonoBehaviour {
             yield return false;
             t = (Time.time - startTime) * this.speed;
             Vector3 pos = transform.position;
-            pos.y = Easer.Ease(this.curve, this.naturalPosition, this.hiddenPosition, (expand ? 1 - t : t));
+            pos.y = Easer.Ease(this.curve, this.naturalPosition, this.hiddenPosition, Mathf.Clamp01(expand ? 1 - t : t));
             transform.position = pos;
         }
         this.expanded = expand;

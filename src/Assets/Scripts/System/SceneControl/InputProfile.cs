@@ -17,7 +17,7 @@ public class InputProfile : MonoBehaviour {
 
     protected void setButton(ButtonDragInput button, BarDragInfo bar, bool enable) {
         button.unselect();
-        bar.disabledButtons.Add(button.gameObject);
+        if (!enable) bar.disabledButtons.Add(button.gameObject);
     }
 
     public void activate(bool fast = false) {

@@ -30,8 +30,8 @@ public abstract class GameTest : IDisposable
 	protected string[] lines() { return log.ToString().Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries); }
 
 	// What the game's first scene holds: the "SceneManager" object with its services and a first SwapScene,
-	// which fill adds to; the TouchManager prefab; languages adds to the internationalization. Runs the first frame.
-	protected MySceneManager startGame(string sceneName, Action<GameObject> fill = null, Action<LanguageSelector> languages = null)
+	// which fill adds to; the TouchManager prefab; services adds to the SceneManager object. Runs the first frame.
+	protected MySceneManager startGame(string sceneName, Action<GameObject> fill = null, Action<GameObject> services = null)
 	{
 		Host.prefab("TouchManager", go => go.AddComponent<EasyTouch>());
 		MySceneManager manager = null;
@@ -52,8 +52,8 @@ public abstract class GameTest : IDisposable
 			entry.language = english;
 			entry.defaultLanguage = true;
 			entry.branch = english.gameObject.AddComponent<InternationalizationGroup>();
-			if (languages != null) languages(i18n);
 			manager.firstScene = scene(sceneName, fill);
+			if (services != null) services(root);
 		});
 		Host.frame();
 		return manager;

@@ -5,8 +5,9 @@ public class LanguageTests : GameTest
 {
 	// A phrase "greeting" with the baby's name, the parent points and the coins, in English (the group on the
 	// English object) and in Italian (a node whose children hold the phrases).
-	static void greetings(LanguageSelector i18n)
+	static void greetings(GameObject sceneManager)
 	{
+		LanguageSelector i18n = sceneManager.transform.Find("internationalization").GetComponent<LanguageSelector>();
 		Transform english = i18n.transform.Find("English");
 		phrase(english.gameObject, "Hello {0}: {1} points, {2} coins");
 		Language italian = service<Language>(i18n.gameObject, "Italian");

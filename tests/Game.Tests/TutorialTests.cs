@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Builders;
+using Object = UnityEngine.Object;
 
 // The room's Dr. Live: the dialogue box that slides in from below, its text waiting for a tap between pages,
 // the tutorial sequence, a bar of two buttons and the Dr. Live help button.
@@ -154,5 +155,57 @@ public class TutorialTests : GameTest
 		tap(new Vector2(50, 310));
 		Assert.False(info.drLive || doctor.clicked);
 		Assert.True(hud.activeSelf);
+	}
+}
+
+public class HelpSlidesTests : GameTest
+{
+	[Fact]
+	public void J16_TheSlidesOpenOnATapMoveOnAndGiveTheInputBackAtTheEnd()
+	{
+		Material plane = new Material { color = new Color(1, 1, 1, 0) };
+		GameObject cameraPrefab = Host.prefab("slidesCamera", go =>
+		{
+			go.AddComponent<Camera>();
+			GameObject p = child(go, "plane");
+			p.AddComponent<Reference>().reference = 20;
+			p.AddComponent<MeshRenderer>().sharedMaterial = plane;
+		});
+		HelpSlides slides = null;
+		InputObject next = null;
+		InputStack stack = null;
+		startGame("room", s =>
+		{
+			stack = s.GetComponent<InputStack>();
+			slides = child(s, "slides").AddComponent<HelpSlides>();
+			slides.slidesCamera = cameraPrefab.GetComponent<Camera>();
+			slides.slides = new[] { "slides/feed", "slides/wash" };
+			GameObject n = child(slides.gameObject, "next");
+			n.AddComponent<NextSlide>();
+			n.AddComponent<TouchGesture>();
+			next = n.GetComponent<InputObject>();
+			next.enabled = false;
+			slides.inputs = new[] { next };
+			GameObject proxy = child(s, "help button");
+			proxy.AddComponent<HelpSlidesProxy>().helpSlides = slides;
+			proxy.AddComponent<TouchGesture>().area = proxy.AddComponent<DropAreaRect>();
+			proxy.GetComponent<DropAreaRect>().rect = new Rect(1180, 620, 100, 100);
+		});
+		Host.frames(2);
+		tap(new Vector2(640, 360));
+		Assert.False(slides.showed);
+
+		tap(new Vector2(1230, 670));
+		Host.frames(40);
+		Assert.True(slides.showed && stack.exclusiveMode && next.enabled);
+		Assert.Equal(1f, plane.color.a);
+		Assert.StartsWith("slides/feed", plane.mainTexture.name);
+		tap(new Vector2(640, 360));
+		Assert.StartsWith("slides/wash", plane.mainTexture.name);
+		tap(new Vector2(640, 360));
+		Host.frames(40);
+		Assert.False(slides.showed || stack.exclusiveMode || next.enabled);
+		Assert.Equal(0f, plane.color.a);
+		Assert.Empty(Object.FindObjectsOfType<Camera>());
 	}
 }

@@ -27,6 +27,7 @@ namespace UnityEngine
 			beginInput(dt);
 			World.frame();
 			Input.keysBefore = new HashSet<KeyCode>(Input.keys);
+			if (typedInto != null) { typedInto.done = true; typedInto.active = false; typedInto = null; }
 		}
 
 		// A finger's event, seen by the game on the next frame; a finger with no event stays Stationary until it ends.
@@ -42,14 +43,15 @@ namespace UnityEngine
 
 		public static void acceleration(Vector3 a) { Input.acceleration = a; SystemInfo.supportsAccelerometer = true; }
 
-		// The user types text and presses done: into the on-screen keyboard the game opened last while it is open,
-		// else into the GUI control that has the focus.
+		// The user types text and presses done: into the on-screen keyboard the game opened last while it is open
+		// (the game sees the text on the next frame and done on the one after), else into the GUI control that has the focus.
 		public static void type(string text)
 		{
 			TouchScreenKeyboard k = TouchScreenKeyboard.last;
-			if (k != null && k.active && !k.done) { k.text += text; k.done = true; k.active = false; }
+			if (k != null && k.active && !k.done) { k.text += text; typedInto = k; }
 			else GUI.typed += text;
 		}
+		static TouchScreenKeyboard typedInto;
 		public static void screen(int width, int height) { Screen.width = width; Screen.height = height; }
 		public static void platform(RuntimePlatform p) { Application.platform = p; }
 
@@ -112,7 +114,7 @@ namespace UnityEngine
 			Input.keysBefore.Clear();
 			Input.acceleration = Vector3.zero;
 			SystemInfo.supportsAccelerometer = false;
-			TouchScreenKeyboard.last = null;
+			TouchScreenKeyboard.last = typedInto = null;
 			GUI.typed = "";
 			GUI.focused = GUI.nextName = null;
 			Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0;

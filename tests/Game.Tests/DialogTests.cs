@@ -71,3 +71,62 @@ public class DialogTests : GameTest
 		Assert.True(second.behaviours[0].enabled);
 	}
 }
+
+public class TextEntryTests : GameTest
+{
+	static TextBox textBox(GameObject form, string name, float y, Camera camera)
+	{
+		GameObject go = child(form, name);
+		go.transform.position = new Vector3(0, y, 0);
+		go.AddComponent<RectTransform>().sizeDelta = new Vector2(4, 1);
+		go.AddComponent<TextMesh>();
+		TextBox box = go.AddComponent<TextBox>();
+		box.referenceCamera = camera;
+		box.referenceTransform = form.transform;
+		box.charMax = 5;
+		box.GetComponent<TouchGesture>().area = box.GetComponent<DropAreaRect>();
+		return box;
+	}
+
+	[Fact]
+	public void J19_NamesTypedIntoTheBoxesTurnOnOkWhenAllAreFilled()
+	{
+		TextBox name = null, surname = null;
+		SelectableText ok = null;
+		InputBox input = null;
+		startGame("creation", s =>
+		{
+			Camera camera = child(s, "camera").AddComponent<Camera>();
+			camera.transform.position = new Vector3(0, 0, -10);
+			GameObject form = child(s, "form");
+			name = textBox(form, "name", 1, camera);
+			surname = textBox(form, "surname", -1, camera);
+			ok = child(s, "ok").AddComponent<SelectableText>();
+			TextBoxSyncronizer sync = form.AddComponent<TextBoxSyncronizer>();
+			sync.targets = new[] { ok };
+			name.syncronizers = surname.syncronizers = new[] { sync };
+			sync.texts = new[] { name, surname };
+			input = child(s, "input").AddComponent<InputBox>();
+			input.style = new GUISkin();
+		});
+		Host.frames(3);
+		Assert.False(ok.activated);
+
+		tap(name.GetComponent<DropAreaRect>().rect.center);
+		Host.type("Leonardo");
+		Host.frames(3);
+		Assert.Equal("Leona", name.text);
+		Assert.Equal("Leona", name.GetComponent<TextMesh>().text);
+		Assert.False(ok.activated);
+
+		tap(surname.GetComponent<DropAreaRect>().rect.center);
+		Host.type("Rossi");
+		Host.frames(3);
+		Assert.Equal("Rossi", surname.text);
+		Assert.True(ok.activated);
+
+		Host.type("hi");
+		Host.frame();
+		Assert.Equal("hi", input.text);
+	}
+}

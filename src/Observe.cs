@@ -19,7 +19,7 @@ public class Observe : MonoBehaviour {
 
             Vector3 t = ray.origin - observe.center.position;
 
-            float b = Vector3.Dot(ray.direction, t);
+            float b = 2 * Vector3.Dot(ray.direction, t);
             float c = b * b - 4 * (t.sqrMagnitude - observe.radius * observe.radius);
 
             if (c < 0)

@@ -69,7 +69,7 @@ public float standardDeviation = 0.1f;
 		}
 		set
 		{
-			color = 2;
+			color = value ? 2 : 0;
 		}
 	}
 	#endregion

@@ -127,14 +127,12 @@ public class SlotPositioning : AreaActionBase
 		updateObject(false, connected);
 		var connObj = currentObject.gameObject.AddComponent<ConnectedObject>();
 		connObj.connectedObject = c.gameObject;
-		connObj.selected(true);
 		currentObject.gameObject.BroadcastMessage("instantiated", SendMessageOptions.DontRequireReceiver);
 		foreach(var extra in extraReceivers)
 			extra.BroadcastMessage("objectAdded", currentObject, SendMessageOptions.DontRequireReceiver);
 		var obj = c.GetComponent<ObjectViewerInfo>();
 		if(obj != null)
 		{
-			obj.selected = true;
 			if(obj.layer >= 0)
 			{
 				foreach(var tr in currentObject.GetComponentsInChildren<Transform>())
@@ -205,8 +203,6 @@ public class SlotPositioning : AreaActionBase
 		currentRealObject.gameObject.BroadcastMessage("deleted", SendMessageOptions.DontRequireReceiver);
 		BroadcastMessage("deleted", SendMessageOptions.DontRequireReceiver);
 		var connObj = currentObject != null ? currentObject.GetComponent<ConnectedObject>() : null;
-		if(connObj != null)
-			connObj.unselected();
 		var obj = connObj != null ? connObj.GetComponent<ObjectViewerInfo>() : null;
 		if(obj != null)
 			obj.removeObject();

@@ -19,6 +19,8 @@ public class ObjectOwner : MonoBehaviour {
 	public virtual void save(ref Dictionary<string, string> dict){
 		if (owned != null) {
 			dict [index] = owned.index;
+		} else {
+			dict.Remove (index);
 		}
 	}
 

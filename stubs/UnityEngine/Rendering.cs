@@ -11,10 +11,17 @@ namespace UnityEngine
 		public bool enabled = true;
 		public Material sharedMaterial;
 		public Material[] materials = new Material[0];
+		[NonSerialized] bool ownMaterial;
+		// As in the engine, the first use gives this renderer its own copy of the shared material.
 		public Material material
 		{
-			get { if (sharedMaterial == null) sharedMaterial = new Material(); return sharedMaterial; }
-			set { sharedMaterial = value; }
+			get
+			{
+				if (!ownMaterial) sharedMaterial = sharedMaterial == null ? new Material() : sharedMaterial.copy();
+				ownMaterial = true;
+				return sharedMaterial;
+			}
+			set { sharedMaterial = value; ownMaterial = true; }
 		}
 		public Bounds bounds
 		{
@@ -33,6 +40,7 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public Texture mainTexture;
 		Dictionary<string, object> properties = new Dictionary<string, object>();
+		internal Material copy() { return new Material { name = name, color = color, mainTexture = mainTexture, properties = new Dictionary<string, object>(properties) }; }
 		public bool HasProperty(string n) { return n == "_Color" || n == "_MainTex" || properties.ContainsKey(n); }
 		public void SetColor(string n, Color c) { if (n == "_Color") color = c; else properties[n] = c; }
 		public void SetFloat(string n, float f) { properties[n] = f; }

@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using static Builders;
+using Part = CharacterManageDresses.BodyPart;
+
+// The room scene "stanzetta" as the engine loads it after a first scene: the baby prefab (a Character with its
+// modifiers: the state that picks its clips, the generated child with its hair and textures, the dresses, the
+// body with its clips and a deformation), and the room's GenerateChildren with its textures, lights, sex objects,
+// catalogue lists and quilt. Each area's tests add what their job needs through extra.
+public abstract class RoomTest : GameTest
+{
+	protected SwapScene scene;
+	protected GUIInfo info;
+	protected GenerateChildren room;
+	protected Renderer wall, floor;
+	protected Light sun, lamp;
+	protected GameObject boyToy, girlToy;
+	protected Dictionary<string, ObjectViewerInfo> catalogue = new Dictionary<string, ObjectViewerInfo>();
+
+	protected Character child { get { return room.GetComponentInChildren<Character>(); } }
+	protected CharacterBase baby { get { return room.GetComponentInChildren<CharacterBase>(); } }
+	protected Animation body { get { return child.animationBaby; } }
+	protected Data data { get { return MySceneManager.getCurrent().data; } }
+
+	protected static readonly string[] clips = { "idle1", "idle2", "cry", "sleep", "touched" };
+
+	static T part<T>(GameObject parent, string name) where T : Component { return child(parent, name).AddComponent<T>(); }
+
+	static T modifier<T>(GameObject go) where T : CharacterModifier
+	{
+		T m = go.AddComponent<T>();
+		m.environment = Character.Environment.Everywhere;
+		return m;
+	}
+
+	static AnimationBoolean condition(GameObject parent, string name, Action<AnimationBoolean> set)
+	{
+		AnimationBoolean b = part<AnimationBoolean>(parent, name);
+		set(b);
+		return b;
+	}
+
+	// An animated model: its clips, a second long each, and a renderer with its own material.
+	static Animation model(GameObject go, params string[] names)
+	{
+		Animation a = go.AddComponent<Animation>();
+		a.clip = Host.animationClip("base", 1f);
+		foreach (string n in names) a.AddClip(Host.animationClip(n, 1f), n);
+		go.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+		return a;
+	}
+
+	protected static void babyPrefab()
+	{
+		Host.prefab("hair", h => { model(h, clips); part<MeshRenderer>(h, "hair").sharedMaterial = new Material(); });
+		Host.prefab("baby", b =>
+		{
+			Character character = b.AddComponent<Character>();
+			GameObject bodyObject = child(b, "body");
+			character.animationBaby = model(bodyObject, clips);
+			character.animationBaby.AddClip(Host.animationClip("belly", 1f), "belly");
+			bodyObject.AddComponent<RouteStopAnimation>().character = character;
+			part<BabyRig>(bodyObject, "rig");
+			modifier<CharacterAddModel>(b).model = character.animationBaby;
+
+			character.deformator = modifier<CharacterDeformations>(b);
+			character.deformator.deformations = new[] { "belly" };
+
+			CharacterBase state = modifier<CharacterBase>(b);
+			state.nurseryMovements = modifier<CharacterNurseryMovements>(b);
+			state.startDay = 7 * 3600;
+			state.stopDay = 20 * 3600;
+			GameObject animations = child(b, "animations");
+			CharacterComplexAnimationSelect crying = animations.AddComponent<CharacterComplexAnimationSelect>();
+			crying.playFirst = condition(animations, "crying", c => c.crying = AnimationBoolean.BooleanValue.True);
+			crying.firstAnimationString = "cry";
+			CharacterComplexAnimationSelect sleeping = part<CharacterComplexAnimationSelect>(animations, "awake");
+			crying.secondAnimation = sleeping;
+			sleeping.playFirst = condition(animations, "sleeping", c => c.sleeping = AnimationBoolean.BooleanValue.True);
+			sleeping.firstAnimationString = "sleep";
+			CharacterComplexAnimationSelect touched = part<CharacterComplexAnimationSelect>(animations, "touch");
+			sleeping.secondAnimation = touched;
+			touched.playFirst = condition(animations, "touched", c => c.touched = AnimationBoolean.BooleanValue.True);
+			touched.firstAnimationString = "touched";
+			CharacterComplexAnimationList idle = part<CharacterComplexAnimationList>(animations, "idle");
+			touched.secondAnimation = idle;
+			idle.animationStrings = new[] { "idle1", "idle2" };
+			idle.changeFactor = 1;
+			idle.loop = true;
+			state.baseAnimation = crying;
+
+			CharacterGenerateChild generated = modifier<CharacterGenerateChild>(b);
+			generated.priority = 2;
+			generated.deformator = character.deformator;
+			generated.whiteTexture = "skin/white";
+			generated.brownTexture = "skin/brown";
+			generated.blackTexture = "skin/black";
+			generated.eyes = "eyes/{0}";
+			generated.maleHairs = "hair/boy{0}";
+			generated.femaleHairs = "hair/girl{0}";
+			CharacterMaterialReferenceFromModel skin = b.AddComponent<CharacterMaterialReferenceFromModel>();
+			skin.materialRenderer = bodyObject.GetComponent<Renderer>();
+			generated.bodyTextures = new[] { modifier<CharacterSetTexture>(b) };
+			generated.bodyTextures[0].material = skin;
+			generated.eyeRenderers = new Renderer[] { part<MeshRenderer>(bodyObject, "eye") };
+			generated.eyeRenderers[0].sharedMaterial = new Material();
+			Transform hair = Resources.Load<GameObject>("hair").transform;
+			generated.hairMaleModel = generated.hairFemaleModel = hair;
+			generated.hairModel = modifier<CharacterAddInstance>(b);
+			generated.hairModel.priority = 1;
+			generated.hairModel.model = hair;
+			generated.maleHairAdd = generated.femaleHairAdd = generated.hairModel;
+			generated.hairModel.skipTransforms = true;
+			generated.hairMaterial = generated.hairMaterialReference = b.AddComponent<CharacterMaterialReferenceFromInstance>();
+			generated.hairMaterial.instance = generated.hairModel;
+			generated.hairTargetMale = generated.hairTargetFemale = "hair";
+			generated.hairSetTextures = new[] { modifier<CharacterSetTexture>(b) };
+			generated.hairSetTextures[0].material = generated.hairMaterial;
+			generated.capModel = modifier<CharacterAddInstance>(b);
+			generated.capModel.model = hair;
+			generated.capModel.skipTransforms = true;
+			generated.capModel.enabled = false;
+			generated.whiteMaleHairs = generated.whiteFemaleHairs = generated.blackMaleHairs = generated.blackFemaleHairs = new[] { 1, 2 };
+
+			CharacterManageDresses dresses = modifier<CharacterManageDresses>(b);
+			dresses.child = character;
+			dresses.parts = new Renderer[Enum.GetValues(typeof(Part)).Length];
+			for (int i = 0; i < dresses.parts.Length; i++) dresses.parts[i] = part<MeshRenderer>(bodyObject, ((Part)i).ToString());
+			dresses.hidedParts = new Renderer[0];
+		});
+	}
+
+	// A catalogue item of a bar's list: its object is the prefab of that name.
+	protected ObjectViewerInfo item(ReorderableListBoxCollider list, string index, SwipeAction.Cathegory cathegory = SwipeAction.Cathegory.None)
+	{
+		GameObject go = child(list.gameObject, index);
+		list.list.Add(go.AddComponent<BoxCollider>());
+		ObjectViewerInfo info = go.AddComponent<ObjectViewerInfo>();
+		info.index = index;
+		info.swipeCathegory = cathegory;
+		info.giveAlwaysToGold = false;
+		go.AddComponent<ConnectedPrefab>().prefabName = index;
+		catalogue[index] = info;
+		return info;
+	}
+
+	static ReorderableListBoxCollider list(GameObject parent, string name)
+	{
+		return part<ReorderableListBoxCollider>(parent, name);
+	}
+
+	void build(GameObject s, float hour, Action<GameObject> extra)
+	{
+		scene = s.GetComponent<SwapScene>();
+		info = s.AddComponent<GUIInfo>();
+		info.place = GUIState.Place.Room;
+		part<Camera>(s, "camera").tag = "MainCamera";
+		room = part<GenerateChildren>(s, "room");
+		room.scene = scene;
+		room.child = Resources.Load<GameObject>("baby").transform;
+		room.fakeSeconds = true;
+		room.baseFakeSeconds = hour * 3600;
+		room.speedFakeSeconds = 0;
+		room.renderers = new Renderer[] { wall = part<MeshRenderer>(s, "wall"), floor = part<MeshRenderer>(s, "floor") };
+		wall.sharedMaterial = new Material();
+		floor.sharedMaterial = new Material();
+		room.textures = new[] { "wall", "floor" };
+		room.dayNightLights = new[] { sun = part<Light>(s, "sun") };
+		room.ligthLights = new[] { lamp = part<Light>(s, "lamp") };
+		room.boyObjects = new[] { boyToy = child(s, "train") };
+		room.girlObjects = new[] { girlToy = child(s, "doll") };
+		boyToy.SetActive(false);
+		girlToy.SetActive(false);
+		GameObject lists = child(s, "catalogue");
+		room.dressesObjects = list(lists, "dresses");
+		room.homeObjects = list(lists, "home");
+		room.gamesObjects = list(lists, "games");
+		room.otherObjects = list(lists, "other");
+		room.hairObjects = list(lists, "hair");
+		room.premiumObject = part<ObjectViewerInfo>(lists, "premium");
+		room.premiumObject.premiumMode = true;
+		room.baseDresses = child(s, "base dresses").transform;
+		room.areas = child(s, "areas");
+		room.giftAction = part<GiftAction>(s, "gift");
+		room.giftAction.scene = scene;
+		room.giftAction.generateChildren = room;
+		room.giftAction.guiInfo = info;
+		room.giftAction.button = part<MyButton>(s, "gift button");
+		room.giftAction.normalImages = room.giftAction.pressedImages = new Texture[3];
+		room.quiltState = quilt(s);
+		if (extra != null) extra(s);
+	}
+
+	// The quilt over the bed: its edge goes up a unit along its path as the quilt spreads.
+	QuiltState quilt(GameObject s)
+	{
+		QuiltState quilt = part<QuiltState>(s, "quilt");
+		quilt.scene = scene;
+		quilt.child = room.transform;
+		quilt.guiInfo = info;
+		DragAnimation drag = quilt.GetComponent<DragAnimation>();
+		drag.joint = child(quilt.gameObject, "edge").transform;
+		drag.positions = quilt.gameObject.AddComponent<BonePositionInformations>();
+		drag.positions.positions = new[] { Vector3.zero, Vector3.up };
+		drag.animationClip = Host.animationClip("spread", 1f);
+		drag.animationClip.SetCurve("edge", typeof(Transform), "localPosition.y", AnimationCurve.Linear(0, 0, 1, 1));
+		drag.defaultAnimation = quilt.gameObject.AddComponent<Animation>();
+		drag.defaultAnimation.AddClip(drag.animationClip, "spread");
+		drag.receiver = quilt.gameObject;
+		return quilt;
+	}
+
+	// Starts the game on a first scene, with the baby the player created, and loads the room at that hour.
+	protected void enterRoom(bool male, float hour, Action<GameObject> extra = null, Action<Data> saved = null)
+	{
+		babyPrefab();
+		Host.scene("stanzetta", () => GameTest.scene("stanzetta", s => build(s, hour, extra)));
+		MySceneManager manager = startGame("start");
+		(data["baby"].data as BabyData).male = male;
+		if (saved != null) saved(data);
+		manager.loadScene("stanzetta");
+		Host.frames(10);
+	}
+}

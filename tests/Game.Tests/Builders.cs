@@ -42,4 +42,40 @@ public static class Builders
 		Host.touch(0, TouchPhase.Ended, position);
 		Host.frames(3);
 	}
+
+	static T inactive<T>(GameObject parent) where T : Component
+	{
+		GameObject go = child(parent, typeof(T).Name);
+		go.SetActive(false);
+		return go.AddComponent<T>();
+	}
+
+	static SelectableText[] choice(GameObject parent, int count, int active)
+	{
+		SelectableText[] texts = new SelectableText[count];
+		for (int i = 0; i < count; i++)
+		{
+			texts[i] = inactive<SelectableText>(parent);
+			texts[i].activated = i == active;
+		}
+		return texts;
+	}
+
+	// The new-game form filled in: Anna Rossi's baby, white skin (index 1 of 2), with the tutorial when tutorial is 0.
+	public static GameCreationAction creationForm(GameObject scene, string babyName, int tutorial)
+	{
+		GameCreationAction creation = scene.AddComponent<GameCreationAction>();
+		creation.scene = scene.GetComponent<SwapScene>();
+		creation.parentName = inactive<TextBox>(scene);
+		creation.parentName.text = "Anna";
+		creation.lastName = inactive<TextBox>(scene);
+		creation.lastName.text = "Rossi";
+		creation.babyMaleName = creation.babyFemaleName = inactive<TextBox>(scene);
+		creation.babyMaleName.text = babyName;
+		creation.skin = choice(scene, 2, 1);
+		creation.eye = choice(scene, 2, 0);
+		creation.hair = choice(scene, 4, 2);
+		creation.tutorial = choice(scene, 2, tutorial);
+		return creation;
+	}
 }

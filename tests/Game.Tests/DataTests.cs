@@ -1,51 +1,15 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Builders;
 
 public class DataTests : GameTest
 {
-	static T inactive<T>(GameObject parent) where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
-	}
-
-	static TextBox box(GameObject parent, string text)
-	{
-		TextBox b = inactive<TextBox>(parent);
-		b.text = text;
-		return b;
-	}
-
-	static SelectableText[] choice(GameObject parent, int count, int active)
-	{
-		SelectableText[] texts = new SelectableText[count];
-		for (int i = 0; i < count; i++)
-		{
-			texts[i] = inactive<SelectableText>(parent);
-			texts[i].activated = i == active;
-		}
-		return texts;
-	}
-
 	[Fact]
 	public void J02_ChangedBlocksAreSavedAndLoadedBackByAFreshData()
 	{
 		GameCreationAction creation = null;
-		startGame("creation", s =>
-		{
-			creation = s.AddComponent<GameCreationAction>();
-			creation.scene = s.GetComponent<SwapScene>();
-			creation.parentName = box(s, "Anna");
-			creation.lastName = box(s, "Rossi");
-			creation.babyMaleName = creation.babyFemaleName = box(s, "Leo");
-			creation.skin = choice(s, 2, 1);
-			creation.eye = choice(s, 2, 0);
-			creation.hair = choice(s, 4, 2);
-			creation.tutorial = choice(s, 2, 1);
-		});
+		startGame("creation", s => creation = creationForm(s, "Leo", 1));
 		Data data = MySceneManager.getCurrent().data;
 		creation.ActionSelected();
 		(data["objects"].data as ObjectsData).winCoins += 40;

@@ -42,3 +42,51 @@ public class RoomTests : RoomTest
 		Assert.Equal("skin/white", white.GetComponentInChildren<Character>().animationBaby.GetComponent<Renderer>().material.mainTexture.name);
 	}
 }
+
+public class NewGameTests : GameTest
+{
+	[Fact]
+	public void J21_ANewGameSavesTheBabyLoadsItsSceneAndTheBabyIsNamedByTyping()
+	{
+		LookAtTarg naming = null;
+		System.Action scenes = () => Host.scene("stanzetta", () => scene("stanzetta", null));
+		scenes += () => Host.scene("nursery", () => scene("nursery", s =>
+		{
+			naming = s.AddComponent<LookAtTarg>();
+			naming.scene = s.GetComponent<SwapScene>();
+			naming.stopLookingAt = child(s, "look").AddComponent<SmoothLookAt>();
+			naming.rotate = child(s, "camera").AddComponent<SmoothRotate>();
+			naming.stopLookingAt.target = naming.rotate.target = child(s, "baby").transform;
+			naming.wait = s.AddComponent<SequenceWait>();
+			naming.text = child(s, "name").AddComponent<TextMesh>();
+			naming.button = button(s, "name button", new Rect(0, 0, 100, 100));
+			naming.charMax = 6;
+			s.AddComponent<AreaActionDispatcher>();
+		}));
+		foreach (int tutorial in new[] { 1, 0 })
+		{
+			Host.reset();
+			scenes();
+			GameCreationAction creation = null;
+			startGame("creation", s => creation = creationForm(s, "Leo", tutorial));
+			creation.SendMessage("ActionSelected");
+			Host.frames(60);
+			Assert.Equal(tutorial == 0 ? "nursery" : "stanzetta", MySceneManager.getCurrent().sceneName);
+			Data saved = new GameObject("saved").AddComponent<Data>();
+			Assert.Equal("Leo", (saved["baby"].data as BabyData).name);
+			Assert.True((saved["game"].data as GameData).withAccount);
+			Assert.Equal(tutorial == 0, (saved["game"].data as GameData).withTutorial);
+		}
+
+		naming.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Use);
+		Host.frame();
+		Host.type("");
+		Host.frames(2);
+		Assert.False(naming.wait.terminated);
+		Host.type("Giovanni");
+		Host.frames(3);
+		Assert.Equal("Giovan", naming.text.text);
+		Assert.Equal("Giovan", (MySceneManager.getCurrent().data["baby"].data as BabyData).name);
+		Assert.True(naming.wait.terminated);
+	}
+}

@@ -23,7 +23,7 @@ public abstract class RoomTest : GameTest
 	protected Animation body { get { return child.animationBaby; } }
 	protected Data data { get { return MySceneManager.getCurrent().data; } }
 
-	protected static readonly string[] clips = { "idle1", "idle2", "cry", "sleep", "touched" };
+	protected static readonly string[] clips = { "idle1", "idle2", "cry", "sleep", "touched", "crawl" };
 
 	static T part<T>(GameObject parent, string name) where T : Component { return child(parent, name).AddComponent<T>(); }
 
@@ -62,6 +62,9 @@ public abstract class RoomTest : GameTest
 			character.animationBaby.AddClip(Host.animationClip("belly", 1f), "belly");
 			bodyObject.AddComponent<RouteStopAnimation>().character = character;
 			part<BabyRig>(bodyObject, "rig");
+			bodyObject.AddComponent<SphereCollider>();
+			bodyObject.AddComponent<TouchGesture>().area = bodyObject.AddComponent<DropAreaCollider>();
+			bodyObject.AddComponent<BabyTouched>();
 			modifier<CharacterAddModel>(b).model = character.animationBaby;
 
 			character.deformator = modifier<CharacterDeformations>(b);
@@ -75,16 +78,23 @@ public abstract class RoomTest : GameTest
 			CharacterComplexAnimationSelect crying = animations.AddComponent<CharacterComplexAnimationSelect>();
 			crying.playFirst = condition(animations, "crying", c => c.crying = AnimationBoolean.BooleanValue.True);
 			crying.firstAnimationString = "cry";
+			crying.loop = true;
 			CharacterComplexAnimationSelect sleeping = part<CharacterComplexAnimationSelect>(animations, "awake");
 			crying.secondAnimation = sleeping;
 			sleeping.playFirst = condition(animations, "sleeping", c => c.sleeping = AnimationBoolean.BooleanValue.True);
 			sleeping.firstAnimationString = "sleep";
-			CharacterComplexAnimationSelect touched = part<CharacterComplexAnimationSelect>(animations, "touch");
-			sleeping.secondAnimation = touched;
-			touched.playFirst = condition(animations, "touched", c => c.touched = AnimationBoolean.BooleanValue.True);
-			touched.firstAnimationString = "touched";
+			sleeping.loop = true;
+			CharacterComplexAnimationGrowthEvent growth = part<CharacterComplexAnimationGrowthEvent>(animations, "growth");
+			sleeping.secondAnimation = growth;
+			growth.doTransition = condition(animations, "touched", c => c.touched = AnimationBoolean.BooleanValue.True);
+			growth.transition = part<CharacterComplexAnimationSequence>(animations, "touch");
+			((CharacterComplexAnimationSequence)growth.transition).animationStrings = new[] { "touched" };
 			CharacterComplexAnimationList idle = part<CharacterComplexAnimationList>(animations, "idle");
-			touched.secondAnimation = idle;
+			growth.baseAnimation = idle;
+			growth.eventList = new[] { "crawls" };
+			growth.animationList = new[] { part<CharacterComplexAnimationSequence>(animations, "crawl") };
+			((CharacterComplexAnimationSequence)growth.animationList[0]).animationStrings = new[] { "crawl" };
+			growth.animationList[0].loop = true;
 			idle.animationStrings = new[] { "idle1", "idle2" };
 			idle.changeFactor = 1;
 			idle.loop = true;
@@ -155,7 +165,9 @@ public abstract class RoomTest : GameTest
 		scene = s.GetComponent<SwapScene>();
 		info = s.AddComponent<GUIInfo>();
 		info.place = GUIState.Place.Room;
-		part<Camera>(s, "camera").tag = "MainCamera";
+		Camera camera = part<Camera>(s, "camera");
+		camera.tag = "MainCamera";
+		camera.transform.position = new Vector3(0, 0, -5);
 		room = part<GenerateChildren>(s, "room");
 		room.scene = scene;
 		room.child = Resources.Load<GameObject>("baby").transform;
@@ -199,6 +211,9 @@ public abstract class RoomTest : GameTest
 		quilt.scene = scene;
 		quilt.child = room.transform;
 		quilt.guiInfo = info;
+		quilt.transform.position = new Vector3(0, -1, 0);
+		quilt.gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 0.5f, 0.5f);
+		quilt.GetComponent<DragGesture>().area = quilt.gameObject.AddComponent<DropAreaCollider>();
 		DragAnimation drag = quilt.GetComponent<DragAnimation>();
 		drag.joint = child(quilt.gameObject, "edge").transform;
 		drag.positions = quilt.gameObject.AddComponent<BonePositionInformations>();
@@ -211,15 +226,24 @@ public abstract class RoomTest : GameTest
 		return quilt;
 	}
 
-	// Starts the game on a first scene, with the baby the player created, and loads the room at that hour.
+	// The game saved with an account and this baby, started from its splash, which swaps to the room at that hour.
 	protected void enterRoom(bool male, float hour, Action<GameObject> extra = null, Action<Data> saved = null)
 	{
-		babyPrefab();
-		Host.scene("stanzetta", () => GameTest.scene("stanzetta", s => build(s, hour, extra)));
-		MySceneManager manager = startGame("start");
+		Data data = null;
+		Host.build(() => data = new GameObject("data").AddComponent<Data>());
+		(data["game"].data as GameData).withAccount = true;
 		(data["baby"].data as BabyData).male = male;
 		if (saved != null) saved(data);
-		manager.loadScene("stanzetta");
-		Host.frames(10);
+		data.save();
+		Host.reset();
+		babyPrefab();
+		Host.scene("stanzetta", () => GameTest.scene("stanzetta", s => build(s, hour, extra)));
+		startGame("splash", s =>
+		{
+			SwapSceneAfterTime splash = s.AddComponent<SwapSceneAfterTime>();
+			splash.continueSceneName = "stanzetta";
+			splash.time = 0.1f;
+		});
+		Host.frames(12);
 	}
 }

@@ -90,3 +90,68 @@ public class NewGameTests : GameTest
 		Assert.True(naming.wait.terminated);
 	}
 }
+
+public class BabyTests : RoomTest
+{
+	string playing { get { foreach (AnimationState s in body) if (s.enabled && s.layer == 0) return s.name; return null; } }
+
+	[Fact]
+	public void J22_TheBabyPlaysItsClipsInTurnAndLooksAsItsDataSays()
+	{
+		enterRoom(true, 12, saved: d =>
+		{
+			BabyData b = d["baby"].data as BabyData;
+			b.color = 2;
+			b.eyeNumber = 3;
+			b.hairNumber = 4;
+			b.deformations = new[] { 0.3f };
+		});
+		Assert.Equal("cry", playing);
+		baby.stopCry();
+		Host.frames(2);
+		string first = playing;
+		Assert.StartsWith("idle", first);
+		Host.frames(31);
+		Assert.StartsWith("idle", playing);
+		Assert.NotEqual(first, playing);
+
+		Assert.Equal("skin/black", body.GetComponent<Renderer>().material.mainTexture.name);
+		Assert.Equal("eyes/4", child.GetComponent<CharacterGenerateChild>().eyeRenderers[0].material.mainTexture.name);
+		Assert.Equal("hair/boy4", child.GetComponent<CharacterGenerateChild>().hairModel.find("hair").GetComponent<Renderer>().material.mainTexture.name);
+		Assert.Equal(0.3f, child.getDeform("belly"));
+	}
+}
+
+public class BabyStateTests : RoomTest
+{
+	string playing { get { foreach (AnimationState s in body) if (s.enabled && s.layer == 0) return s.name; return null; } }
+
+	[Fact]
+	public void J23_TheBabyCriesByDaySleepsAtNightAnswersATouchAndGrows()
+	{
+		enterRoom(true, 22);
+		Assert.Equal("sleep", playing);
+		Assert.True(baby.state.sleeping && info.sleeping);
+
+		Host.reset();
+		enterRoom(true, 12, s =>
+		{
+			room.growthManager = s.AddComponent<GrowthManager>();
+			child(s, "crawls").AddComponent<GrowthEventSimple>().growthEvent.name = "crawls";
+			GrowthEventSimple walks = child(s, "walks").AddComponent<GrowthEventSimple>();
+			walks.growthEvent.name = "walks";
+			walks.day = 300;
+		});
+		Assert.Equal("cry", playing);
+		Assert.False(baby.state.sleeping);
+		baby.stopCry();
+		Host.frames(2);
+		Assert.Equal("crawl", playing);
+
+		tap(Camera.main.WorldToScreenPoint(body.transform.position));
+		Assert.Equal("touched", playing);
+		Host.frames(35);
+		Assert.Equal("crawl", playing);
+		Assert.Equal(0, baby.state.touched);
+	}
+}

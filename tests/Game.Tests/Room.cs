@@ -51,8 +51,24 @@ public abstract class RoomTest : GameTest
 		return a;
 	}
 
+	// A dress: its model follows the baby's clips, on the parts it covers.
+	static void dressPrefab(string name, CharacterManageDresses.DressPart dressPart, Part hides)
+	{
+		Host.prefab("dresses/" + name, d =>
+		{
+			CharacterDress dress = d.AddComponent<CharacterDress>();
+			dress.dressParts = new[] { dressPart };
+			dress.hideParts = new[] { hides };
+			dress.getChild = true;
+			model(child(d, "model"));
+		});
+	}
+
 	protected static void babyPrefab()
 	{
+		dressPrefab("shirt", CharacterManageDresses.DressPart.Trunk, Part.Upper);
+		dressPrefab("tshirt", CharacterManageDresses.DressPart.Trunk, Part.Upper);
+		dressPrefab("pants", CharacterManageDresses.DressPart.Legs, Part.Lower);
 		Host.prefab("hair", h => { model(h, clips); part<MeshRenderer>(h, "hair").sharedMaterial = new Material(); });
 		Host.prefab("baby", b =>
 		{
@@ -193,6 +209,13 @@ public abstract class RoomTest : GameTest
 		room.premiumObject = part<ObjectViewerInfo>(lists, "premium");
 		room.premiumObject.premiumMode = true;
 		room.baseDresses = child(s, "base dresses").transform;
+		foreach (string dress in new[] { "shirt", "tshirt", "pants" })
+		{
+			ObjectViewerInfo info = part<ObjectViewerInfo>(room.baseDresses.gameObject, dress);
+			info.index = dress;
+			info.gameObject.AddComponent<ConnectedPrefab>().prefabName = "dresses/" + dress;
+			catalogue[dress] = info;
+		}
 		room.areas = child(s, "areas");
 		room.giftAction = part<GiftAction>(s, "gift");
 		room.giftAction.scene = scene;

@@ -155,3 +155,33 @@ public class BabyStateTests : RoomTest
 		Assert.Equal(0, baby.state.touched);
 	}
 }
+
+public class DressTests : RoomTest
+{
+	string[] worn { get { return child.GetComponent<CharacterManageDresses>().dresses.Select(d => d.info.index).ToArray(); } }
+
+	[Fact]
+	public void J24_DressesReplaceTheOneOnTheirPartComeOffAndStayOnInTheNextRoom()
+	{
+		enterRoom(true, 12);
+		CharacterManageDresses dresses = child.GetComponent<CharacterManageDresses>();
+		foreach (string dress in new[] { "shirt", "pants", "tshirt" })
+		{
+			Dress.addElement(catalogue[dress].GetComponent<ConnectedPrefab>(), room);
+			Host.frame();
+		}
+		Assert.Equal(new[] { "pants", "tshirt" }, worn);
+		Assert.False(dresses.parts[(int)CharacterManageDresses.BodyPart.Upper].enabled);
+		Assert.Equal(new[] { 0, 1 }, new[] { catalogue["shirt"].selectedObjects, catalogue["tshirt"].selectedObjects });
+
+		dresses.dresses[0].GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Use);
+		Host.frames(2);
+		Assert.Equal(new[] { "tshirt" }, worn);
+		Assert.True(dresses.parts[(int)CharacterManageDresses.BodyPart.Lower].enabled);
+
+		Host.reset();
+		enterRoom(true, 12);
+		Assert.Equal(new[] { "tshirt" }, worn);
+		Assert.Equal(new[] { "tshirt" }, (data["dressed"].data as CharacterManageDresses.DressingData).dresses);
+	}
+}

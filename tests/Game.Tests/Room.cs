@@ -171,6 +171,44 @@ public abstract class RoomTest : GameTest
 		return info;
 	}
 
+	// A bar button whose catalogue opens in an ObjectViewer and whose items are dragged out of the bar as this type.
+	protected ObjectViewer objectButton(BarDragInfo bar, string name, Rect rect, InputHighlighterButton.DraggingType type, params SlotObject.Property[] properties)
+	{
+		ButtonInput input = button(bar.gameObject, name, rect);
+		input.gameObject.AddComponent<DragGesture>().area = input.GetComponent<DropAreaRect>();
+		InputHighlighterButton highlighter = input.gameObject.AddComponent<InputHighlighterButton>();
+		highlighter.type = type;
+		highlighter.bar = bar;
+		input.gameObject.AddComponent<SlotObject>().properties = properties;
+		input.gameObject.AddComponent<ReorderableListBoxCollider>();
+		ObjectViewer viewer = input.gameObject.AddComponent<ObjectViewer>();
+		viewer.bar = bar;
+		viewer.GetComponent<ObjectViewerInput>().viewer = viewer;
+		return viewer;
+	}
+
+	// A slot of the room for objects of these properties, with the hand's area over what it holds.
+	protected SlotPositioning slot(GameObject slots, string name, Vector3 position, ObjectViewer viewer, params SlotObject.Property[] properties)
+	{
+		GameObject go = child(slots, name);
+		go.transform.position = position;
+		go.AddComponent<BoxCollider>();
+		SlotPositioning slot = go.AddComponent<SlotPositioning>();
+		go.AddComponent<AreaActionDispatcher>();
+		DropArea area = go.GetComponent<DropAreaCollider>();
+		area.types = new[] { InputHighlighterButton.DraggingType.SlotRoom };
+		area.slotProperties = properties;
+		slot.viewer = viewer;
+		slot.owners = new[] { slots.GetComponent<ObjectOwnerCollection>() };
+		go.AddComponent<ObjectOwner>().index = name;
+		GameObject hand = child(go, "hand area");
+		hand.AddComponent<BoxCollider>();
+		hand.AddComponent<DropAreaCollider>().types = new[] { InputHighlighterButton.DraggingType.Use };
+		hand.AddComponent<RemoveFromSlot>();
+		hand.AddComponent<AreaActionDispatcher>();
+		return slot;
+	}
+
 	static ReorderableListBoxCollider list(GameObject parent, string name)
 	{
 		return part<ReorderableListBoxCollider>(parent, name);
@@ -181,6 +219,7 @@ public abstract class RoomTest : GameTest
 		scene = s.GetComponent<SwapScene>();
 		info = s.AddComponent<GUIInfo>();
 		info.place = GUIState.Place.Room;
+		s.AddComponent<SetupGUI>();
 		Camera camera = part<Camera>(s, "camera");
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0, 0, -5);

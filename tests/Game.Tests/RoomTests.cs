@@ -185,3 +185,70 @@ public class DressTests : RoomTest
 		Assert.Equal(new[] { "tshirt" }, (data["dressed"].data as CharacterManageDresses.DressingData).dresses);
 	}
 }
+
+public class SlotTests : RoomTest
+{
+	SlotPositioning shelf, highShelf, floor;
+	ObjectViewer toys;
+
+	void slots(GameObject s)
+	{
+		Host.prefab("bear", b => b.AddComponent<BoxCollider>());
+		BarDragInfo bar = child(s, "bar").AddComponent<BarDragInfo>();
+		toys = objectButton(bar, "toys", new Rect(14, 400, 100, 100), InputHighlighterButton.DraggingType.SlotRoom, SlotObject.Property.Scaffale);
+		room.homeObjects = toys.GetComponent<ReorderableListBoxCollider>();
+		item(room.homeObjects, "bear").maximumObjects = 2;
+		toys.gameObject.AddComponent<ObjectCollection>();
+		ButtonInput handButton = button(bar.gameObject, "hand", new Rect(14, 200, 100, 100));
+		handButton.gameObject.AddComponent<DragGesture>().area = handButton.GetComponent<DropAreaRect>();
+		InputHighlighterButton hand = bar.transform.Find("hand").gameObject.AddComponent<InputHighlighterButton>();
+		hand.type = InputHighlighterButton.DraggingType.Use;
+		hand.bar = bar;
+		GameObject areas = child(s, "slots");
+		bar.dropArea = areas.AddComponent<DropAreaCollection>();
+		areas.AddComponent<ObjectOwnerCollection>().collection = toys.GetComponent<ObjectCollection>();
+		room.objectOwnerCollections = new[] { areas.GetComponent<ObjectOwnerCollection>() };
+		room.objectDataStrings = new[] { "room" };
+		shelf = slot(areas, "shelf", new Vector3(-2, 1.5f, 0), toys, SlotObject.Property.Scaffale);
+		highShelf = slot(areas, "high shelf", new Vector3(2, 1.5f, 0), toys, SlotObject.Property.Scaffale);
+		floor = slot(areas, "floor", new Vector3(2, -2, 0), toys, SlotObject.Property.Pavimento);
+		child(s, "remove sound").AddComponent<AudioSource>().tag = "removeSound";
+	}
+
+	static void drag(Vector2 from, Transform to)
+	{
+		Vector2 end = Camera.main.WorldToScreenPoint(to.position);
+		Host.touch(0, TouchPhase.Began, from);
+		Host.frame();
+		for (int i = 1; i <= 4; i++)
+		{
+			Host.touch(0, TouchPhase.Moved, Vector2.Lerp(from, end, i / 4f));
+			Host.frame();
+		}
+		Host.touch(0, TouchPhase.Ended, end);
+		Host.frames(3);
+	}
+
+	static string held(SlotPositioning slot) { return slot.transform.Cast<Transform>().Where(t => t.name != "hand area").Select(t => t.name).FirstOrDefault(); }
+
+	[Fact]
+	public void J25_ObjectsDraggedOntoSlotsStayThereUntilTheHandTakesThem()
+	{
+		enterRoom(true, 12, slots, d => (d["objects"].data as ObjectsData).owned["bear"] = 2);
+		drag(new Vector2(64, 450), shelf.transform);
+		Assert.Equal("bear(Clone)", held(shelf));
+		Assert.Equal(1, catalogue["bear"].selectedObjects);
+		drag(new Vector2(64, 450), floor.transform);
+		Assert.Null(held(floor));
+		drag(new Vector2(64, 450), highShelf.transform);
+		Assert.Equal("bear(Clone)", held(highShelf));
+
+		drag(new Vector2(64, 250), shelf.transform);
+		Assert.Null(held(shelf));
+		Assert.Equal(1, catalogue["bear"].selectedObjects);
+
+		enterRoom(true, 12, slots);
+		Assert.Null(held(shelf));
+		Assert.Equal("bear(Clone)", held(highShelf));
+	}
+}

@@ -172,6 +172,7 @@ public abstract class RoomTest : GameTest
 	}
 
 	// A bar button whose catalogue opens in an ObjectViewer and whose items are dragged out of the bar as this type.
+	// Its taps and swipes count on the button, and anywhere on the screen while the viewer is open.
 	protected ObjectViewer objectButton(BarDragInfo bar, string name, Rect rect, InputHighlighterButton.DraggingType type, params SlotObject.Property[] properties)
 	{
 		ButtonInput input = button(bar.gameObject, name, rect);
@@ -184,6 +185,19 @@ public abstract class RoomTest : GameTest
 		ObjectViewer viewer = input.gameObject.AddComponent<ObjectViewer>();
 		viewer.bar = bar;
 		viewer.GetComponent<ObjectViewerInput>().viewer = viewer;
+		viewer.expansionCamera = part<Camera>(input.gameObject, "viewer camera");
+		viewer.expansionCamera.transform.position = new Vector3(0, 0, -100);
+		GameObject touch = child(input.gameObject, "touch area"), swipe = child(input.gameObject, "swipe area");
+		part<DropAreaRect>(touch, "button").rect = rect;
+		viewer.enable = new MonoBehaviour[] { part<DropAreaRect>(touch, "screen"), part<DropAreaRect>(swipe, "screen") };
+		foreach (DropAreaRect screen in viewer.enable)
+		{
+			screen.rect = new Rect(0, 0, Screen.width, Screen.height);
+			screen.enabled = false;
+		}
+		input.GetComponent<TouchGesture>().area = touch.AddComponent<DropAreaCollection>();
+		input.gameObject.AddComponent<SwipeGesture>().area = swipe.AddComponent<DropAreaCollection>();
+		input.GetComponent<SwipeGesture>().directions = new[] { HedgehogTeam.EasyTouch.EasyTouch.SwipeDirection.Left, HedgehogTeam.EasyTouch.EasyTouch.SwipeDirection.Right };
 		return viewer;
 	}
 
@@ -220,6 +234,7 @@ public abstract class RoomTest : GameTest
 		info = s.AddComponent<GUIInfo>();
 		info.place = GUIState.Place.Room;
 		s.AddComponent<SetupGUI>();
+		s.AddComponent<InputOptions>();
 		Camera camera = part<Camera>(s, "camera");
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0, 0, -5);

@@ -252,3 +252,81 @@ public class SlotTests : RoomTest
 		Assert.Equal("bear(Clone)", held(highShelf));
 	}
 }
+
+// Writes the choice an object viewer sends when it closes.
+public class ChoiceLog : MonoBehaviour
+{
+	void objectSelectedExtra(BoxCollider chosen) { Debug.Log("chosen " + chosen.name); }
+}
+
+public class ViewerTests : RoomTest
+{
+	ObjectViewer toys;
+
+	void bar(GameObject s)
+	{
+		BarDragInfo bar = child(s, "bar").AddComponent<BarDragInfo>();
+		toys = objectButton(bar, "toys", new Rect(14, 400, 100, 100), InputHighlighterButton.DraggingType.SlotRoom, SlotObject.Property.Scaffale);
+		room.gamesObjects = toys.GetComponent<ReorderableListBoxCollider>();
+		foreach (string toy in new[] { "ball", "car", "doll" }) item(room.gamesObjects, toy);
+		catalogue["doll"].swipeCathegory = SwipeAction.Cathegory.Library;
+		toys.extraReceivers = new[] { child(s, "chooser") };
+		toys.extraReceivers[0].AddComponent<ChoiceLog>();
+		GameObject tab = child(s, "books tab");
+		tab.AddComponent<MeshRenderer>();
+		SwipeAction books = tab.AddComponent<SwipeAction>();
+		books.viewer = toys;
+		books.cathegory = SwipeAction.Cathegory.Library;
+		tab.AddComponent<SimpleButton>();
+		tab.AddComponent<TouchGesture>().area = tab.AddComponent<DropAreaRect>();
+		tab.GetComponent<DropAreaRect>().rect = new Rect(600, 600, 100, 100);
+		tab.GetComponent<InputObject>().priority = 5;
+	}
+
+	static void swipe(float fromX, float toX)
+	{
+		Host.touch(0, TouchPhase.Began, new Vector2(fromX, 300));
+		Host.frame();
+		for (int i = 1; i <= 3; i++)
+		{
+			Host.touch(0, TouchPhase.Moved, new Vector2(fromX + (toX - fromX) * i / 3, 300));
+			Host.frame();
+		}
+		Host.touch(0, TouchPhase.Ended, new Vector2(toX, 300));
+		Host.frames(45);
+	}
+
+	string central { get { return toys.objectsToExpand.list[toys.centralObject].name; } }
+
+	[Fact]
+	public void J26_TheViewerOpensOnItsItemsSwipesJumpsAndClosesWithTheChoice()
+	{
+		enterRoom(true, 12, bar, d => { foreach (string toy in new[] { "ball", "car", "doll" }) (d["objects"].data as ObjectsData).owned[toy] = 1; });
+		swipe(900, 300);
+		Assert.Equal("ball", central);
+		Assert.False(toys.expanded);
+
+		tap(new Vector2(64, 450));
+		Host.frames(20);
+		Assert.True(toys.expanded);
+		swipe(900, 300);
+		Assert.Equal("doll", central);
+		swipe(300, 900);
+		Assert.Equal("ball", central);
+		tap(new Vector2(650, 650));
+		Host.frames(20);
+		Assert.Equal("doll", central);
+		tap(new Vector2(300, 600));
+		Host.frames(20);
+		Assert.False(toys.expanded);
+		Assert.Contains("chosen doll", lines());
+
+		tap(new Vector2(64, 450));
+		Host.frames(20);
+		Host.key(KeyCode.Escape, true);
+		Host.frame();
+		Host.key(KeyCode.Escape, false);
+		Host.frames(20);
+		Assert.False(toys.expanded);
+	}
+}

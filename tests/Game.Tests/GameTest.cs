@@ -45,6 +45,7 @@ public abstract class GameTest : IDisposable
 			service<Wait>(root, "waiter");
 			service<Destroyer>(root, "destroyer");
 			service<InputManager>(root, "input");
+			service<PlayGames>(root, "playGames");
 			LanguageSelector i18n = service<LanguageSelector>(root, "internationalization");
 			Language english = service<Language>(i18n.gameObject, "English");
 			english.lang = "English";

@@ -330,3 +330,48 @@ public class ViewerTests : RoomTest
 		Assert.False(toys.expanded);
 	}
 }
+
+public class GiftTests : RoomTest
+{
+	GameObject[] markers;
+
+	void gifts(GameObject s)
+	{
+		foreach (string toy in new[] { "kite", "drum", "horse" }) item(room.gamesObjects, toy);
+		room.giftPoints = new[] { 100, 500 };
+		room.giftAdded = new[] { 1, 2 };
+		room.giftMarkers = markers = new[] { child(s, "marker 1"), child(s, "marker 2") };
+		GiftAction gift = room.giftAction;
+		gift.gift = gift.gameObject.AddComponent<Animation>();
+		gift.gift.clip = Host.animationClip("open", 0.5f);
+		gift.place = child(s, "gift place").transform;
+		gift.input = child(s, "gift viewer").AddComponent<ObjectViewerInput>();
+	}
+
+	[Fact]
+	public void J27_ParentPointsGiveGiftsAndOpeningTheBoxOwnsTheFirst()
+	{
+		enterRoom(true, 12, gifts);
+		ObjectsData objects = data["objects"].data as ObjectsData;
+		Assert.Empty(room.giftList);
+		room.giftAction.SendMessage("secondaryExpansionObject", true);
+		Host.frames(20);
+		Assert.DoesNotContain(catalogue.Values, i => i.owned);
+
+		BabyStatusData status = data["babyStatus"].data as BabyStatusData;
+		status.parentPoints = 600;
+		status.change();
+		Host.frames(3);
+		Assert.Equal(3, room.giftList.Count);
+		Assert.True(markers[0].activeSelf && markers[1].activeSelf && info.gifts);
+		Assert.Equal(room.giftList.Select(g => g.index), objects.gifts);
+
+		ObjectViewerInfo first = room.giftList[0];
+		room.giftAction.SendMessage("secondaryExpansionObject", true);
+		Host.frames(20);
+		Assert.True(first.owned);
+		Assert.Equal(2, room.giftList.Count);
+		Assert.Equal(2, objects.gifts.Count);
+		Assert.DoesNotContain(first.index, objects.gifts);
+	}
+}

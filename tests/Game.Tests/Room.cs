@@ -300,6 +300,8 @@ public abstract class RoomTest : GameTest
 		drag.defaultAnimation = quilt.gameObject.AddComponent<Animation>();
 		drag.defaultAnimation.AddClip(drag.animationClip, "spread");
 		drag.receiver = quilt.gameObject;
+		quilt.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+		quilt.gameObject.AddComponent<QuiltManager>();
 		return quilt;
 	}
 

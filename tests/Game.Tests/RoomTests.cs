@@ -375,3 +375,65 @@ public class GiftTests : RoomTest
 		Assert.DoesNotContain(first.index, objects.gifts);
 	}
 }
+
+public class QuiltTests : RoomTest
+{
+	QuiltState quilt { get { return room.quiltState; } }
+	RoomData roomData { get { return data["room"].data as RoomData; } }
+
+	void changer(GameObject s)
+	{
+		ObjectViewer quilts = objectButton(child(s, "bar").AddComponent<BarDragInfo>(), "quilts", new Rect(14, 400, 100, 100), InputHighlighterButton.DraggingType.SlotRoom);
+		ObjectViewerInfo stars = item(quilts.GetComponent<ReorderableListBoxCollider>(), "stars");
+		stars.quiltNumber = 3;
+		stars.gameObject.AddComponent<QuiltChanger>().quiltManager = quilt.GetComponent<QuiltManager>();
+		SlotPositioningGames bed = child(s, "bed").AddComponent<SlotPositioningGames>();
+		bed.viewer = quilts;
+		bed.forRoom = true;
+		bed.gameObject.AddComponent<AreaActionDispatcher>();
+	}
+
+	void drag(float fromY, float toY)
+	{
+		Vector2 from = Camera.main.WorldToScreenPoint(quilt.transform.position);
+		Host.touch(0, TouchPhase.Began, from + Vector2.up * fromY);
+		Host.frame();
+		for (int i = 1; i <= 4; i++)
+		{
+			Host.touch(0, TouchPhase.Moved, from + Vector2.up * (fromY + (toY - fromY) * i / 4));
+			Host.frame();
+		}
+		Host.touch(0, TouchPhase.Ended, from + Vector2.up * toY);
+		Host.frames(40);
+	}
+
+	[Fact]
+	public void J28_TheQuiltSpreadsOnADragUpAndComesBackOnlyWhileTheBabySleeps()
+	{
+		enterRoom(false, 12, changer);
+		Assert.Equal("quilts/1", quilt.GetComponent<Renderer>().material.mainTexture.name);
+		drag(0, 15);
+		Assert.False(roomData.quiltExpanded);
+		drag(0, 130);
+		Assert.True(roomData.quiltExpanded);
+
+		Host.reset();
+		enterRoom(false, 12, changer);
+		drag(0, -125);
+		Assert.True(roomData.quiltExpanded);
+
+		Host.reset();
+		enterRoom(false, 22, changer);
+		Assert.True(baby.state.sleeping);
+		Host.frames(30);
+		drag(0, -125);
+		Assert.False(roomData.quiltExpanded);
+
+		room.transform.parent.Find("bed").GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.SlotRoom);
+		Assert.Equal("quilts/3", quilt.GetComponent<Renderer>().material.mainTexture.name);
+		Host.frame();
+		Host.reset();
+		enterRoom(false, 12);
+		Assert.Equal(3, roomData.quiltNumber);
+	}
+}

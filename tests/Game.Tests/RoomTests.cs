@@ -437,3 +437,119 @@ public class QuiltTests : RoomTest
 		Assert.Equal(3, roomData.quiltNumber);
 	}
 }
+
+public class CameraTests : RoomTest
+{
+	CameraRotation rotation;
+	ButtonInput rotate;
+
+	void camera(GameObject s)
+	{
+		Camera main = s.GetComponentsInChildren<Camera>(true).First(c => c.tag == "MainCamera");
+		rotation = main.gameObject.AddComponent<CameraRotation>();
+		rotation.enabled = main.GetComponent<DragGesture>().enabled = main.gameObject.AddComponent<TwoFingersGestures>().enabled = false;
+		rotation.horizontalDragPower = rotation.verticalDragPower = 0.1f;
+		rotation.minHorizontal = rotation.minVertical = -20;
+		rotation.maxHorizontal = rotation.maxVertical = 20;
+		rotation.naturalZoom = 60;
+		rotation.babyZoom = 30;
+		rotation.baby = room.transform;
+		BarDragInfo bar = child(s, "bar").AddComponent<BarDragInfo>();
+		rotate = button(bar.gameObject, "rotate", new Rect(14, 400, 100, 100));
+		rotate.gameObject.AddComponent<DragGesture>().area = rotate.GetComponent<DropAreaRect>();
+		InputHighlighterButton highlighter = rotate.gameObject.AddComponent<InputHighlighterButton>();
+		highlighter.type = InputHighlighterButton.DraggingType.Observe;
+		highlighter.bar = bar;
+		ButtonRotation buttonRotation = rotate.gameObject.AddComponent<ButtonRotation>();
+		buttonRotation.cameraRotation = rotation;
+		buttonRotation.input = rotate;
+		rotation.buttonRotation = buttonRotation;
+		bar.dropArea = child(s, "areas").AddComponent<DropAreaCollection>();
+		GameObject babyView = child(bar.dropArea.gameObject, "baby view");
+		babyView.AddComponent<SphereCollider>();
+		babyView.AddComponent<DropAreaCollider>().types = new[] { InputHighlighterButton.DraggingType.Observe };
+		babyView.AddComponent<ButtonRotationDrag>().rotation = buttonRotation;
+		babyView.AddComponent<AreaActionDispatcher>();
+
+		IconPannel column = child(s, "icons").AddComponent<IconPannel>();
+		column.IconSizeX = column.IconSizeY = 64;
+		column.hiddenTime = -1;
+		DraggableInputStateMachine machine = column.GetComponent<DraggableInputStateMachine>();
+		machine.area = new Rect(0, 0, 0.1f, 1);
+		machine.iconsPerColumn = 1;
+		machine.lenghtColumn = 1;
+		machine.leftSpace = 0.05f;
+		machine.draggable = true;
+		GameObject icon = child(column.gameObject, "observe icon");
+		icon.transform.localPosition = new Vector3(0.05f, 0.5f, 0);
+		icon.AddComponent<GUITexture>();
+		DraggableIcon draggable = icon.AddComponent<DraggableIcon>();
+		draggable.normal = draggable.touched = new Texture2D(64, 64, TextureFormat.RGBA32, false);
+		draggable.dropArea = babyView.GetComponent<DropArea>();
+		observe = icon.AddComponent<Observe>();
+		observe.inputCamera = main;
+		observe.center = room.transform;
+		observe.radius = 2;
+		observe.rotate = main.transform;
+		observe.powerPinch = 1;
+		observe.minPhi = -90;
+		observe.maxPhi = 90;
+		observe.minTheta = -80;
+		observe.maxTheta = 80;
+	}
+	Observe observe;
+
+	static void drag(Vector2 from, Vector2 to)
+	{
+		Host.touch(0, TouchPhase.Began, from);
+		Host.frame();
+		for (int i = 1; i <= 4; i++)
+		{
+			Host.touch(0, TouchPhase.Moved, Vector2.Lerp(from, to, i / 4f));
+			Host.frame();
+		}
+		Host.touch(0, TouchPhase.Ended, to);
+		Host.frames(3);
+	}
+
+	[Fact]
+	public void J29_TheRotateButtonTurnsTheCameraWithinItsLimitsBackResetsItAndADropOnTheBabyZooms()
+	{
+		enterRoom(true, 12, camera);
+		Transform cam = rotation.transform;
+		drag(new Vector2(400, 550), new Vector2(900, 550));
+		Assert.Equal(Quaternion.identity, cam.localRotation);
+
+		tap(new Vector2(64, 450));
+		Assert.True(rotation.enabled && info.cameraActived);
+		drag(new Vector2(400, 550), new Vector2(900, 550));
+		Assert.Equal(340f, cam.localRotation.eulerAngles.y, 2);
+
+		Host.key(KeyCode.Escape, true);
+		Host.frame();
+		Host.key(KeyCode.Escape, false);
+		Host.frames(40);
+		Assert.Equal(Quaternion.identity, cam.localRotation);
+		Assert.True(info.cameraReseted);
+		Assert.False(info.cameraActived);
+
+		drag(new Vector2(64, 450), Camera.main.WorldToScreenPoint(room.transform.position));
+		Host.frames(40);
+		Assert.Equal(30f, Camera.main.fieldOfView);
+		Assert.Equal(Vector3.forward, cam.forward);
+
+		Host.reset();
+		enterRoom(true, 12, camera);
+		Host.touch(0, TouchPhase.Began, new Vector2(60, 500));
+		Host.frame();
+		Host.touch(0, TouchPhase.Moved, new Vector2(60, 470));
+		Host.frame();
+		Host.touch(0, TouchPhase.Ended, new Vector2(60, 470));
+		Host.frames(15);
+		drag(new Vector2(64, 360), Camera.main.WorldToScreenPoint(room.transform.position));
+		drag(new Vector2(640, 550), new Vector2(900, 550));
+		Vector3 turned = Camera.main.transform.position;
+		Assert.True(Vector3.Distance(turned, new Vector3(0, 0, -5)) > 1);
+		Assert.Equal(5f, turned.magnitude, 1);
+	}
+}

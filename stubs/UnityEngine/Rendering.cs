@@ -11,6 +11,7 @@ namespace UnityEngine
 		public bool enabled = true;
 		public Material sharedMaterial;
 		public Material[] materials = new Material[0];
+		public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
 		[NonSerialized] bool ownMaterial;
 		// As in the engine, the first use gives this renderer its own copy of the shared material.
 		public Material material
@@ -209,6 +210,11 @@ namespace UnityEngine.UI
 	}
 	public class MaskableGraphic : Graphic { }
 	public class Image : MaskableGraphic { public Sprite sprite; }
+}
+
+namespace UnityEngine.Rendering
+{
+	public enum ShadowCastingMode { Off = 0, On = 1 }
 }
 
 namespace UnityEngine.EventSystems { class Namespace { } }

@@ -140,7 +140,7 @@ public class InputHugBaby : MonoBehaviour {
 
 		reduction = Mathf.Clamp(reduction, 0f, 1f);
 
-		if (reduction >= (1f - minimumReductionToStop) && canStopCrying) {
+		if (reduction >= (1f - minimumReductionToStop) && canStopCrying && crying) {
 
 			hugBaby.stopCrying();
 			crying = false;

@@ -6,5 +6,7 @@ public class ChangeShadows : MonoBehaviour
 
     public void castShadows(bool shadows)
     {
+        foreach (Renderer r in renderers)
+            r.shadowCastingMode = shadows ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
     }
 }

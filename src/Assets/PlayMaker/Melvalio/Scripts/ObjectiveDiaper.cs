@@ -84,6 +84,14 @@ public class ObjectiveDiaper : Objective
         }
     }
 
+    // Hands the diaper to the baby's DiaperCheck, which shows it when the baby is observed.
+    public override void endInitialization ()
+    {
+        diaperCheck = baby.GetComponentInChildren<DiaperCheck> ();
+        if (actived && diaperCheck.objective == null)
+            setupDiaper ();
+    }
+
     public void setupDiaper()
     {
         diaperCheck.objective = this;

@@ -166,7 +166,7 @@ public class PlayAnimationUse : AreaActionBase, IBackStack
         }
     }
 
-    protected void setElement(float dest, float source)
+    protected void setElement(ref float dest, float source)
     {
         if (source >= 0)
         {
@@ -189,13 +189,13 @@ public class PlayAnimationUse : AreaActionBase, IBackStack
         bool dressing = dressBaby != null && dressBaby.dressing;
         bool washing = washBaby != null && washBaby.washing;
 
-        setElement(characterBase.currentImmediateCry, (!exit) ? currentImmediateCryIn : currentImmediateCryOut);
-        setElement(characterBase.currentMinWaitCry, (!exit) ? currentMinWaitCryIn : currentMinWaitCryOut);
-        setElement(characterBase.currentMaxWaitCry, (!exit) ? currentMaxWaitCryIn : currentMaxWaitCryOut);
-        setElement(characterBase.currentMinCry, (!exit) ? currentMinCryIn : currentMinCryOut);
-        setElement(characterBase.currentMaxCry, (!exit) ? currentMaxCryIn : currentMaxCryOut);
-        setElement(characterBase.currentMinCryAfterPause, (!exit) ? currentMinCryAfterPauseIn : currentMinCryAfterPauseOut);
-        setElement(characterBase.currentMaxCryAfterPause, (!exit) ? currentMaxCryAfterPauseIn : currentMaxCryAfterPauseOut);
+        setElement(ref characterBase.currentImmediateCry, (!exit) ? currentImmediateCryIn : currentImmediateCryOut);
+        setElement(ref characterBase.currentMinWaitCry, (!exit) ? currentMinWaitCryIn : currentMinWaitCryOut);
+        setElement(ref characterBase.currentMaxWaitCry, (!exit) ? currentMaxWaitCryIn : currentMaxWaitCryOut);
+        setElement(ref characterBase.currentMinCry, (!exit) ? currentMinCryIn : currentMinCryOut);
+        setElement(ref characterBase.currentMaxCry, (!exit) ? currentMaxCryIn : currentMaxCryOut);
+        setElement(ref characterBase.currentMinCryAfterPause, (!exit) ? currentMinCryAfterPauseIn : currentMinCryAfterPauseOut);
+        setElement(ref characterBase.currentMaxCryAfterPause, (!exit) ? currentMaxCryAfterPauseIn : currentMaxCryAfterPauseOut);
 
         characterBase.currentTransitionTime = 0;
 

@@ -15,6 +15,7 @@ public abstract class RoomTest : GameTest
 	protected GenerateChildren room;
 	protected Renderer wall, floor;
 	protected Light sun, lamp;
+	protected Camera mainCamera;
 	protected GameObject boyToy, girlToy;
 	protected Dictionary<string, ObjectViewerInfo> catalogue = new Dictionary<string, ObjectViewerInfo>();
 
@@ -235,9 +236,9 @@ public abstract class RoomTest : GameTest
 		info.place = GUIState.Place.Room;
 		s.AddComponent<SetupGUI>();
 		s.AddComponent<InputOptions>();
-		Camera camera = part<Camera>(s, "camera");
-		camera.tag = "MainCamera";
-		camera.transform.position = new Vector3(0, 0, -5);
+		mainCamera = part<Camera>(s, "camera");
+		mainCamera.tag = "MainCamera";
+		mainCamera.transform.position = new Vector3(0, 0, -5);
 		room = part<GenerateChildren>(s, "room");
 		room.scene = scene;
 		room.child = Resources.Load<GameObject>("baby").transform;

@@ -445,7 +445,7 @@ public class CameraTests : RoomTest
 
 	void camera(GameObject s)
 	{
-		Camera main = s.GetComponentsInChildren<Camera>(true).First(c => c.tag == "MainCamera");
+		Camera main = mainCamera;
 		rotation = main.gameObject.AddComponent<CameraRotation>();
 		rotation.enabled = main.GetComponent<DragGesture>().enabled = main.gameObject.AddComponent<TwoFingersGestures>().enabled = false;
 		rotation.horizontalDragPower = rotation.verticalDragPower = 0.1f;

@@ -9,31 +9,16 @@ public class ObjectiveTests : RoomTest
 	ObjectiveShower shower;
 	ObjectiveShowerProxy popup;
 
-	T objective<T>(string name, bool fixedOne, int coins = 0) where T : Objective
-	{
-		T o = child(manager.gameObject, name).AddComponent<T>();
-		o.objectiveName = name;
-		o.manager = manager;
-		o.baseObjective = fixedOne;
-		o.alwaysActive = true;
-		o.coins = coins;
-		return o;
-	}
-
 	void objectives(GameObject s)
 	{
-		manager = child(s, "objectives").AddComponent<ObjectiveManager>();
-		manager.scene = scene;
-		manager.baby = room.transform;
-		manager.generateChildren = room;
+		manager = objectiveManager(s);
 		manager.dynamicNumber = 1;
-		manager.secondsBeforeShowing = 0.5f;
-		objective<ObjectiveSimple>("feed", true, 5).shower = shower = popupShower(s);
-		ObjectiveGroup care = objective<ObjectiveGroup>("care", true, 7);
-		care.objectives = new Objective[] { objective<ObjectiveSimple>("wash", true), objective<ObjectiveSimple>("dress", true) };
+		objective<ObjectiveSimple>(manager, "feed", true, 5).shower = shower = popupShower(s);
+		ObjectiveGroup care = objective<ObjectiveGroup>(manager, "care", true, 7);
+		care.objectives = new Objective[] { objective<ObjectiveSimple>(manager, "wash"), objective<ObjectiveSimple>(manager, "dress") };
 		foreach (Objective part in care.objectives) { part.group = care; part.endObjective = false; }
-		objective<ObjectiveSimple>("play", false, 3);
-		objective<ObjectiveSimple>("sing", false, 3);
+		objective<ObjectiveSimple>(manager, "play", false, 3);
+		objective<ObjectiveSimple>(manager, "sing", false, 3);
 	}
 
 	// The popup that shows a done objective: its animations end with the events the clips send.
@@ -89,5 +74,60 @@ public class ObjectiveTests : RoomTest
 		Host.frame();
 		Assert.False(manager.objectives["feed"].done);
 		Assert.Equal(5, manager.currentObjectives.Count);
+	}
+}
+
+public class HugTests : RoomTest
+{
+	HugBaby hug;
+	ObjectiveHug objective;
+
+	void arms(GameObject s)
+	{
+		hug = hugArea(s);
+		ObjectiveManager manager = objectiveManager(s);
+		objective = objective<ObjectiveHug>(manager, "hug");
+		objective.totalTime = 2;
+		objective.totalPoints = 100;
+		hug.GetComponent<InputHugBaby>().objectives = new[] { objective };
+	}
+
+	int points { get { return (data["babyStatus"].data as BabyStatusData).parentPoints; } }
+
+	// The phone swung from side to side, once a second, as far as swing (0: held still).
+	void rock(int frames, float swing)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			Host.acceleration(new Vector3(swing * Mathf.Sin(i * 2 * Mathf.PI / 30), -1, 0));
+			Host.frame();
+		}
+	}
+
+	[Fact]
+	public void J35_RockingTheHuggedBabyCalmsItAndEarnsPointsAndBackPutsItBackAbleToCry()
+	{
+		enterRoom(true, 12, arms);
+		Assert.True(baby.state.crying);
+		Host.acceleration(new Vector3(0, -1, 0));
+		hug.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Use);
+		Host.frames(40);
+		Assert.True(baby.state.hugging && hug.GetComponent<InputHugBaby>().enabled);
+		Assert.Same(hug.joint, room.transform.parent);
+
+		rock(30, 0);
+		Assert.Equal(0, points);
+		rock(150, 2);
+		Assert.True(points > 0);
+		Assert.True(objective.done);
+		Assert.False(baby.state.crying);
+
+		Host.key(KeyCode.Escape, true);
+		Host.frame();
+		Host.key(KeyCode.Escape, false);
+		Host.frames(60);
+		Assert.False(baby.state.hugging);
+		Assert.Same(scene.transform, room.transform.parent);
+		Assert.Equal(0, baby.stopCryNumber);
 	}
 }

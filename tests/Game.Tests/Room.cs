@@ -82,6 +82,13 @@ public abstract class RoomTest : GameTest
 			bodyObject.AddComponent<SphereCollider>();
 			bodyObject.AddComponent<TouchGesture>().area = bodyObject.AddComponent<DropAreaCollider>();
 			bodyObject.AddComponent<BabyTouched>();
+			GameObject hugView = child(b, "hug view");
+			hugView.transform.localPosition = new Vector3(0, 0.5f, -2);
+			hugView.AddComponent<Reference>().reference = 5;
+			GameObject bottle = child(b, "bottle");
+			bottle.AddComponent<MilkReference>();
+			bottle.AddComponent<Animation>().AddClip(Host.animationClip("Take 001", 1f), "Take 001");
+			bottle.SetActive(false);
 			modifier<CharacterAddModel>(b).model = character.animationBaby;
 
 			character.deformator = modifier<CharacterDeformations>(b);
@@ -272,6 +279,8 @@ public abstract class RoomTest : GameTest
 			catalogue[dress] = info;
 		}
 		room.areas = child(s, "areas");
+		Sequence tutorial = part<Sequence>(s, "tutorial");
+		tutorial.scene = scene;
 		room.giftAction = part<GiftAction>(s, "gift");
 		room.giftAction.scene = scene;
 		room.giftAction.generateChildren = room;
@@ -304,6 +313,59 @@ public abstract class RoomTest : GameTest
 		quilt.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material();
 		quilt.gameObject.AddComponent<QuiltManager>();
 		return quilt;
+	}
+
+	// The camera's rotation by drags, off until the rotate button turns it on.
+	protected CameraRotation cameraRotation()
+	{
+		CameraRotation rotation = mainCamera.gameObject.AddComponent<CameraRotation>();
+		rotation.enabled = mainCamera.GetComponent<DragGesture>().enabled = mainCamera.gameObject.AddComponent<TwoFingersGestures>().enabled = false;
+		return rotation;
+	}
+
+	// The objectives of the day, with those the test adds under it.
+	protected ObjectiveManager objectiveManager(GameObject s)
+	{
+		ObjectiveManager manager = child(s, "objectives").AddComponent<ObjectiveManager>();
+		manager.scene = scene;
+		manager.baby = room.transform;
+		manager.generateChildren = room;
+		manager.secondsBeforeShowing = 0.5f;
+		return manager;
+	}
+
+	protected T objective<T>(ObjectiveManager manager, string name, bool fixedOne = true, int coins = 0) where T : Objective
+	{
+		T o = child(manager.gameObject, name).AddComponent<T>();
+		o.objectiveName = name;
+		o.manager = manager;
+		o.baseObjective = fixedOne;
+		o.alwaysActive = true;
+		o.coins = coins;
+		return o;
+	}
+
+	// Taking the baby in the arms: the area the hand (Use) is dropped on, the camera coming close, the phone rocked.
+	protected HugBaby hugArea(GameObject s)
+	{
+		CameraRotation rotation = cameraRotation();
+		HugBaby hug = child(s, "hug area").AddComponent<HugBaby>();
+		hug.gameObject.AddComponent<AreaActionDispatcher>();
+		hug.baby = room.transform;
+		hug.baseParent = s.transform;
+		hug.joint = child(s, "arms").transform;
+		hug.referenceEnding = 5;
+		hug.cameraPosition = hug.rotateCamera = mainCamera.transform;
+		hug.mainCamera = hug.cameraRotation = rotation;
+		hug.firstClip = Host.animationClip("hug", 0.5f);
+		hug.secondClip = Host.animationClip("hold", 0.5f);
+		hug.animation1Time = hug.animation2Time = 0.5f;
+		hug.minimumStopCrying = hug.maximumStopCrying = 0.1f;
+		hug.guiInfo = info;
+		InputHugBaby input = hug.GetComponent<InputHugBaby>();
+		input.rotateCamera = mainCamera.transform;
+		input.cryStepPerSecond = 1;
+		return hug;
 	}
 
 	// The game saved with an account and this baby, started from its splash, which swaps to the room at that hour.

@@ -446,8 +446,7 @@ public class CameraTests : RoomTest
 	void camera(GameObject s)
 	{
 		Camera main = mainCamera;
-		rotation = main.gameObject.AddComponent<CameraRotation>();
-		rotation.enabled = main.GetComponent<DragGesture>().enabled = main.gameObject.AddComponent<TwoFingersGestures>().enabled = false;
+		rotation = cameraRotation();
 		rotation.horizontalDragPower = rotation.verticalDragPower = 0.1f;
 		rotation.minHorizontal = rotation.minVertical = -20;
 		rotation.maxHorizontal = rotation.maxVertical = 20;

@@ -131,3 +131,54 @@ public class HugTests : RoomTest
 		Assert.Equal(0, baby.stopCryNumber);
 	}
 }
+
+public class FeedTests : RoomTest
+{
+	HugBaby hug;
+	FeedMilk feed;
+	ObjectiveFeed objective;
+
+	void bottle(GameObject s)
+	{
+		hug = hugArea(s);
+		feed = child(s, "feed area").AddComponent<FeedMilk>();
+		feed.gameObject.AddComponent<AreaActionDispatcher>();
+		feed.child = room.transform;
+		feed.hugBaby = hug;
+		feed.milk = child(s, "bottle level").AddComponent<DragAnimation>();
+		feed.milk.joint = child(feed.milk.gameObject, "milk").transform;
+		ObjectiveManager manager = objectiveManager(s);
+		objective = objective<ObjectiveFeed>(manager, "feed", true, 4);
+		objective.numberOfRecurrences = 2;
+		objective.biberon = feed.milk;
+		feed.objectives = new[] { objective };
+	}
+
+	int points { get { return (data["babyStatus"].data as BabyStatusData).parentPoints; } }
+
+	// The baby taken in the arms, then the bottle, filled down to this level of its drag, dropped on it.
+	void feedWith(float level)
+	{
+		hug.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Use);
+		Host.frames(40);
+		feed.milk.realPosition = level;
+		feed.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Food);
+		Host.frames(80);
+		Assert.False(baby.state.feeding || baby.state.hugging);
+	}
+
+	[Fact]
+	public void J31_ABottleFedToTheHuggedBabyCountsByItsLevelAndTwoFeedsPay()
+	{
+		enterRoom(true, 12, bottle);
+		feedWith(0.3f);
+		Assert.Equal("1", objective.parameter.Split(' ')[2]);
+		feedWith(1f);
+		Assert.Equal("1", objective.parameter.Split(' ')[2]);
+		Assert.Equal(0, points);
+		feedWith(0.5f);
+		Assert.True(objective.done);
+		Assert.Equal(4, (data["objects"].data as ObjectsData).winCoins);
+		Assert.True(points >= 100);
+	}
+}

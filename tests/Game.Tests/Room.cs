@@ -209,6 +209,27 @@ public abstract class RoomTest : GameTest
 		return viewer;
 	}
 
+	// The viewer opened with a tap on its button, swiped left until it shows that item, and closed on it.
+	protected void choose(ObjectViewer viewer, string item)
+	{
+		tap(viewer.GetComponent<MyButton>().position);
+		Host.frames(20);
+		for (int i = 0; viewer.objectsToExpand.list[viewer.centralObject].name != item && i < viewer.objectsToExpand.list.Count; i++)
+		{
+			Host.touch(0, TouchPhase.Began, new Vector2(900, 300));
+			Host.frame();
+			for (int x = 700; x >= 300; x -= 200)
+			{
+				Host.touch(0, TouchPhase.Moved, new Vector2(x, 300));
+				Host.frame();
+			}
+			Host.touch(0, TouchPhase.Ended, new Vector2(300, 300));
+			Host.frames(45);
+		}
+		tap(new Vector2(300, 600));
+		Host.frames(20);
+	}
+
 	// A slot of the room for objects of these properties, with the hand's area over what it holds.
 	protected SlotPositioning slot(GameObject slots, string name, Vector3 position, ObjectViewer viewer, params SlotObject.Property[] properties)
 	{

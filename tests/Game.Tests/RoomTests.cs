@@ -236,8 +236,12 @@ public class SlotTests : RoomTest
 	{
 		enterRoom(true, 12, slots, d => (d["objects"].data as ObjectsData).owned["bear"] = 2);
 		drag(new Vector2(64, 450), shelf.transform);
+		Assert.Null(held(shelf));
+		choose(toys, "bear");
+		drag(new Vector2(64, 450), shelf.transform);
 		Assert.Equal("bear(Clone)", held(shelf));
 		Assert.Equal(1, catalogue["bear"].selectedObjects);
+		choose(toys, "bear");
 		drag(new Vector2(64, 450), floor.transform);
 		Assert.Null(held(floor));
 		drag(new Vector2(64, 450), highShelf.transform);

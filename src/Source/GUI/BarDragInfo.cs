@@ -142,6 +142,12 @@ public class BarDragInfo : MonoBehaviour, DragGesture.IDragGesture
 		autoRetract();
 	}
 
+	// A click on one of its buttons, as a tap on it would be (the games send it to open the book at their end).
+	protected void ButtonClicked(GameObject button)
+	{
+		((TouchGesture.ITouchGesture)button.GetComponent<ButtonInput>()).act();
+	}
+
 	void DragGesture.IDragGesture.drag(DragGesture.DragInfo info)
 	{
 		Vector2 outward = -new Vector2(retractOffset.x * Screen.width, retractOffset.y * Screen.height);

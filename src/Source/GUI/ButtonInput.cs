@@ -3,7 +3,8 @@ using UnityEngine;
 // A button of an icon bar. A tap, unless its bar has disabled it, toggles it (clicked) and sends clickAction and
 // ButtonClicked to its object; the bar's ButtonClicked(button) does the same for that button. Dragged out of the
 // bar, the button follows the finger: its object gets ButtonContinueDragging while it moves and ButtonDragged
-// where it is let go, then the button goes back to its place.
+// where it is let go, then the button goes back to its place. A button that opens a viewer is dragged only when
+// the viewer lets its chosen item go (ObjectViewer.draggable).
 [RequireComponent(typeof(MyButton))]
 public class ButtonInput : MonoBehaviour, TouchGesture.ITouchGesture, DragGesture.IDragGesture
 {
@@ -92,6 +93,9 @@ public class ButtonInput : MonoBehaviour, TouchGesture.ITouchGesture, DragGestur
 		BarDragInfo b = bar;
 		if (info.start)
 		{
+			ObjectViewer viewer = GetComponent<ObjectViewer>();
+			if (viewer != null && !viewer.draggable)
+				return;
 			inDrag = true;
 			outOfBar = false;
 			home = button.position;

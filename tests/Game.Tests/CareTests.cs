@@ -182,3 +182,89 @@ public class FeedTests : RoomTest
 		Assert.True(points >= 100);
 	}
 }
+
+public class IllnessTests : RoomTest
+{
+	IllnessObjective illness;
+	IllnessButton cure;
+	ObjectViewer medicines;
+	MyButton normal;
+
+	void medicine(GameObject s)
+	{
+		ObjectiveManager manager = objectiveManager(s);
+		illness = objective<IllnessObjective>(manager, "illness", true, 6);
+		illness.patologiesBaseNames = new[] { "cold", "fever" };
+		illness.secondsForCure = 1;
+		BarDragInfo bar = child(s, "bar").AddComponent<BarDragInfo>();
+		normal = button(bar.gameObject, "care", new Rect(14, 560, 100, 100)).GetComponent<MyButton>();
+		medicines = objectButton(bar, "medicines", new Rect(14, 400, 100, 100), InputHighlighterButton.DraggingType.Illness);
+		room.otherObjects = medicines.GetComponent<ReorderableListBoxCollider>();
+		for (int i = 0; i < 2; i++)
+		{
+			ObjectViewerInfo info = item(room.otherObjects, "medicine " + i);
+			IllnessObject medicine = info.gameObject.AddComponent<IllnessObject>();
+			medicine.illness = i;
+			medicine.objective = illness;
+			medicine.child = room.transform;
+			medicine.feeder = child(s, "spoon feeding " + i).AddComponent<FeedMedicine>();
+			medicine.feeder.child = room.transform;
+			medicine.feeder.referenceNumber = 7;
+			medicine.feeder.feedTerminator = medicine;
+			medicine.permanentInputs = new InputObject[0];
+		}
+		bar.dropArea = child(s, "areas").AddComponent<DropAreaCollection>();
+		GameObject babyArea = child(bar.dropArea.gameObject, "baby area");
+		babyArea.AddComponent<SphereCollider>();
+		babyArea.AddComponent<DropAreaCollider>().types = new[] { InputHighlighterButton.DraggingType.Illness };
+		babyArea.AddComponent<AreaActionDispatcher>();
+		cure = babyArea.AddComponent<IllnessButton>();
+		cure.normalButton = normal;
+		cure.illnessButton = medicines.GetComponent<MyButton>();
+		cure.objective = illness;
+		cure.viewer = medicines;
+		cure.guiInfo = info;
+		GameObject progress = child(s, "cure progress");
+		progress.AddComponent<UnityEngine.UI.Image>();
+		cure.progressiveTexture = progress.AddComponent<ProgressiveTexture>();
+	}
+
+	void dropOnBaby()
+	{
+		Vector2 from = new Vector2(64, 450), to = mainCamera.WorldToScreenPoint(room.transform.position);
+		Host.touch(0, TouchPhase.Began, from);
+		Host.frame();
+		for (int i = 1; i <= 4; i++)
+		{
+			Host.touch(0, TouchPhase.Moved, Vector2.Lerp(from, to, i / 4f));
+			Host.frame();
+		}
+		Host.touch(0, TouchPhase.Ended, to);
+		Host.frames(50);
+	}
+
+	[Fact]
+	public void J32_OnAnIllDayOnlyTheRightMedicineCuresTheBabyAndPays()
+	{
+		enterRoom(true, 12, medicine, d => { foreach (string m in new[] { "medicine 0", "medicine 1" }) (d["objects"].data as ObjectsData).buyed[m] = 2; });
+		Assert.True(medicines.gameObject.activeSelf);
+		Assert.False(normal.gameObject.activeSelf);
+		string right = "medicine " + illness.currentDisease, wrong = "medicine " + (1 - illness.currentDisease);
+
+		choose(medicines, wrong);
+		dropOnBaby();
+		Assert.False(baby.state.curingIllness);
+		Assert.Equal(2, (data["objects"].data as ObjectsData).buyed[wrong]);
+
+		choose(medicines, right);
+		dropOnBaby();
+		Assert.Equal(1, (data["objects"].data as ObjectsData).buyed[right]);
+		Assert.Equal(-1, illness.currentDisease);
+		System.Threading.Thread.Sleep(1100);
+		Host.frames(2);
+		Assert.True(illness.done);
+		Assert.Equal(6, (data["objects"].data as ObjectsData).winCoins);
+		Assert.True(normal.gameObject.activeSelf);
+		Assert.False(medicines.gameObject.activeSelf);
+	}
+}

@@ -85,6 +85,14 @@ public abstract class RoomTest : GameTest
 			GameObject hugView = child(b, "hug view");
 			hugView.transform.localPosition = new Vector3(0, 0.5f, -2);
 			hugView.AddComponent<Reference>().reference = 5;
+			GameObject spoon = child(b, "spoon");
+			Animation spoonAnimation = spoon.AddComponent<Animation>();
+			spoonAnimation.clip = Host.animationClip("medicine", 1f);
+			spoonAnimation.clip.wrapMode = WrapMode.ClampForever;
+			spoon.SetActive(false);
+			Reference spoonReference = hugView.AddComponent<Reference>();
+			spoonReference.reference = 7;
+			spoonReference.referenced = spoon.transform;
 			GameObject bottle = child(b, "bottle");
 			bottle.AddComponent<MilkReference>();
 			bottle.AddComponent<Animation>().AddClip(Host.animationClip("Take 001", 1f), "Take 001");

@@ -47,6 +47,6 @@ public class IllnessButton : AreaActionBase {
         }
     }
     public override void act() {
-        viewer.objectsToExpand.list[viewer.centralObject].GetComponentInChildren<IllnessObject>().act();
+        viewer.objectsToExpand.list[viewer.centralObject].GetComponentInChildren<IllnessObject>(true).act();
     }
 }

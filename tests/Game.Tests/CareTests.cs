@@ -268,3 +268,63 @@ public class IllnessTests : RoomTest
 		Assert.False(medicines.gameObject.activeSelf);
 	}
 }
+
+public class DiaperTests : RoomTest
+{
+	ObjectiveDiaper diaper;
+	ObjectViewer viewer;
+
+	void diapers(GameObject s)
+	{
+		ObjectiveManager manager = objectiveManager(s);
+		diaper = objective<ObjectiveDiaper>(manager, "diaper", true, 2);
+		diaper.baby = room.transform;
+		diaper.startInitTime = 8 * 3600;
+		diaper.stopInitTime = 9 * 3600;
+		viewer = objectButton(child(s, "diaper bar").AddComponent<BarDragInfo>(), "diapers", new Rect(1180, 0, 100, 100), InputHighlighterButton.DraggingType.Observe);
+		foreach (string d in new[] { "dirty diaper", "clean diaper" })
+			viewer.GetComponent<ReorderableListBoxCollider>().list.Add(child(viewer.gameObject, d).AddComponent<BoxCollider>());
+		DiaperConfigurator configurator = viewer.gameObject.AddComponent<DiaperConfigurator>();
+		configurator.objectives = new[] { diaper };
+		diaper.diaperConfigurator = configurator;
+		viewer.enable = viewer.enable.Concat(new MonoBehaviour[] { configurator }).ToArray();
+		viewer.gameObject.AddComponent<DropAreaBaby>().baby = room.transform;
+		viewer.GetComponent<DropAreaBaby>().reference = 11;
+	}
+
+	DiaperCheck check { get { return child.GetComponentInChildren<DiaperCheck>(); } }
+
+	void observe(bool swipeToClean)
+	{
+		check.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Observe);
+		Host.frames(20);
+		Assert.True(viewer.expanded);
+		if (swipeToClean)
+		{
+			Host.touch(0, TouchPhase.Began, new Vector2(900, 300));
+			Host.frame();
+			for (int x = 700; x >= 300; x -= 200) { Host.touch(0, TouchPhase.Moved, new Vector2(x, 300)); Host.frame(); }
+			Host.touch(0, TouchPhase.Ended, new Vector2(300, 300));
+			Host.frames(45);
+		}
+		tap(new Vector2(300, 600));
+		Host.frames(20);
+	}
+
+	[Fact]
+	public void J33_TheDiaperIsChangedWhenTheViewerClosesOnTheCleanOne()
+	{
+		enterRoom(true, 12, diapers);
+		Assert.True(check.dirty);
+		Assert.Same(diaper, check.objective);
+
+		observe(false);
+		Assert.False(diaper.done);
+		observe(true);
+		Assert.True(diaper.done);
+		Assert.Equal(2, (data["objects"].data as ObjectsData).winCoins);
+		check.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Observe);
+		Assert.False(check.dirty);
+		Assert.Equal("clean diaper", viewer.objectsToExpand.list[viewer.centralObject].name);
+	}
+}

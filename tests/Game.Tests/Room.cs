@@ -93,6 +93,12 @@ public abstract class RoomTest : GameTest
 			Reference spoonReference = hugView.AddComponent<Reference>();
 			spoonReference.reference = 7;
 			spoonReference.referenced = spoon.transform;
+			GameObject diaper = child(b, "diaper");
+			diaper.AddComponent<SphereCollider>();
+			diaper.AddComponent<DropAreaCollider>().types = new[] { InputHighlighterButton.DraggingType.Observe };
+			diaper.AddComponent<DiaperCheck>();
+			diaper.AddComponent<AreaActionDispatcher>();
+			diaper.AddComponent<Reference>().reference = 11;
 			GameObject bottle = child(b, "bottle");
 			bottle.AddComponent<MilkReference>();
 			bottle.AddComponent<Animation>().AddClip(Host.animationClip("Take 001", 1f), "Take 001");

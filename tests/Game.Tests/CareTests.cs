@@ -328,3 +328,121 @@ public class DiaperTests : RoomTest
 		Assert.Equal("clean diaper", viewer.objectsToExpand.list[viewer.centralObject].name);
 	}
 }
+
+public class BathTests : RoomTest
+{
+	PlayAnimation toBath;
+	LavatoioAnimation lid;
+	ObjectiveWash objective;
+	Transform tub;
+
+	void bathroom(GameObject s)
+	{
+		Host.prefab("drop", d => d.AddComponent<Drop>());
+		CameraRotation rotation = cameraRotation();
+		ObjectiveManager manager = objectiveManager(s);
+		objective = objective<ObjectiveWash>(manager, "wash", true, 9);
+		objective.numberOfRecurrences = 1;
+		IllnessObjective illness = objective<IllnessObjective>(manager, "illness");
+		illness.minDays = illness.maxDays = 5;
+		illness.minDaysForSureIllness = 1;
+		illness.patologiesBaseNames = new[] { "cold" };
+
+		GameObject bath = child(s, "bath");
+		bath.transform.position = new Vector3(0, -1.5f, 0);
+		toBath = bath.AddComponent<PlayAnimation>();
+		toBath.objectToAnimate = mainCamera.gameObject.AddComponent<Animation>();
+		toBath.animationClip = Host.animationClip("to bath", 0.5f);
+		toBath.objectToAnimate.AddClip(toBath.animationClip, "to bath");
+		toBath.cameraRotation = rotation;
+		toBath.guiInfo = info;
+		toBath.baby = room.transform;
+		PlayAnimation toDressing = child(s, "dressing").AddComponent<PlayAnimation>();
+		toDressing.objectToAnimate = toBath.objectToAnimate;
+		toDressing.animationClip = toBath.animationClip;
+		toDressing.cameraRotation = rotation;
+
+		lid = bath.AddComponent<LavatoioAnimation>();
+		lid.inputCamera = mainCamera;
+		lid.joint = child(bath, "lid edge").transform;
+		lid.positions = new[] { bath.AddComponent<BonePositionInformations>() };
+		lid.positions[0].positions = new[] { Vector3.zero, Vector3.right };
+		lid.animations = new[] { Host.animationClip("open lid", 1f) };
+		lid.animations[0].SetCurve("lid edge", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0, 0, 1, 1));
+		bath.AddComponent<Animation>().AddClip(lid.animations[0], "open lid");
+		bath.AddComponent<BoxCollider>().size = new Vector3(3, 1, 1);
+		bath.GetComponent<DragGesture>().area = bath.AddComponent<DropAreaCollider>();
+
+		WashBaby wash = bath.AddComponent<WashBaby>();
+		wash.child = room.transform;
+		wash.target = (tub = child(bath, "tub").transform);
+		wash.backTarget = s.transform;
+		wash.fadeCamera = bath.AddComponent<FullscreenFade>();
+		wash.fadeTime = 0.2f;
+		wash.washObjective = objective;
+		wash.followObjective = true;
+		wash.illnessObjective = illness;
+		wash.playAnimation = toBath;
+		wash.playAnimationDress = toDressing;
+		wash.guiInfo = info;
+
+		GameObject sponge = child(bath, "sponge");
+		ChildAnimationOnDrag rub = sponge.AddComponent<ChildAnimationOnDrag>();
+		sponge.AddComponent<DragGesture>().area = sponge.AddComponent<DropAreaRect>();
+		sponge.GetComponent<DropAreaRect>().rect = new Rect(1100, 100, 150, 150);
+		rub.input = wash.sponge = sponge.GetComponent<InputObject>();
+		rub.soap = child(bath, "soap").AddComponent<InputObject>();
+		rub.mainArea = child(bath, "body area").AddComponent<DropAreaBaby>();
+		((DropAreaBaby)rub.mainArea).baby = room.transform;
+		rub.faceArea = child(bath, "face area").AddComponent<DropAreaRect>();
+		rub.child = room.transform;
+		rub.dragCamera = mainCamera;
+		rub.washPoints = rub.maxDragPoints = 0.5f;
+		rub.objectives = new Objective[] { objective };
+		rub.backObject = toBath;
+		rub.washBaby = wash;
+		rub.drop = Resources.Load<GameObject>("drop").GetComponent<Drop>();
+	}
+
+	// A drag to a point, then rubbing there for a second.
+	static void drag(Vector2 from, Vector2 to, int rub = 0)
+	{
+		Host.touch(0, TouchPhase.Began, from);
+		Host.frame();
+		for (int i = 1; i <= 4 + rub; i++)
+		{
+			Host.touch(0, TouchPhase.Moved, Vector2.Lerp(from, to, i / 4f) + Vector2.right * (i > 4 ? 10 * (i % 2) : 0));
+			Host.frame();
+		}
+		Host.touch(0, TouchPhase.Ended, to);
+		Host.frames(3);
+	}
+
+	[Fact]
+	public void J34_TheLidOpenedStartsTheBathAndStrokesOnTheBodyWashTheBaby()
+	{
+		enterRoom(true, 12, bathroom);
+		toBath.act();
+		Host.frames(30);
+		Vector2 edge = mainCamera.WorldToScreenPoint(lid.joint.position);
+		drag(edge, edge + Vector2.right * 10);
+		Host.frames(40);
+		Assert.NotSame(tub, room.transform.parent);
+		drag(edge, edge + Vector2.right * 200);
+		Host.frames(60);
+		Assert.Same(tub, room.transform.parent);
+		Assert.True(baby.state.washing);
+		Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.Off, body.GetComponent<Renderer>().shadowCastingMode);
+
+		drag(new Vector2(1175, 175), new Vector2(1175, 600), 30);
+		Assert.False(objective.done);
+		toBath.SendMessage("completedAnimationNTimes"); // the event of the soap's clip, rubbed enough for the sponge again
+		drag(new Vector2(1175, 175), mainCamera.WorldToScreenPoint(tub.position), 30);
+		Assert.True(objective.done);
+		Assert.Equal(9, (data["objects"].data as ObjectsData).winCoins);
+		Host.frames(90);
+		Assert.Same(scene.transform, room.transform.parent);
+		Assert.False(baby.state.washing);
+		Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.On, body.GetComponent<Renderer>().shadowCastingMode);
+	}
+}

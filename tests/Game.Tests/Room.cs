@@ -93,6 +93,8 @@ public abstract class RoomTest : GameTest
 			Reference spoonReference = hugView.AddComponent<Reference>();
 			spoonReference.reference = 7;
 			spoonReference.referenced = spoon.transform;
+			b.AddComponent<ChangeShadows>().renderers = new[] { bodyObject.GetComponent<Renderer>() };
+			b.AddComponent<DiaperHide>().diaper = child(bodyObject, "diaper model");
 			GameObject diaper = child(b, "diaper");
 			diaper.AddComponent<SphereCollider>();
 			diaper.AddComponent<DropAreaCollider>().types = new[] { InputHighlighterButton.DraggingType.Observe };
@@ -314,8 +316,7 @@ public abstract class RoomTest : GameTest
 			catalogue[dress] = info;
 		}
 		room.areas = child(s, "areas");
-		Sequence tutorial = part<Sequence>(s, "tutorial");
-		tutorial.scene = scene;
+		s.AddComponent<Sequence>().scene = scene;
 		room.giftAction = part<GiftAction>(s, "gift");
 		room.giftAction.scene = scene;
 		room.giftAction.generateChildren = room;

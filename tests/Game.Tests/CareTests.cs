@@ -446,3 +446,88 @@ public class BathTests : RoomTest
 		Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.On, body.GetComponent<Renderer>().shadowCastingMode);
 	}
 }
+
+public class PlayAnimationTests : RoomTest
+{
+	PlayAnimation toShelf;
+	PlayAnimationUse lookUp;
+	GameObject action, choice;
+
+	void shelf(GameObject s)
+	{
+		CameraRotation rotation = cameraRotation();
+		Animation cameraAnimation = mainCamera.gameObject.AddComponent<Animation>();
+		AnimationClip clip = Host.animationClip("to shelf", 1f), up = Host.animationClip("look up", 1f);
+		clip.SetCurve("", typeof(Transform), "localPosition.z", AnimationCurve.Linear(0, -5, 1, -3));
+		up.SetCurve("", typeof(Transform), "localPosition.y", AnimationCurve.Linear(0, 0, 1, 2));
+		cameraAnimation.AddClip(clip, clip.name);
+		cameraAnimation.AddClip(up, up.name);
+		toShelf = child(s, "shelf").AddComponent<PlayAnimation>();
+		toShelf.objectToAnimate = cameraAnimation;
+		toShelf.animationClip = clip;
+		toShelf.cameraRotation = rotation;
+		toShelf.place = GUIState.Place.Shelf;
+		toShelf.guiInfo = info;
+		toShelf.baby = room.transform;
+		toShelf.currentMinCryIn = toShelf.currentMaxCryIn = 500;
+		toShelf.currentMinCryOut = toShelf.currentMaxCryOut = 50;
+		action = child(s, "shelf button");
+		action.AddComponent<PlayAnimationAction>().playAnimation = toShelf;
+		choice = child(s, "shelf choice");
+		choice.AddComponent<PlayAction>().receiver = toShelf;
+		GameObject sprite = child(toShelf.gameObject, "shelf sprite");
+		sprite.AddComponent<SpriteRenderer>();
+		sprite.AddComponent<TriggerActionSprite>().obj = toShelf.gameObject;
+		sprite.AddComponent<TouchGesture>().area = sprite.AddComponent<DropAreaRect>();
+		sprite.GetComponent<DropAreaRect>().rect = new Rect(1000, 500, 100, 100);
+		lookUp = child(s, "ceiling area").AddComponent<PlayAnimationUse>();
+		lookUp.gameObject.AddComponent<AreaActionDispatcher>();
+		lookUp.objectToAnimate = cameraAnimation;
+		lookUp.animationClip = up;
+		lookUp.cameraRotation = rotation;
+		lookUp.guiInfo = info;
+		lookUp.baby = room.transform;
+		lookUp.currentMaxWaitCryIn = 700;
+	}
+
+	static void back()
+	{
+		Host.key(KeyCode.Escape, true);
+		Host.frame();
+		Host.key(KeyCode.Escape, false);
+	}
+
+	// Started, Back refused mid-clip, at the shelf with its cry timings, then Back to the room.
+	void visit(System.Action start)
+	{
+		start();
+		Host.frames(10);
+		back();
+		Host.frames(30);
+		Assert.Equal(GUIState.Place.Shelf, info.place);
+		Assert.Equal(-3f, mainCamera.transform.localPosition.z, 2);
+		Assert.Equal(new[] { 500f, 500f }, new[] { baby.currentMinCry, baby.currentMaxCry });
+		back();
+		Host.frames(40);
+		Assert.Equal(GUIState.Place.Room, info.place);
+		Assert.Equal(-5f, mainCamera.transform.localPosition.z, 2);
+		Assert.Equal(new[] { 50f, 50f }, new[] { baby.currentMinCry, baby.currentMaxCry });
+	}
+
+	[Fact]
+	public void J36_AnimatedActionsTakeTheCameraThereWithTheirCryTimingsAndBackReversesThem()
+	{
+		enterRoom(true, 12, shelf);
+		visit(() => action.SendMessage("ActionSelected"));
+		visit(() => choice.SendMessage("objectSelected"));
+		visit(() => tap(new Vector2(1050, 550)));
+
+		lookUp.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Use);
+		Host.frames(40);
+		Assert.Equal(2f, mainCamera.transform.localPosition.y, 2);
+		Assert.Equal(700f, baby.currentMaxWaitCry);
+		back();
+		Host.frames(40);
+		Assert.Equal(0f, mainCamera.transform.localPosition.y, 2);
+	}
+}

@@ -531,3 +531,62 @@ public class PlayAnimationTests : RoomTest
 		Assert.Equal(0f, mainCamera.transform.localPosition.y, 2);
 	}
 }
+
+public class CoinTests : RoomTest
+{
+	TextMonitor coins, points;
+	Animation ride;
+
+	static TextMonitor monitor(GameObject parent, string name, TextMonitor.MonitorType type)
+	{
+		GameObject go = child(parent, name);
+		go.AddComponent<TMPro.TextMeshProUGUI>();
+		TextMonitor monitor = go.AddComponent<TextMonitor>();
+		monitor.monitorType = type;
+		monitor.startSize = monitor.endSize = 36;
+		return monitor;
+	}
+
+	void road(GameObject s)
+	{
+		coins = monitor(s, "coins", TextMonitor.MonitorType.Coins);
+		points = monitor(s, "points", TextMonitor.MonitorType.ParentPoints);
+		GameObject car = child(s, "toy car");
+		car.transform.position = new Vector3(-3, 3, 0);
+		ride = car.AddComponent<Animation>();
+		AnimationClip drive = Host.animationClip("drive", 1f);
+		drive.SetCurve("", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0, -3, 1, 3));
+		ride.AddClip(drive, "drive");
+		GameObject sensor = child(car, "sensor");
+		sensor.AddComponent<BoxCollider>().isTrigger = true;
+		DynamicCollider dynamic = sensor.AddComponent<DynamicCollider>();
+		dynamic.coins = coins;
+		dynamic.points = points;
+		foreach (float x in new[] { -1.5f, 0f, 1.5f })
+		{
+			GameObject coin = child(s, "coin");
+			coin.transform.position = new Vector3(x, 3, 0);
+			coin.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
+			coin.AddComponent<CollectCoin>().points = 10;
+		}
+	}
+
+	[Fact]
+	public void J37_CoinsPassedOverCountOnceAndArePaidAtTheEnd()
+	{
+		enterRoom(true, 12, road);
+		ride.Play("drive");
+		Host.frames(40);
+		ride["drive"].speed = -1;
+		ride.Play("drive");
+		ride["drive"].time = 1;
+		Host.frames(40);
+		Assert.Equal(new[] { 3, 30 }, new[] { coins.extraPoints, points.extraPoints });
+		Assert.Contains("  3", coins.GetComponent<TMPro.TextMeshProUGUI>().text);
+		Assert.Equal(0, (data["objects"].data as ObjectsData).winCoins);
+		coins.finalize();
+		points.finalize();
+		Assert.Equal(3, (data["objects"].data as ObjectsData).winCoins);
+		Assert.Equal(30, (data["babyStatus"].data as BabyStatusData).parentPoints);
+	}
+}

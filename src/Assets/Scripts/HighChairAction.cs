@@ -442,7 +442,7 @@ public class HighChairAction : MonoBehaviour {
 		
 		if (spoonsGiven==relativeXsForMiniSpoons.Length || spoons>=spoonsNumbers.Length-1) {
 			if (spoons>=spoonsNumbers.Length-1) {
-				completedObjective = false;
+				completedObjective = true;
 				objective.tryDone ();
 			}
 			StartCoroutine (goBack ());

@@ -274,6 +274,7 @@ public class RockingChairAction : MonoBehaviour {
 
 		float v = 0f;
 		float acc = 0f;
+		bool leaving = false;
 
 		while (true) {
 			float newAcc = Mathf.Clamp(currentAccelerometer() * accelerationMultiplier, -accelerationLimit, accelerationLimit);
@@ -312,6 +313,10 @@ public class RockingChairAction : MonoBehaviour {
 
 			if (!hasOtherCoins && objective != null) {
 				objective.done = true;
+			}
+			if (!hasOtherCoins && !leaving) {
+				leaving = true;
+				Invoke("goBackLater", endAfter);
 			}
 
 			yield return null;

@@ -1,0 +1,171 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Builders;
+
+// The room's games, each reached by its PlayAnimation, as the room area's tests build the room.
+public abstract class MiniGameTest : RoomTest
+{
+	protected Rect screenRect(Vector3 world, float half = 60)
+	{
+		Vector2 p = mainCamera.WorldToScreenPoint(world);
+		return new Rect(p.x - half, p.y - half, 2 * half, 2 * half);
+	}
+
+	protected T thing<T>(GameObject parent, string name, Vector3 position) where T : Component
+	{
+		GameObject go = child(parent, name);
+		go.transform.position = position;
+		return go.AddComponent<T>();
+	}
+
+	// The camera's way to a game: the PlayAnimation whose end and reverse start the game and end it.
+	protected PlayAnimation way(GameObject s, GameObject game, CameraRotation rotation)
+	{
+		PlayAnimation play = game.AddComponent<PlayAnimation>();
+		play.objectToAnimate = mainCamera.GetComponent<Animation>() ?? mainCamera.gameObject.AddComponent<Animation>();
+		play.animationClip = Host.animationClip("to " + game.name, 0.3f);
+		play.objectToAnimate.AddClip(play.animationClip, play.animationClip.name);
+		play.cameraRotation = rotation;
+		play.guiInfo = info;
+		return play;
+	}
+
+	protected static void drag(Vector2 from, params Vector2[] path)
+	{
+		Host.touch(0, TouchPhase.Began, from);
+		Host.frame();
+		Vector2 last = from;
+		foreach (Vector2 p in path)
+		{
+			for (int i = 1; i <= 3; i++)
+			{
+				Host.touch(0, TouchPhase.Moved, Vector2.Lerp(last, p, i / 3f));
+				Host.frame();
+			}
+			last = p;
+		}
+		Host.touch(0, TouchPhase.Ended, last);
+		Host.frames(3);
+	}
+
+	protected static void back()
+	{
+		Host.key(KeyCode.Escape, true);
+		Host.frame();
+		Host.key(KeyCode.Escape, false);
+	}
+
+	protected int coins { get { return (data["objects"].data as ObjectsData).winCoins; } }
+}
+
+public class HighChairTests : MiniGameTest
+{
+	HighChairAction chair;
+	PlayAnimation toChair;
+	ObjectiveHighChair objective;
+	ObjectViewer book;
+	Rect spoonRect, plateRect, faceRect, glassRect;
+
+	void highChair(GameObject s)
+	{
+		CameraRotation rotation = cameraRotation();
+		ObjectiveManager manager = objectiveManager(s);
+		objective = objective<ObjectiveHighChair>(manager, "high chair", true, 8);
+		objective.inactiveForDays = 0;
+		GameObject game = child(s, "high chair");
+		toChair = way(s, game, rotation);
+		chair = game.AddComponent<HighChairAction>();
+		chair.playAnimation = toChair;
+		chair.objective = objective;
+		chair.child = room.transform;
+		chair.target = thing<Transform>(game, "seat", new Vector3(2, 0.5f, 0));
+		chair.backTarget = s.transform;
+		chair.fadeCamera = game.AddComponent<FullscreenFade>();
+		chair.fadeTime = 0.1f;
+		chair.goBackDelay = 0.2f;
+		chair.objectsDataString = "objects";
+		chair.bar = chair.overlay = chair.spoonLife = chair.indicator = new Texture2D(64, 16, TextureFormat.RGBA32, false);
+		chair.spoonsNumbers = new Texture[] { chair.bar, chair.bar, chair.bar };
+		chair.relativeXsForMiniSpoons = new[] { 0.1f, 0.2f, 0.3f };
+		chair.initialHungryCenter = 50;
+		chair.initialHungryHalfSize = chair.eatCenter = chair.eatHalfSize = 0;
+		chair.plate = thing<Animation>(game, "plate", new Vector3(1, -1, 0));
+		chair.plate.clip = Host.animationClip("empty plate", 1f);
+		chair.helpAction = game.AddComponent<HelpAction>();
+		chair.slides = game.AddComponent<HelpSlides>();
+		BarDragInfo books = child(s, "book bar").AddComponent<BarDragInfo>();
+		book = objectButton(books, "book", new Rect(1180, 600, 100, 100), InputHighlighterButton.DraggingType.Object);
+		chair.bookBar = books.gameObject;
+		chair.bookButton = book.GetComponent<MyButton>();
+		item(book.GetComponent<ReorderableListBoxCollider>(), "page");
+
+		faceRect = screenRect(chair.target.position);
+		plateRect = screenRect(chair.plate.transform.position);
+		ChildAnimationOnDragSpoon spoon = thing<ChildAnimationOnDragSpoon>(game, "spoon", new Vector3(-2, -1, 0));
+		spoon.gameObject.AddComponent<AudioSource>();
+		spoon.gameObject.AddComponent<DragGesture>().area = spoon.gameObject.AddComponent<DropAreaRect>();
+		spoon.GetComponent<DropAreaRect>().rect = spoonRect = screenRect(spoon.transform.position);
+		spoon.input = spoon.spoon = spoon.GetComponent<InputObject>();
+		spoon.faceArea = thing<DropAreaRect>(game, "face", Vector3.zero);
+		((DropAreaRect)spoon.faceArea).rect = faceRect;
+		spoon.plateArea = thing<DropAreaRect>(game, "plate area", Vector3.zero);
+		((DropAreaRect)spoon.plateArea).rect = plateRect;
+		spoon.child = room.transform;
+		spoon.dragCamera = mainCamera;
+		spoon.foodMesh = thing<MeshRenderer>(spoon.gameObject, "food", spoon.transform.position);
+		spoon.highChair = chair;
+
+		ChildAnimationOnDragWater water = thing<ChildAnimationOnDragWater>(game, "glass", new Vector3(-2, 1, 0));
+		chair.water = water;
+		water.gameObject.AddComponent<DragGesture>().area = water.gameObject.AddComponent<DropAreaRect>();
+		water.GetComponent<DropAreaRect>().rect = glassRect = screenRect(water.transform.position);
+		water.input = water.water = water.GetComponent<InputObject>();
+		water.babyArea = spoon.faceArea;
+		water.child = room.transform;
+		water.dragCamera = mainCamera;
+		water.waterReference = water.waterMinimum = water.waterMaximum = water.transform;
+		water.waterLevels = new[] { 0f, 0.5f, 1f };
+		water.info = thing<ObjectViewerInfo>(water.gameObject, "water info", Vector3.zero);
+		water.info.feedCenter = 30;
+		water.info.feedHalfSize = 0;
+		water.highChair = chair;
+		water.dispatcher = game.AddComponent<AreaSelector>();
+
+		ObjectViewer toys = objectButton(child(s, "toy bar").AddComponent<BarDragInfo>(), "toys", new Rect(14, 200, 100, 100), InputHighlighterButton.DraggingType.SlotAccessories);
+		ObjectViewerInfo rattle = item(toys.GetComponent<ReorderableListBoxCollider>(), "rattle");
+		rattle.feedCenter = 20;
+		rattle.feedHalfSize = 0;
+		FeedGame feed = rattle.gameObject.AddComponent<FeedGame>();
+		feed.baby = room.transform;
+		feed.highChairAction = chair;
+		feed.objectViewerInfo = rattle;
+		SlotPositioningGames tray = thing<SlotPositioningGames>(game, "tray", new Vector3(2, -0.5f, 0));
+		tray.viewer = toys;
+		tray.gameObject.AddComponent<AreaActionDispatcher>();
+	}
+
+	[Fact]
+	public void J38_WaterAToyAndSpoonsFeedTheBabyInTheHighChairAndTheBookOpensAfter()
+	{
+		enterRoom(true, 12, highChair, d => (d["objects"].data as ObjectsData).helpHighChairDone = true);
+		toChair.act();
+		Host.frames(30);
+		Assert.Same(chair.target, room.transform.parent);
+		Assert.Equal(50f, chair.hungry);
+
+		drag(glassRect.center, faceRect.center);
+		Assert.Equal(80f, chair.hungry);
+		chair.transform.Find("tray").GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.SlotAccessories);
+		Assert.Equal(100f, chair.hungry);
+		drag(spoonRect.center, plateRect.center, new Vector2(640, 650));
+		Assert.Equal(new[] { 0, 0 }, new[] { chair.spoons, chair.spoonsGiven });
+		drag(spoonRect.center, plateRect.center, faceRect.center);
+		drag(spoonRect.center, plateRect.center, faceRect.center);
+		Assert.Equal(2, chair.spoons);
+		Host.frames(40);
+		Assert.Same(scene.transform, room.transform.parent);
+		Assert.Equal(1, objective.currentRecurrences);
+		Assert.True(book.expanded);
+	}
+}

@@ -169,3 +169,93 @@ public class HighChairTests : MiniGameTest
 		Assert.True(book.expanded);
 	}
 }
+
+public class CrawlTests : MiniGameTest
+{
+	CrawlAction crawl;
+	PlayAnimationUse toPad;
+	ObjectiveCrawling objective;
+	ObjectViewer book;
+	TextBoxShower premiumBox;
+
+	void pad(GameObject s)
+	{
+		CameraRotation rotation = cameraRotation();
+		ObjectiveManager manager = objectiveManager(s);
+		objective = objective<ObjectiveCrawling>(manager, "crawling", true, 5);
+		GameObject game = child(s, "crawl pad");
+		toPad = game.AddComponent<PlayAnimationUse>();
+		toPad.gameObject.AddComponent<AreaActionDispatcher>();
+		toPad.objectToAnimate = mainCamera.gameObject.AddComponent<Animation>();
+		toPad.animationClip = Host.animationClip("to pad", 0.3f);
+		toPad.objectToAnimate.AddClip(toPad.animationClip, toPad.animationClip.name);
+		toPad.cameraRotation = rotation;
+		toPad.guiInfo = info;
+		toPad.objectiveCrawling = objective;
+		premiumBox = toPad.box = child(s, "premium box").AddComponent<TextBoxShower>();
+		premiumBox.gui = premiumBox.gameObject.AddComponent<GUITexture>();
+		premiumBox.text = premiumBox.gameObject.AddComponent<MeshRenderer>();
+		premiumBox.input = premiumBox.gameObject.AddComponent<InputObject>();
+		premiumBox.gui.enabled = false;
+		crawl = game.AddComponent<CrawlAction>();
+		crawl.playAnimation = toPad;
+		crawl.objective = objective;
+		crawl.child = room.transform;
+		crawl.targets = new[] { thing<Transform>(game, "start", new Vector3(-2, -1, 0)) };
+		crawl.backTarget = s.transform;
+		crawl.fadeCamera = game.AddComponent<FullscreenFade>();
+		crawl.fadeTime = crawl.initialWait = crawl.firstFallingWaitTime = crawl.restartWait = crawl.waitAtEnd = 0.1f;
+		crawl.bar = crawl.babyIndicator = crawl.timeIndicator = new Texture2D(64, 16, TextureFormat.RGBA32, false);
+		crawl.anim = crawl.targets[0].gameObject.AddComponent<Animation>();
+		crawl.animationName = "crawl";
+		crawl.anim.AddClip(Host.animationClip("crawl", 3f), "crawl");
+		crawl.minimumInitialWaitForFalling = crawl.maximumInitialWaitForFalling = 1;
+		crawl.minimumWaitForFalling = crawl.maximumWaitForFalling = 10;
+		crawl.minimumFallings = 1;
+		crawl.maximumFallings = 2;
+		crawl.objectsDataString = "objects";
+		crawl.action = game.AddComponent<CrawlDragAction>();
+		game.GetComponent<DragGesture>().sendPing = true;
+		crawl.input = game.GetComponent<DragGesture>();
+		crawl.inputs = new[] { game.GetComponent<InputObject>() };
+		crawl.helpAction = game.AddComponent<HelpAction>();
+		crawl.slides = game.AddComponent<HelpSlides>();
+		BarDragInfo books = child(s, "book bar").AddComponent<BarDragInfo>();
+		book = objectButton(books, "book", new Rect(1180, 600, 100, 100), InputHighlighterButton.DraggingType.Object);
+		item(book.GetComponent<ReorderableListBoxCollider>(), "page");
+		crawl.bookBar = books.gameObject;
+		crawl.bookButton = book.GetComponent<MyButton>();
+	}
+
+	// The baby taken to the pad; it crawls, falls, is helped up with a drag, reaches the end and is back in bed.
+	void run()
+	{
+		toPad.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Use);
+		Host.frames(40);
+		Assert.Same(crawl.targets[0], room.transform.parent);
+		Assert.True(baby.state.crawlingDown);
+		Host.frames(30);
+		Assert.True(baby.state.crawlingDown);
+		drag(new Vector2(640, 200), new Vector2(640, 400));
+		Host.frames(60);
+		Assert.Same(scene.transform, room.transform.parent);
+	}
+
+	[Fact]
+	public void J39_TheBabyCrawlsFallsIsHelpedUpAndTheRunsCountUpToTheFreeOnes()
+	{
+		enterRoom(true, 12, pad, d => (d["objects"].data as ObjectsData).helpCrawlDone = true);
+		run();
+		Assert.Equal(1, objective.timesInTheDay);
+		Assert.True(book.expanded);
+		back();
+		Host.frames(20);
+		run();
+		Assert.True(objective.done);
+		Assert.Equal(5, coins);
+		toPad.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Use);
+		Host.frames(20);
+		Assert.True(premiumBox.gui.enabled);
+		Assert.Same(scene.transform, room.transform.parent);
+	}
+}

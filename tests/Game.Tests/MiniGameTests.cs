@@ -2,13 +2,14 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Builders;
+using Object = UnityEngine.Object;
 
 // The room's games, each reached by its PlayAnimation, as the room area's tests build the room.
 public abstract class MiniGameTest : RoomTest
 {
-	protected Rect screenRect(Vector3 world, float half = 60)
+	protected Rect screenRect(Vector3 world, float half = 60, Camera camera = null)
 	{
-		Vector2 p = mainCamera.WorldToScreenPoint(world);
+		Vector2 p = (camera ?? mainCamera).WorldToScreenPoint(world);
 		return new Rect(p.x - half, p.y - half, 2 * half, 2 * half);
 	}
 
@@ -16,7 +17,7 @@ public abstract class MiniGameTest : RoomTest
 	{
 		GameObject go = child(parent, name);
 		go.transform.position = position;
-		return go.AddComponent<T>();
+		return typeof(T) == typeof(Transform) ? (T)(Component)go.transform : go.AddComponent<T>();
 	}
 
 	// The camera's way to a game: the PlayAnimation whose end and reverse start the game and end it.
@@ -256,6 +257,110 @@ public class CrawlTests : MiniGameTest
 		toPad.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Use);
 		Host.frames(20);
 		Assert.True(premiumBox.gui.enabled);
+		Assert.Same(scene.transform, room.transform.parent);
+	}
+}
+
+public class CarTests : MiniGameTest
+{
+	CarAction track;
+	ObjectiveCar objective;
+	SlotPositioningGames gameSlot;
+	Rect padRect;
+	Camera padCamera;
+
+	// A pad whose stick the clip tilts from -30 to 30 degrees; its knob stands out towards the pads' camera.
+	CarPad pad(GameObject parent, string name, Vector3 position, CarPad.Orientation orientation)
+	{
+		CarPad p = thing<CarPad>(parent, name, position);
+		p.viewCamera = padCamera;
+		p.orientation = orientation;
+		p.center = child(p.gameObject, "stick").transform;
+		p.dragCollider = thing<BoxCollider>(p.center.gameObject, "knob", position + Vector3.back);
+		p.animationPad = p.gameObject.AddComponent<Animation>();
+		p.animationPad.clip = Host.animationClip(name + " tilt", 1f);
+		p.animationPad.clip.SetCurve("stick", typeof(Transform), orientation == CarPad.Orientation.Vertical ? "localEulerAngles.x" : "localEulerAngles.y", AnimationCurve.Linear(0, 30, 1, -30));
+		p.area = thing<DropAreaRect>(p.gameObject, "pad area", position);
+		((DropAreaRect)p.area).rect = screenRect(position, 100, padCamera);
+		return p;
+	}
+
+	void carTrack(GameObject s)
+	{
+		Host.prefab("coin", c => { c.AddComponent<Coin>(); c.AddComponent<BoxCollider>().isTrigger = true; });
+		Host.prefab("cars/red", c =>
+		{
+			CarInGame car = c.AddComponent<CarInGame>();
+			car.rigidBody = c.AddComponent<Rigidbody>();
+			car.forwardReference = car.wheelReference = car.wheelCenter = car.centerOfMass = car.babyPosition = car.cameraPosition = c.transform;
+			car.wheelRadiusRef = car.carRadiusRef = child(c, "bumper").transform;
+			car.wheelRadiusRef.localPosition = new Vector3(0, 0, 0.5f);
+			car.maxForce = 100;
+		});
+		CameraRotation rotation = cameraRotation();
+		ObjectiveManager manager = objectiveManager(s);
+		objective = objective<ObjectiveCar>(manager, "car", true, 7);
+		objective.numberOfRunsToCompleteObjective = 1;
+		GameObject game = child(s, "car track");
+		PlayAnimation toTrack = way(s, game, rotation);
+		track = game.AddComponent<CarAction>();
+		track.playAnimation = toTrack;
+		track.objective = objective;
+		track.camera = mainCamera;
+		track.child = room.transform;
+		track.backTarget = s.transform;
+		track.startPoint = thing<Transform>(game, "start", new Vector3(0, -20, 0));
+		track.coinPlaces = new[] { thing<Transform>(game, "coin place", new Vector3(0, -20, 3)) };
+		track.coin = Resources.Load<GameObject>("coin");
+		track.totalCoins = 1;
+		track.fadeCamera = game.AddComponent<FullscreenFade>();
+		track.fadeTime = track.initialWait = track.waitAtEnd = track.waitForCoins = 0.1f;
+		GameObject monitor = child(s, "coin monitor");
+		monitor.AddComponent<TMPro.TextMeshProUGUI>();
+		track.coinMonitor = monitor.AddComponent<TextMonitor>();
+		track.coinMonitor.startSize = track.coinMonitor.endSize = 36;
+		padCamera = thing<Camera>(s, "pad camera", new Vector3(0, 0, -5));
+		track.verticalPad = pad(s, "throttle", new Vector3(2, -1, 0), CarPad.Orientation.Vertical);
+		track.horizontalPad = pad(s, "steering", new Vector3(-2, -1, 0), CarPad.Orientation.Horizontal);
+		padRect = ((DropAreaRect)track.verticalPad.area).rect;
+
+		ObjectViewer games = objectButton(child(s, "games bar").AddComponent<BarDragInfo>(), "games", new Rect(14, 200, 100, 100), InputHighlighterButton.DraggingType.SlotAccessories);
+		Car car = item(games.GetComponent<ReorderableListBoxCollider>(), "red car").gameObject.AddComponent<Car>();
+		car.playAnimation = toTrack;
+		car.carAction = track;
+		car.car = "cars/red";
+		gameSlot = thing<SlotPositioningGames>(s, "game slot", Vector3.zero);
+		gameSlot.viewer = games;
+		gameSlot.gameObject.AddComponent<AreaActionDispatcher>();
+	}
+
+	[Fact]
+	public void J40_ThePadDrivesTheCarToItsCoinAndTheRunCounts()
+	{
+		enterRoom(true, 12, carTrack, d => (d["objects"].data as ObjectsData).helpCarDone = true);
+		Assert.Equal(0.5f, track.verticalPad.value);
+		gameSlot.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.SlotAccessories);
+		Host.frames(30);
+		CarInGame car = Object.FindObjectOfType<CarInGame>();
+		Assert.Same(car.transform, mainCamera.transform.parent);
+		Host.frames(10);
+		Assert.Equal(0f, car.transform.position.z, 2);
+
+		Host.touch(0, TouchPhase.Began, padRect.center);
+		Host.frame();
+		foreach (float up in new[] { 15f, 30f, 45f })
+		{
+			Host.touch(0, TouchPhase.Moved, padRect.center + Vector2.up * up);
+			Host.frame();
+		}
+		Host.frames(20);
+		Assert.True(track.verticalPad.value > 0.5f);
+		Assert.True(car.transform.position.z > 1);
+		Host.frames(40);
+		Host.touch(0, TouchPhase.Ended, padRect.center + Vector2.up * 45);
+		Host.frames(40);
+		Assert.Equal(1, objective.timesInTheDay);
+		Assert.Equal(7 + 1, coins);
 		Assert.Same(scene.transform, room.transform.parent);
 	}
 }

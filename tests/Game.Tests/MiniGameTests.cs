@@ -364,3 +364,73 @@ public class CarTests : MiniGameTest
 		Assert.Same(scene.transform, room.transform.parent);
 	}
 }
+
+public class RockingChairTests : MiniGameTest
+{
+	RockingChairAction rocking;
+	SlotPositioningGames gameSlot;
+	Objective objective;
+
+	void chair(GameObject s)
+	{
+		Host.prefab("chairs/wood", c =>
+		{
+			RockingChairInGame chair = c.AddComponent<RockingChairInGame>();
+			chair.babyPosition = child(c, "seat").transform;
+			chair.rockingAnimation = c.AddComponent<Animation>();
+			chair.rockingAnimation.clip = Host.animationClip("rock", 1f);
+			chair.rockingAnimation.clip.SetCurve("seat", typeof(Transform), "localEulerAngles.x", AnimationCurve.Linear(0, -20, 1, 20));
+			chair.coins = new[] { child(c, "coin 1").AddComponent<RockingChairCoin>(), child(c, "coin 2").AddComponent<RockingChairCoin>() };
+			foreach (RockingChairCoin coin in chair.coins) { coin.front = true; coin.coinPosition = 0.8f; }
+		});
+		CameraRotation rotation = cameraRotation();
+		objective = objective<ObjectiveSimple>(objectiveManager(s), "rocking");
+		GameObject game = child(s, "rocking corner");
+		rocking = game.AddComponent<RockingChairAction>();
+		rocking.playAnimation = way(s, game, rotation);
+		rocking.objective = objective;
+		rocking.child = room.transform;
+		rocking.targetPosition = thing<Transform>(game, "chair place", new Vector3(3, 0, 0));
+		rocking.fadeCamera = game.AddComponent<FullscreenFade>();
+		rocking.fadeTime = 0.1f;
+		rocking.coinsStartTime = 0.5f;
+		rocking.coinsWaitTimeMin = rocking.coinsWaitTimeMax = 0.2f;
+		rocking.coinsDurationTimeMin = rocking.coinsDurationTimeMax = 1f;
+		rocking.endAfter = 0.5f;
+		rocking.accelerationLimit = 1;
+		rocking.globalSpeedLimit = 2;
+		GameObject monitor = child(s, "coin monitor");
+		monitor.AddComponent<TMPro.TextMeshProUGUI>();
+		rocking.coinMonitor = monitor.AddComponent<TextMonitor>();
+		rocking.coinMonitor.startSize = rocking.coinMonitor.endSize = 36;
+		rocking.coinSound = game.AddComponent<AudioSource>();
+		ObjectViewer games = objectButton(child(s, "games bar").AddComponent<BarDragInfo>(), "games", new Rect(14, 200, 100, 100), InputHighlighterButton.DraggingType.SlotAccessories);
+		RockingChair wood = item(games.GetComponent<ReorderableListBoxCollider>(), "wooden chair").gameObject.AddComponent<RockingChair>();
+		wood.playAnimation = rocking.playAnimation;
+		wood.rockingChairAction = rocking;
+		wood.rockingChair = "chairs/wood";
+		gameSlot = thing<SlotPositioningGames>(s, "game slot", Vector3.zero);
+		gameSlot.viewer = games;
+		gameSlot.gameObject.AddComponent<AreaActionDispatcher>();
+	}
+
+	[Fact]
+	public void J43_TiltingThePhoneRocksTheChairForItsCoinsAndTheGameEndsByItself()
+	{
+		enterRoom(true, 12, chair);
+		Host.acceleration(new Vector3(0, -1, 0));
+		gameSlot.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.SlotAccessories);
+		Host.frames(25);
+		Assert.True(baby.state.rocking);
+		Host.frames(45);
+		Assert.Equal(0, rocking.coinMonitor.extraPoints);
+		Host.acceleration(new Vector3(-1, -1, 0));
+		Host.frames(30);
+		Assert.Equal(1, rocking.coinMonitor.extraPoints);
+		Assert.True(room.transform.Find("seat") == null);
+		Host.frames(60);
+		Assert.False(baby.state.rocking);
+		Assert.Same(scene.transform, room.transform.parent);
+		Assert.Equal(1, coins);
+	}
+}

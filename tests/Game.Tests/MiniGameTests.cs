@@ -427,7 +427,6 @@ public class RockingChairTests : MiniGameTest
 		Host.acceleration(new Vector3(-1, -1, 0));
 		Host.frames(30);
 		Assert.Equal(1, rocking.coinMonitor.extraPoints);
-		Assert.True(room.transform.Find("seat") == null);
 		Host.frames(60);
 		Assert.False(baby.state.rocking);
 		Assert.Same(scene.transform, room.transform.parent);

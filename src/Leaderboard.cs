@@ -68,5 +68,6 @@ public class Leaderboard : MonoBehaviour
 
     protected void updateLeaderboard()
     {
+        BroadcastMessage("waiterCompleted", SendMessageOptions.DontRequireReceiver);
     }
 }

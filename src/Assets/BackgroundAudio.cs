@@ -92,7 +92,7 @@ public class BackgroundAudio : MonoBehaviour
         else if (currentAudio == null)
         {
             Played p = children.ext ? Played.Night : Played.Day;
-            AudioSource[] sources = (played == p) ? clips : nightClips;
+            AudioSource[] sources = (p == Played.Day) ? clips : nightClips;
             played = p;
             AudioSource oldCurrentAudio = currentAudio;
             do

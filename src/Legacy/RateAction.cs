@@ -16,6 +16,8 @@ public class RateAction : MonoBehaviour {
 	}
 
 	protected void ActionSelected(){
+		if (action == ActionType.Rate)
+			Application.OpenURL(Application.platform == RuntimePlatform.IPhonePlayer ? string.Format(iOSRatingURI, iOSGoldID) : string.Format(androidRatingURI, Application.bundleIdentifier));
 		switch (action) {
 		case ActionType.Rate:
 		case ActionType.DontRate:

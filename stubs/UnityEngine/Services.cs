@@ -55,6 +55,7 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
 		public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
 		public static string version { get { return "1.0"; } }
+		public static string bundleIdentifier { get { return "com.babycare.game"; } }
 		internal static bool quit;
 		// The persistent folder: GAME_PERSISTENT_DATA_PATH when set (tests point it at a temporary folder), else a folder in the home.
 		public static string persistentDataPath

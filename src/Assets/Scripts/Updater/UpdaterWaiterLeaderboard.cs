@@ -22,6 +22,7 @@ public class UpdaterWaiterLeaderboard : UpdaterWaiter {
 	protected override IEnumerator doWaiter () {
 		StopAllCoroutines ();
 		CancelInvoke ();
+		InvokeRepeating ("doUpdate", updateTime, updateTime);
 		foreach (SyncronizeTextWithLeaderboard s in GetComponentsInChildren <SyncronizeTextWithLeaderboard>(true)) {
 			s.updating ();
 		}

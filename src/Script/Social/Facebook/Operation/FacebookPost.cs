@@ -31,6 +31,7 @@ internal class FacebookPost : FacebookReadOperation
 		isDoingOperation = true;
 		if(!isAuthorized())
 		{
+			isDoingOperation = false;
 			if(_result != null)
 			{
 				_result(false);

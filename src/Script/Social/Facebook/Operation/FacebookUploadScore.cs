@@ -29,6 +29,7 @@ internal class FacebookUploadScore : FacebookWriteOperation
 		isDoingOperation = true;
 		if(!isAuthorized())
 		{
+			isDoingOperation = false;
 			Debug.Log("FB: Score unauthorized");
 			Social.instance.setupScoreCallback(false);
 			return;

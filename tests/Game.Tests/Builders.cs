@@ -36,6 +36,19 @@ public static class Builders
 		return input;
 	}
 
+	// A message box, hidden until shown, that a tap anywhere closes while it shows.
+	public static TextBoxShower box(GameObject parent, string name)
+	{
+		TextBoxShower box = child(parent, name).AddComponent<TextBoxShower>();
+		box.gui = box.gameObject.AddComponent<GUITexture>();
+		box.text = box.gameObject.AddComponent<MeshRenderer>();
+		box.gameObject.AddComponent<TouchGesture>();
+		box.input = box.GetComponent<InputObject>();
+		box.input.priority = 10;
+		box.input.enabled = box.gui.enabled = box.text.enabled = false;
+		return box;
+	}
+
 	public static void tap(Vector2 position)
 	{
 		Host.touch(0, TouchPhase.Began, position);

@@ -36,13 +36,7 @@ public class DialogTests : GameTest
 		startGame("room", s =>
 		{
 			stack = s.GetComponent<InputStack>();
-			box = child(s, "box").AddComponent<TextBoxShower>();
-			box.gui = box.gameObject.AddComponent<GUITexture>();
-			box.text = box.gameObject.AddComponent<MeshRenderer>();
-			box.gameObject.AddComponent<TouchGesture>();
-			box.input = box.GetComponent<InputObject>();
-			box.input.priority = 10;
-			box.input.enabled = box.gui.enabled = box.text.enabled = false;
+			box = Builders.box(s, "box");
 			textButton(s, "info", new Rect(0, 0, 100, 100), true).AddComponent<ShowBoxAction>().box = box;
 			textButton(s, "locked", new Rect(200, 0, 100, 100), false).AddComponent<ShowBoxAction>().box = box;
 			first = dialog(s, "first");

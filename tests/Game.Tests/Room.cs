@@ -228,7 +228,16 @@ public abstract class RoomTest : GameTest
 	// The viewer opened with a tap on its button, swiped left until it shows that item, and closed on it.
 	protected void choose(ObjectViewer viewer, string item)
 	{
-		tap(viewer.GetComponent<MyButton>().position);
+		browse(viewer, item);
+		tap(new Vector2(300, 600));
+		Host.frames(20);
+	}
+
+	// The viewer opened with a tap on its button, unless it is open, and swiped left until it shows that item.
+	protected void browse(ObjectViewer viewer, string item)
+	{
+		if (!viewer.expanded)
+			tap(viewer.GetComponent<MyButton>().position);
 		Host.frames(20);
 		for (int i = 0; viewer.objectsToExpand.list[viewer.centralObject].name != item && i < viewer.objectsToExpand.list.Count; i++)
 		{
@@ -242,8 +251,6 @@ public abstract class RoomTest : GameTest
 			Host.touch(0, TouchPhase.Ended, new Vector2(300, 300));
 			Host.frames(45);
 		}
-		tap(new Vector2(300, 600));
-		Host.frames(20);
 	}
 
 	// A slot of the room for objects of these properties, with the hand's area over what it holds.

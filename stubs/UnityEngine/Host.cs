@@ -87,6 +87,9 @@ namespace UnityEngine
 			finally { World.buildingAsset = false; }
 		}
 
+		// The coroutines this behaviour still runs, as the editor's debugger lists them.
+		public static int coroutines(MonoBehaviour owner) { return World.coroutines.Count(c => c.owner == owner && !c.done); }
+
 		public static AnimationClip animationClip(string name, float length) { return new AnimationClip { name = name, m_length = length }; }
 		public static AudioClip audioClip(string name, float length) { return new AudioClip { name = name, m_length = length }; }
 

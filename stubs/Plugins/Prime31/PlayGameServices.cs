@@ -1,5 +1,6 @@
 // Stand-in for Prime31's Play Game Services, a sign-in and leaderboard server: not signed in until a test's own
-// call (PlayGameServices.testSignIn) signs in; the leaderboards keep the scores submitted to them.
+// call (PlayGameServices.testSignIn) signs in; the leaderboards keep the scores submitted to them, and the other
+// players' scores a test's own call (PlayGameServices.testScore) adds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,15 +59,18 @@ namespace Prime31
 		public static bool isSignedIn() { return player != null; }
 		public static void signOut() { player = null; }
 
+		// Only a test calls this: a player's best score, sent from their own device.
+		public static void testScore(string leaderboardId, string playerId, string displayName, long score)
+		{
+			Dictionary<string, KeyValuePair<string, long>> board;
+			if (!boards.TryGetValue(leaderboardId, out board)) boards[leaderboardId] = board = new Dictionary<string, KeyValuePair<string, long>>();
+			KeyValuePair<string, long> old;
+			if (!board.TryGetValue(playerId, out old) || old.Value < score) board[playerId] = new KeyValuePair<string, long>(displayName, score);
+		}
+
 		public static void submitScore(string leaderboardId, long score)
 		{
-			if (player != null)
-			{
-				Dictionary<string, KeyValuePair<string, long>> board;
-				if (!boards.TryGetValue(leaderboardId, out board)) boards[leaderboardId] = board = new Dictionary<string, KeyValuePair<string, long>>();
-				KeyValuePair<string, long> old;
-				if (!board.TryGetValue(player, out old) || old.Value < score) board[player] = new KeyValuePair<string, long>(name, score);
-			}
+			if (player != null) testScore(leaderboardId, player, name, score);
 			GPGManager.submitted(leaderboardId, player == null ? notSignedIn : null);
 		}
 

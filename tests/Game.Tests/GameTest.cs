@@ -6,8 +6,8 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts from an empty world, unpaid, logged out of Facebook and Play Games, with its own persistent
-// folder, and reads what the game logs.
+// Each test starts from an empty world, unpaid, logged out of Facebook and Play Games, with no notification
+// scheduled, with its own persistent folder, and reads what the game logs.
 public abstract class GameTest : IDisposable
 {
 	protected readonly StringWriter log = new StringWriter();
@@ -21,6 +21,8 @@ public abstract class GameTest : IDisposable
 		Prime31.PlayGameServices.testSignIn(null, null);
 		Prime31.PlayGameServices.signOut();
 		Facebook.Unity.FB.LogOut();
+		UTNotifications.Manager.Instance.CancelAllNotifications();
+		UTNotifications.Manager.Instance.SetNotificationsEnabled(true);
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", folder);
 		Environment.SetEnvironmentVariable("GAME_CLOUD_SAVE_PATH", Path.Combine(folder, "cloud"));
 		Console.SetOut(log);

@@ -13,7 +13,7 @@ public class ShopTests : MiniGameTest
 	PlayAnimation toShop;
 	TextBoxShower refused;
 
-	static void shopPrefab()
+	internal static void shopPrefab()
 	{
 		Host.prefab("shop", go =>
 		{
@@ -25,6 +25,21 @@ public class ShopTests : MiniGameTest
 				entry.androidId = "com.babycare." + id;
 			}
 		});
+	}
+
+	// The restore purchases option, tapped in the top left corner, with its box for a failed restore.
+	internal static ChangeOptions restoreButton(GameObject s)
+	{
+		shopPrefab();
+		GameObject button = child(s, "restore");
+		button.AddComponent<SimpleButton>();
+		button.AddComponent<TouchGesture>().area = button.AddComponent<DropAreaRect>();
+		button.GetComponent<DropAreaRect>().rect = new Rect(0, 0, 200, 100);
+		ChangeOptions restore = button.AddComponent<ChangeOptions>();
+		restore.scene = s.GetComponent<SwapScene>();
+		restore.restorePurchases = true;
+		restore.retrieveBox = box(s, "failed");
+		return restore;
 	}
 
 	void shop(GameObject s)
@@ -102,23 +117,11 @@ public class ShopTests : MiniGameTest
 	public void J46_RestoreBringsBackAPaidPremiumOnANewInstallAndNothingUnpaid()
 	{
 		ChangeOptions restore = null;
-		TextBoxShower failed = null;
-		shopPrefab();
 		IAP.testRecordPurchase("com.babycare.premium");
-		startGame("options", s =>
-		{
-			GameObject button = child(s, "restore");
-			button.AddComponent<SimpleButton>();
-			button.AddComponent<TouchGesture>().area = button.AddComponent<DropAreaRect>();
-			button.GetComponent<DropAreaRect>().rect = new Rect(0, 0, 200, 100);
-			restore = button.AddComponent<ChangeOptions>();
-			restore.scene = s.GetComponent<SwapScene>();
-			restore.restorePurchases = true;
-			restore.retrieveBox = failed = box(s, "failed");
-		});
+		startGame("options", s => restore = restoreButton(s));
 		tap(new Vector2(100, 50));
 		Host.frames(5);
-		Assert.False(failed.gui.enabled);
+		Assert.False(restore.retrieveBox.gui.enabled);
 		ObjectsData objects = restore.scene.data["objects"].data as ObjectsData;
 		Assert.True(objects.premium);
 		Assert.Equal(new[] { "premium" }, objects.buyed.Keys);

@@ -87,6 +87,9 @@ namespace UnityEngine
 			finally { World.buildingAsset = false; }
 		}
 
+		// Whether the game has quit (Application.Quit).
+		public static bool quitted { get { return Application.quit; } }
+
 		// The coroutines this behaviour still runs, as the editor's debugger lists them.
 		public static int coroutines(MonoBehaviour owner) { return World.coroutines.Count(c => c.owner == owner && !c.done); }
 

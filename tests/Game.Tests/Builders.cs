@@ -49,6 +49,21 @@ public static class Builders
 		return box;
 	}
 
+	// A box of five characters that a tap opens for typing, at this height in the form, seen by this camera.
+	public static TextBox textBox(GameObject form, string name, float y, Camera camera)
+	{
+		GameObject go = child(form, name);
+		go.transform.position = new Vector3(0, y, 0);
+		go.AddComponent<RectTransform>().sizeDelta = new Vector2(4, 1);
+		go.AddComponent<TextMesh>();
+		TextBox box = go.AddComponent<TextBox>();
+		box.referenceCamera = camera;
+		box.referenceTransform = form.transform;
+		box.charMax = 5;
+		box.GetComponent<TouchGesture>().area = box.GetComponent<DropAreaRect>();
+		return box;
+	}
+
 	public static void tap(Vector2 position)
 	{
 		Host.touch(0, TouchPhase.Began, position);

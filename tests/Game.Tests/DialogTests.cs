@@ -68,20 +68,6 @@ public class DialogTests : GameTest
 
 public class TextEntryTests : GameTest
 {
-	static TextBox textBox(GameObject form, string name, float y, Camera camera)
-	{
-		GameObject go = child(form, name);
-		go.transform.position = new Vector3(0, y, 0);
-		go.AddComponent<RectTransform>().sizeDelta = new Vector2(4, 1);
-		go.AddComponent<TextMesh>();
-		TextBox box = go.AddComponent<TextBox>();
-		box.referenceCamera = camera;
-		box.referenceTransform = form.transform;
-		box.charMax = 5;
-		box.GetComponent<TouchGesture>().area = box.GetComponent<DropAreaRect>();
-		return box;
-	}
-
 	[Fact]
 	public void J19_NamesTypedIntoTheBoxesTurnOnOkWhenAllAreFilled()
 	{

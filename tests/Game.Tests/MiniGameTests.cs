@@ -433,3 +433,128 @@ public class RockingChairTests : MiniGameTest
 		Assert.Equal(1, coins);
 	}
 }
+
+public class WalkerTests : MiniGameTest
+{
+	WalkerAction walk;
+	ObjectiveWalker objective;
+	SlotPositioningGames gameSlot;
+	Transform track;
+
+	void walkerTrack(GameObject s)
+	{
+		Host.prefab("coin", c => { c.AddComponent<Coin>(); c.AddComponent<BoxCollider>().isTrigger = true; });
+		Host.prefab("obstacles/box", o =>
+		{
+			o.AddComponent<BoxCollider>();
+			o.AddComponent<DraggableObject>();
+			o.AddComponent<DragGesture>().area = o.AddComponent<DropAreaCollider>();
+		});
+		Host.prefab("walkers/blue", w =>
+		{
+			w.AddComponent<BoxCollider>().isTrigger = true;
+			w.AddComponent<AudioSource>();
+			WalkerInGame walker = w.AddComponent<WalkerInGame>();
+			walker.enabled = false;
+			walker.coinSound = walker.hitSound = w.GetComponent<AudioSource>();
+			walker.babyPosition = child(w, "seat").transform;
+			walker.baseElement = child(w, "frame").transform;
+			walker.normalSpeed = walker.higherSpeed = 0.2f;
+			walker.acceleration = 1;
+			walker.numOfRandomSpeedUps = 0;
+			walker.firstWaitOnHit = walker.secondWaitOnHit = walker.backOnHitTime = 0.2f;
+			walker.backVector = new Vector3(0, 0, -0.2f);
+			walker.cameraAnimationLength = walker.cameraEndTime = 0.2f;
+			walker.cameraPosition = child(w, "eyes").transform;
+			walker.cameraPosition.localPosition = new Vector3(0, 4, -4);
+			walker.cameraPosition.localRotation = Quaternion.Euler(35, 0, 0);
+			walker.fixRotation = walker.cameraPosition.gameObject.AddComponent<FixRotation>();
+			walker.fixRotation.tracked = w.transform;
+			walker.cameraEnd = walker.cameraPosition;
+		});
+		ObjectiveManager manager = objectiveManager(s);
+		objective = objective<ObjectiveWalker>(manager, "walker", true, 5);
+		objective.numberOfRunsToCompleteObjective = 1;
+		GameObject game = child(s, "walker track");
+		game.transform.position = new Vector3(0, -20, 0);
+		PlayAnimation toTrack = way(s, game, cameraRotation());
+		walk = game.AddComponent<WalkerAction>();
+		walk.playAnimation = toTrack;
+		walk.objective = objective;
+		walk.camera = mainCamera;
+		walk.child = room.transform;
+		walk.backTarget = s.transform;
+		walk.targets = new[] { s.transform };
+		walk.fadeCamera = game.AddComponent<FullscreenFade>();
+		walk.fadeTime = walk.initialWait = walk.waitAtEnd = walk.waitEnding = 0.1f;
+		walk.objectsDataString = "objects";
+		walk.helpAction = game.AddComponent<HelpAction>();
+		walk.slides = game.AddComponent<HelpSlides>();
+		// The path's clip carries the walker 20 units along the track.
+		track = child(game, "path 1").transform;
+		walk.paths = new[] { track };
+		walk.path = game.AddComponent<Animation>();
+		walk.path.clip = Host.animationClip("path 1", 1f);
+		walk.path.clip.SetCurve("path 1", typeof(Transform), "localPosition.z", AnimationCurve.Linear(0, 0, 1, 20));
+		walk.path.AddClip(walk.path.clip, walk.path.clip.name);
+		walk.coinsForPaths = new[] { child(game, "coins 1").transform };
+		thing<Transform>(walk.coinsForPaths[0].gameObject, "coin at 4", game.transform.position + new Vector3(0, 0, 4));
+		thing<Transform>(walk.coinsForPaths[0].gameObject, "coin at 14", game.transform.position + new Vector3(0, 0, 14));
+		walk.coin = Resources.Load<GameObject>("coin");
+		walk.obstaclesForPaths = new[] { child(game, "obstacles 1").transform };
+		thing<Transform>(walk.obstaclesForPaths[0].gameObject, "on the path", game.transform.position + new Vector3(0, 0, 8));
+		thing<Transform>(walk.obstaclesForPaths[0].gameObject, "aside", game.transform.position + new Vector3(4, 0, 11));
+		walk.obstacles = new[] { "obstacles/box" };
+		walk.obstacleNumbers = new[] { 2 };
+		walk.draggableObjectManager = child(game, "floor").AddComponent<DraggableObjectManager>();
+		walk.draggableObjectManager.boxCollider = walk.draggableObjectManager.gameObject.AddComponent<BoxCollider>();
+		walk.draggableObjectManager.boxCollider.size = new Vector3(20, 0.01f, 60);
+		GameObject monitor = child(s, "coin monitor");
+		monitor.AddComponent<TMPro.TextMeshProUGUI>();
+		walk.coinMonitor = monitor.AddComponent<TextMonitor>();
+		walk.coinMonitor.startSize = walk.coinMonitor.endSize = 36;
+		BarDragInfo books = child(s, "book bar").AddComponent<BarDragInfo>();
+		walk.book = objectButton(books, "book", new Rect(1180, 600, 100, 100), InputHighlighterButton.DraggingType.Object);
+		item(walk.book.GetComponent<ReorderableListBoxCollider>(), "page");
+		walk.bookBar = books.gameObject;
+		walk.bookButton = walk.book.GetComponent<MyButton>();
+
+		ObjectViewer games = objectButton(child(s, "games bar").AddComponent<BarDragInfo>(), "games", new Rect(14, 200, 100, 100), InputHighlighterButton.DraggingType.SlotAccessories);
+		Walker walker = item(games.GetComponent<ReorderableListBoxCollider>(), "blue walker").gameObject.AddComponent<Walker>();
+		walker.playAnimation = toTrack;
+		walker.walkerAction = walk;
+		walker.walker = "walkers/blue";
+		gameSlot = thing<SlotPositioningGames>(s, "game slot", Vector3.zero);
+		gameSlot.viewer = games;
+		gameSlot.gameObject.AddComponent<AreaActionDispatcher>();
+	}
+
+	Vector2 onScreen(Vector3 world) { return mainCamera.WorldToScreenPoint(world); }
+
+	[Fact]
+	public void J42_AnObstacleStopsTheWalkerUntilItIsDraggedAsideThenItReachesTheEndWithItsCoins()
+	{
+		enterRoom(true, 12, walkerTrack);
+		gameSlot.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.SlotAccessories);
+		Host.frames(30);
+		WalkerInGame walker = Object.FindObjectOfType<WalkerInGame>();
+		Assert.Same(walker.babyPosition, room.transform.parent);
+		Host.frames(60);
+		DraggableObject blocking = walk.draggableObjectManager.objects.OrderBy(o => o.transform.position.x).First();
+		float stopped = track.localPosition.z;
+		Assert.InRange(stopped, 5, 8);
+		Host.frames(30);
+		Assert.Equal(stopped, track.localPosition.z);
+
+		Vector3 from = blocking.transform.position;
+		drag(onScreen(from), onScreen(walker.transform.position));
+		Assert.Equal(from, blocking.transform.position);
+		drag(onScreen(from), onScreen(from + new Vector3(-4, 0, 0)));
+		Assert.True(blocking.transform.position.x < -2);
+		Host.frames(150);
+		Assert.Equal(1, objective.timesInTheDay);
+		Assert.Equal(5 + 1, coins);
+		Assert.Same(scene.transform, room.transform.parent);
+		Assert.True(walk.book.expanded);
+	}
+}

@@ -173,11 +173,13 @@ namespace UnityEngine
 			return true;
 		}
 		public AnimationState PlayQueued(string name, QueueMode mode) { return CrossFadeQueued(name, 0f, mode, PlayMode.StopSameLayer); }
+		// As in the engine, each queued play is a fresh copy of the state at the normal speed: a speed set on the
+		// copy handed out before does not carry over.
 		public AnimationState CrossFadeQueued(string name, float fadeLength, QueueMode mode, PlayMode playMode)
 		{
 			AnimationState s = this[name];
 			if (s == null) return null;
-			if (mode == QueueMode.PlayNow || !isPlaying) { s.time = 0; play(name, playMode); }
+			if (mode == QueueMode.PlayNow || !isPlaying) { s.time = 0; s.speed = 1f; play(name, playMode); }
 			else queue.Add(s);
 			return s;
 		}

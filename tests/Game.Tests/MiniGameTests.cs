@@ -32,6 +32,19 @@ public abstract class MiniGameTest : RoomTest
 		return play;
 	}
 
+	// The camera's way to a game the hand (Use) is dropped on.
+	protected PlayAnimationUse useWay(GameObject game, CameraRotation rotation)
+	{
+		PlayAnimationUse play = game.AddComponent<PlayAnimationUse>();
+		game.AddComponent<AreaActionDispatcher>();
+		play.objectToAnimate = mainCamera.GetComponent<Animation>() ?? mainCamera.gameObject.AddComponent<Animation>();
+		play.animationClip = Host.animationClip("to " + game.name, 0.3f);
+		play.objectToAnimate.AddClip(play.animationClip, play.animationClip.name);
+		play.cameraRotation = rotation;
+		play.guiInfo = info;
+		return play;
+	}
+
 	protected static void drag(Vector2 from, params Vector2[] path)
 	{
 		Host.touch(0, TouchPhase.Began, from);
@@ -185,13 +198,7 @@ public class CrawlTests : MiniGameTest
 		ObjectiveManager manager = objectiveManager(s);
 		objective = objective<ObjectiveCrawling>(manager, "crawling", true, 5);
 		GameObject game = child(s, "crawl pad");
-		toPad = game.AddComponent<PlayAnimationUse>();
-		toPad.gameObject.AddComponent<AreaActionDispatcher>();
-		toPad.objectToAnimate = mainCamera.gameObject.AddComponent<Animation>();
-		toPad.animationClip = Host.animationClip("to pad", 0.3f);
-		toPad.objectToAnimate.AddClip(toPad.animationClip, toPad.animationClip.name);
-		toPad.cameraRotation = rotation;
-		toPad.guiInfo = info;
+		toPad = useWay(game, rotation);
 		toPad.objectiveCrawling = objective;
 		premiumBox = toPad.box = child(s, "premium box").AddComponent<TextBoxShower>();
 		premiumBox.gui = premiumBox.gameObject.AddComponent<GUITexture>();
@@ -556,5 +563,98 @@ public class WalkerTests : MiniGameTest
 		Assert.Equal(5 + 1, coins);
 		Assert.Same(scene.transform, room.transform.parent);
 		Assert.True(walk.book.expanded);
+	}
+}
+
+public class CarpetTests : MiniGameTest
+{
+	CarpetAction carpet;
+	PlayAnimationUse toCarpet;
+	ObjectViewer toys;
+	SlotPositioning[] places = new SlotPositioning[2];
+
+	void carpetCorner(GameObject s)
+	{
+		ObjectiveManager manager = objectiveManager(s);
+		GameObject game = child(s, "carpet");
+		toCarpet = useWay(game, cameraRotation());
+		carpet = game.AddComponent<CarpetAction>();
+		carpet.playAnimation = toCarpet;
+		carpet.child = room.transform;
+		carpet.backTarget = s.transform;
+		carpet.target = carpet.centralTarget = thing<Transform>(game, "middle", new Vector3(0, -1.5f, 0));
+		carpet.fadeCamera = game.AddComponent<FullscreenFade>();
+		carpet.fadeTime = carpet.waitAtEnd = carpet.waitForWalking = carpet.waitForDrags = 0.1f;
+		carpet.helpAction = game.AddComponent<HelpAction>();
+		carpet.slides = game.AddComponent<HelpSlides>();
+		carpet.objectsDataString = "objects";
+		GameObject monitor = child(s, "coin monitor");
+		monitor.AddComponent<TMPro.TextMeshProUGUI>();
+		carpet.coinMonitor = monitor.AddComponent<TextMonitor>();
+		carpet.coinMonitor.startSize = carpet.coinMonitor.endSize = 36;
+
+		BarDragInfo bar = child(s, "toy bar").AddComponent<BarDragInfo>();
+		toys = objectButton(bar, "toys", new Rect(14, 400, 100, 100), InputHighlighterButton.DraggingType.SlotRoom, SlotObject.Property.Pavimento);
+		room.gamesObjects = toys.GetComponent<ReorderableListBoxCollider>();
+		carpet.exclusiveShower = toys;
+		carpet.showerBar = bar;
+		carpet.objectsReference = toys.transform;
+		carpet.inputs = toys.GetComponents<InputObject>();
+		GameObject areas = child(s, "carpet places");
+		bar.dropArea = areas.AddComponent<DropAreaCollection>();
+		areas.AddComponent<ObjectOwnerCollection>().collection = toys.gameObject.AddComponent<ObjectCollection>();
+		carpet.games = places;
+		carpet.showCoins = new Objective[2];
+		carpet.coins = new GameObject[2];
+		string[] names = { "ball", "drum", "kite" };
+		for (int i = 0; i < names.Length; i++)
+		{
+			Host.prefab(names[i], t => t.AddComponent<BoxCollider>());
+			ObjectViewerInfo info = item(toys.GetComponent<ReorderableListBoxCollider>(), names[i]);
+			info.worksWithExclusiveMode = true;
+			CarpetObject toy = info.gameObject.AddComponent<CarpetObject>();
+			toy.info = info;
+			toy.distanceRatio = 0.6f;
+			toy.animationTimes = 1;
+			toy.animationCorrection = 0;
+			Vector3 where = new Vector3(i == 0 ? -1.5f : 2.5f, -1.5f, 0);
+			toy.parentBabyTarget = toy.defaultBabyTarget = thing<Transform>(game, names[i] + " play", where + Vector3.back);
+			toy.referenceCoin = child(game, names[i] + " coin").AddComponent<CollectCoin>();
+			toy.referenceCoin.defaultCoins = carpet.coinMonitor;
+			toy.referenceCoin.defaultPoints = child(s, names[i] + " points").AddComponent<TextMonitor>();
+			if (i == 2)
+				continue;
+			places[i] = slot(areas, names[i] + " place", where, toys, SlotObject.Property.Pavimento);
+			places[i].extraReceivers = new[] { game };
+			toy.gameTarget = places[i].transform;
+			carpet.coins[i] = toy.referenceCoin.gameObject;
+			carpet.showCoins[i] = toy.referenceCoin.setupObjective = objective<ObjectiveSimple>(manager, names[i] + " on the carpet");
+		}
+	}
+
+	[Fact]
+	public void J41_ToysDroppedOnTheCarpetAreWalkedToAndPlayedWithThenTheBabyGoesBack()
+	{
+		enterRoom(true, 12, carpetCorner, d =>
+		{
+			(d["objects"].data as ObjectsData).owned["ball"] = 1;
+			(d["objects"].data as ObjectsData).owned["drum"] = 1;
+			(d["objects"].data as ObjectsData).helpCarpetDone = true;
+		});
+		toCarpet.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Use);
+		Host.frames(30);
+		Assert.Same(carpet.target, room.transform.parent);
+		foreach (SlotPositioning place in places)
+		{
+			choose(toys, place.name.Split(' ')[0]);
+			Vector2 end = mainCamera.WorldToScreenPoint(place.transform.position);
+			drag(new Vector2(64, 450), end);
+		}
+		bool walked = false;
+		for (int i = 0; i < 600; i++, Host.frame())
+			walked |= baby.state.walking;
+		Assert.True(walked);
+		Assert.Equal(2, coins);
+		Assert.Same(scene.transform, room.transform.parent);
 	}
 }

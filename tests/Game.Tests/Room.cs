@@ -24,7 +24,7 @@ public abstract class RoomTest : GameTest
 	protected Animation body { get { return child.animationBaby; } }
 	protected Data data { get { return MySceneManager.getCurrent().data; } }
 
-	protected static readonly string[] clips = { "idle1", "idle2", "cry", "sleep", "touched", "crawl" };
+	protected static readonly string[] clips = { "idle1", "idle2", "cry", "sleep", "touched", "crawl", "walk" };
 
 	static T part<T>(GameObject parent, string name) where T : Component { return child(parent, name).AddComponent<T>(); }
 
@@ -77,6 +77,14 @@ public abstract class RoomTest : GameTest
 			GameObject bodyObject = child(b, "body");
 			character.animationBaby = model(bodyObject, clips);
 			character.animationBaby.AddClip(Host.animationClip("belly", 1f), "belly");
+			// Walking: each step of the clip carries the hips half a unit ahead, and the walk cycle moves the body on.
+			SimpleWalkCycle walkCycle = b.AddComponent<SimpleWalkCycle>();
+			walkCycle.child = b;
+			walkCycle.animation = character.animationBaby;
+			walkCycle.baseJoint = bodyObject.transform;
+			walkCycle.mainJoint = child(bodyObject, "hips").transform;
+			walkCycle.dynamicCollider = child(b, "walk collider");
+			character.animationBaby["walk"].clip.SetCurve("hips", typeof(Transform), "localPosition.z", AnimationCurve.Linear(0, 0, 1, 0.5f));
 			bodyObject.AddComponent<RouteStopAnimation>().character = character;
 			part<BabyRig>(bodyObject, "rig");
 			bodyObject.AddComponent<SphereCollider>();
@@ -115,7 +123,12 @@ public abstract class RoomTest : GameTest
 			state.startDay = 7 * 3600;
 			state.stopDay = 20 * 3600;
 			GameObject animations = child(b, "animations");
-			CharacterComplexAnimationSelect crying = animations.AddComponent<CharacterComplexAnimationSelect>();
+			CharacterComplexAnimationSelect walking = animations.AddComponent<CharacterComplexAnimationSelect>();
+			walking.playFirst = condition(animations, "walking", c => c.walking = AnimationBoolean.BooleanValue.True);
+			walking.firstAnimationString = "walk";
+			walking.loop = true;
+			CharacterComplexAnimationSelect crying = part<CharacterComplexAnimationSelect>(animations, "not walking");
+			walking.secondAnimation = crying;
 			crying.playFirst = condition(animations, "crying", c => c.crying = AnimationBoolean.BooleanValue.True);
 			crying.firstAnimationString = "cry";
 			crying.loop = true;
@@ -138,7 +151,7 @@ public abstract class RoomTest : GameTest
 			idle.animationStrings = new[] { "idle1", "idle2" };
 			idle.changeFactor = 1;
 			idle.loop = true;
-			state.baseAnimation = crying;
+			state.baseAnimation = walking;
 
 			CharacterGenerateChild generated = modifier<CharacterGenerateChild>(b);
 			generated.priority = 2;

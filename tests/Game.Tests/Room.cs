@@ -109,6 +109,11 @@ public abstract class RoomTest : GameTest
 			diaper.AddComponent<DiaperCheck>();
 			diaper.AddComponent<AreaActionDispatcher>();
 			diaper.AddComponent<Reference>().reference = 11;
+			// The mouth, where the pacifier goes (Reference 3).
+			GameObject mouth = child(b, "mouth");
+			mouth.AddComponent<Reference>().reference = 3;
+			mouth.AddComponent<BoxCollider>();
+			mouth.AddComponent<SlotPositioning>();
 			GameObject bottle = child(b, "bottle");
 			bottle.AddComponent<MilkReference>();
 			bottle.AddComponent<Animation>().AddClip(Host.animationClip("Take 001", 1f), "Take 001");
@@ -387,6 +392,7 @@ public abstract class RoomTest : GameTest
 		manager.baby = room.transform;
 		manager.generateChildren = room;
 		manager.secondsBeforeShowing = 0.5f;
+		scene.objectiveManager = manager;
 		return manager;
 	}
 

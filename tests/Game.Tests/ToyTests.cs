@@ -7,7 +7,9 @@ public class ToyTests : MiniGameTest
 {
 	ObjectViewer games;
 	SlotPositioningGames gameSlot;
-	Objective cryPacifier, cryRattle;
+	Objective cryPacifier, cryRattle, cryHouse, ducks;
+	ObjectViewer home;
+	SlotPositioning[] shelves = new SlotPositioning[2], bath = new SlotPositioning[2];
 
 	void toys(GameObject s)
 	{
@@ -32,6 +34,40 @@ public class ToyTests : MiniGameTest
 		rattle.maximumTime = 3;
 		rattle.objective = cryRattle;
 		item(list, "rattle").gameObject.AddComponent<SonaglioGame>().sonaglio = rattle;
+		cryHouse = objective<ObjectiveSimple>(manager, "cryHouse");
+		ducks = objective<ObjectiveSimple>(manager, "ducks");
+		mainCamera.gameObject.AddComponent<BackgroundAudio>().wait = 1000;
+		Host.prefab("duck", d =>
+		{
+			d.AddComponent<Paperella>();
+			d.AddComponent<AudioSource>().clip = Host.audioClip("quack", 0.5f);
+			d.AddComponent<BoxCollider>();
+			d.AddComponent<TouchGesture>().area = d.AddComponent<DropAreaCollider>();
+		});
+		Paperelle duck = item(list, "duck").gameObject.AddComponent<Paperelle>();
+		duck.GetComponent<ObjectViewerInfo>().maximumObjects = 3;
+		duck.objective = ducks;
+		home = objectButton(child(s, "home bar").AddComponent<BarDragInfo>(), "home", new Rect(14, 400, 100, 100), InputHighlighterButton.DraggingType.SlotRoom, SlotObject.Property.Scaffale);
+		room.homeObjects = home.GetComponent<ReorderableListBoxCollider>();
+		Host.prefab("music box", m =>
+		{
+			m.AddComponent<CarillonAnimator>().target = child(m, "dancer").transform;
+			m.GetComponent<CarillonAnimator>().preTime = m.GetComponent<CarillonAnimator>().postTime = 0.1f;
+			m.GetComponent<CarillonAnimator>().duration = 1;
+			m.GetComponent<CarillonAnimator>().acceleration = 30;
+			m.AddComponent<AudioSource>().clip = Host.audioClip("lullaby", 1);
+			m.AddComponent<BoxCollider>();
+			m.AddComponent<TouchGesture>().area = m.AddComponent<DropAreaCollider>();
+		});
+		item(room.homeObjects, "music box");
+		GameObject places = child(s, "places");
+		places.AddComponent<ObjectOwnerCollection>().collection = home.gameObject.AddComponent<ObjectCollection>();
+		for (int i = 0; i < 2; i++)
+		{
+			shelves[i] = slot(places, "shelf " + i, new Vector3(-2 + 4 * i, 1.5f, 0), home, SlotObject.Property.Scaffale);
+			bath[i] = slot(places, "bath " + i, new Vector3(-1 + 2 * i, -2, 0), games, SlotObject.Property.Pavimento);
+		}
+		duck.slots = bath;
 		gameSlot = thing<SlotPositioningGames>(s, "game slot", Vector3.zero);
 		gameSlot.viewer = games;
 		gameSlot.gameObject.AddComponent<AreaActionDispatcher>();
@@ -41,8 +77,8 @@ public class ToyTests : MiniGameTest
 	{
 		enterRoom(true, 12, toys, d =>
 		{
-			foreach (string toy in new[] { "pacifier", "rattle" })
-				(d["objects"].data as ObjectsData).owned[toy] = 1;
+			foreach (string toy in new[] { "pacifier", "rattle", "duck", "music box" })
+				(d["objects"].data as ObjectsData).owned[toy] = toy == "duck" ? 3 : 1;
 		});
 	}
 
@@ -88,5 +124,30 @@ public class ToyTests : MiniGameTest
 		Assert.True(cryRattle.done);
 		Host.frames(30);
 		Assert.False(baby.state.crying);
+	}
+
+	Vector2 onScreen(Transform t) { return mainCamera.WorldToScreenPoint(t.position); }
+
+	[Fact]
+	public void J45_TheMusicBoxPlaysOnATapAndTwoDucksFitTheBathNotAThird()
+	{
+		enter();
+		choose(home, "music box");
+		shelves[0].GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.SlotRoom);
+		Transform box = shelves[0].transform.Find("music box(Clone)");
+		Quaternion still = box.Find("dancer").localRotation;
+		tap(onScreen(box));
+		Host.frames(20);
+		Assert.True(cryHouse.done);
+		Assert.True(box.GetComponent<AudioSource>().isPlaying);
+		Assert.NotEqual(still, box.Find("dancer").localRotation);
+
+		for (int i = 0; i < 3; i++)
+			give("duck");
+		Assert.All(bath, b => Assert.NotNull(b.transform.Find("duck(Clone)")));
+		Assert.Equal(2, Object.FindObjectsOfType<Paperella>().Length);
+		tap(onScreen(bath[1].transform));
+		Assert.True(ducks.done);
+		Assert.True(bath[1].GetComponentInChildren<AudioSource>().isPlaying);
 	}
 }

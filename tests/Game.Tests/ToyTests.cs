@@ -2,7 +2,8 @@ using UnityEngine;
 using Xunit;
 using static Builders;
 
-// The room's toys: a games bar of a pacifier and a rattle with the game slot they are dropped on.
+// The room's toys: a games bar (pacifier, rattle, ducks) with the game slot they are dropped on and the bath's two
+// places, a home bar with the music box and the shelves, and the crib's bear and mobile.
 public class ToyTests : MiniGameTest
 {
 	ObjectViewer games;
@@ -149,5 +150,58 @@ public class ToyTests : MiniGameTest
 		tap(onScreen(bath[1].transform));
 		Assert.True(ducks.done);
 		Assert.True(bath[1].GetComponentInChildren<AudioSource>().isPlaying);
+	}
+
+	// The crib's toys: a bear whose handle pulled down sings, and a mobile swung by drags around it.
+	void crib(GameObject s)
+	{
+		mainCamera.gameObject.AddComponent<BackgroundAudio>().wait = 1000;
+		bear = thing<BoxCollider>(s, "bear", new Vector3(2, 1, 0)).gameObject;
+		bear.AddComponent<AudioSource>().clip = Host.audioClip("song", 1);
+		DragAnimation pull = bear.AddComponent<DragAnimation>();
+		pull.positions = bear.AddComponent<BonePositionInformations>();
+		pull.positions.positions = new[] { Vector3.zero, new Vector3(0, -1, 0) };
+		pull.joint = child(bear, "handle").transform;
+		pull.animationClip = Host.animationClip("pull", 1);
+		pull.animationClip.SetCurve("handle", typeof(Transform), "localPosition.y", AnimationCurve.Linear(0, 0, 1, -1));
+		bear.AddComponent<Animation>().AddClip(pull.animationClip, pull.animationClip.name);
+		pull.inputCamera = mainCamera;
+		bear.AddComponent<DragGesture>().area = bear.AddComponent<DropAreaCollider>();
+		DragAnimatonSong song = bear.AddComponent<DragAnimatonSong>();
+		song.startWait = song.endWait = 0.1f;
+
+		mobile = thing<Penzoloso>(s, "mobile", new Vector3(-2, 2, 0));
+		mobile.autoMove = false;
+		mobile.baseJoint = "pivot";
+		mobile.seedGenerator = mobile.gameObject.AddComponent<SeedGenerator>();
+		child(child(mobile.gameObject, "arm"), "pivot");
+		PenzolosoInput swing = mobile.gameObject.AddComponent<PenzolosoInput>();
+		swing.center = mobile.transform;
+		swing.reference = thing<Transform>(mobile.gameObject, "tip", mobile.transform.position + Vector3.right * 0.5f);
+		swing.inputCamera = mainCamera;
+		mobile.gameObject.AddComponent<DragGesture>().area = mobile.gameObject.AddComponent<DropAreaPenzolosoInput>();
+		mobile.GetComponent<DropAreaPenzolosoInput>().penzoloso = swing;
+	}
+
+	GameObject bear;
+	Penzoloso mobile;
+
+	[Fact]
+	public void J45_TheBearSingsOnlyWhenItsHandleIsPulledLongAndTheMobileSwingsOnlyFromItsArea()
+	{
+		enterRoom(true, 12, crib);
+		Vector2 handle = onScreen(bear.transform);
+		drag(handle, handle + new Vector2(0, -30));
+		Host.frames(10);
+		Assert.False(bear.GetComponent<AudioSource>().isPlaying);
+		drag(handle, handle + new Vector2(0, -250));
+		Host.frames(10);
+		Assert.True(bear.GetComponent<AudioSource>().isPlaying);
+
+		Vector2 swing = onScreen(mobile.transform);
+		drag(swing + Vector2.right * 200, swing + new Vector2(200, -100));
+		Assert.Equal(Vector2.zero, mobile.linearSpeed);
+		drag(swing, swing + Vector2.right * 40);
+		Assert.NotEqual(Vector2.zero, mobile.linearSpeed);
 	}
 }

@@ -127,4 +127,41 @@ public class BuggyTests : MiniGameTest
 		Assert.True(premiumBox.gui.enabled);
 		Assert.Equal("stanzetta", MySceneManager.getCurrent().sceneName);
 	}
+
+	// The buggy at home: its hood opens in three steps (open1-3) as its handle is dragged up along them.
+	[Fact]
+	public void J44_DraggingTheBuggysHandleOpensItButADragBesideItDoesNot()
+	{
+		Transform hood = null;
+		startGame("home", s =>
+		{
+			Camera camera = part<Camera>(s, "camera", new Vector3(0, 0, -5));
+			GameObject buggy = child(s, "buggy");
+			Animation steps = buggy.AddComponent<Animation>();
+			hood = child(buggy, "hood").transform;
+			for (int i = 0; i < 3; i++)
+			{
+				AnimationClip open = Host.animationClip("open" + (i + 1), 1);
+				open.SetCurve("hood", typeof(Transform), "localEulerAngles.x", AnimationCurve.Linear(0, 30 * i, 1, 30 * i + 30));
+				steps.AddClip(open, open.name);
+			}
+			OpenBuggy opening = buggy.AddComponent<OpenBuggy>();
+			opening.touchCamera = camera;
+			opening.touches = buggy.AddComponent<AutomataBankBasicTouches>();
+			opening.pos1 = buggy.AddComponent<BonePositionInformations>();
+			opening.pos1.positions = new[] { Vector3.zero };
+			opening.pos2 = part<BonePositionInformations>(buggy, "second", Vector3.zero);
+			opening.pos2.positions = new[] { new Vector3(0, 0.5f, 0) };
+			opening.pos3 = part<BonePositionInformations>(buggy, "third", Vector3.zero);
+			opening.pos3.positions = new[] { new Vector3(0, 1, 0), new Vector3(0, 1.5f, 0) };
+			BuggyTouch handle = part<BuggyTouch>(buggy, "handle", Vector3.zero);
+			handle.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.4f;
+			handle.buggy = opening;
+		});
+		Vector2 handle = new Vector2(640, 360);
+		drag(handle + new Vector2(200, 0), handle + new Vector2(200, 250));
+		Assert.Equal(0f, hood.localRotation.eulerAngles.x, 1);
+		drag(handle, handle + new Vector2(0, 250));
+		Assert.InRange(hood.localRotation.eulerAngles.x, 60, 90);
+	}
 }

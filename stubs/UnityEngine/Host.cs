@@ -1,5 +1,6 @@
-// The host's side of the engine stand-in (Unity's player loop and device): advances frames, feeds touches, keys
-// and acceleration, registers prefabs and scene builders, and resets the world between runs.
+// The host's side of the engine stand-in (Unity's player loop and device): advances frames, feeds touches, keys,
+// acceleration and typing, registers prefabs and scene builders, tells whether the game quit and which coroutines
+// run, and resets the world between runs.
 // Nothing in src/ calls it; example/ and the tests do.
 using System;
 using System.Collections.Generic;

@@ -21,22 +21,6 @@ public class BuggyTests : MiniGameTest
 		button.GetComponent<ButtonBuggy>().box = premiumBox = box(s, "premium box");
 	}
 
-	static T part<T>(GameObject parent, string name, Vector3 position) where T : Component
-	{
-		GameObject go = child(parent, name);
-		go.transform.localPosition = position;
-		return typeof(T) == typeof(Transform) ? (T)(Component)go.transform : go.AddComponent<T>();
-	}
-
-	static TextMonitor monitor(GameObject s, string name)
-	{
-		GameObject go = child(s, name);
-		go.AddComponent<TMPro.TextMeshProUGUI>();
-		TextMonitor m = go.AddComponent<TextMonitor>();
-		m.startSize = m.endSize = 36;
-		return m;
-	}
-
 	void outdoor(GameObject s)
 	{
 		Host.prefab("street coin", c =>
@@ -49,7 +33,7 @@ public class BuggyTests : MiniGameTest
 			WalkingPerson person = p.AddComponent<WalkingPerson>();
 			person.anim = p.AddComponent<Animation>();
 			person.anim.clip = Host.animationClip("walk", 1);
-			person.walkingPersonStart = part<WalkingPersonStart>(p, "start", Vector3.zero);
+			person.walkingPersonStart = thing<WalkingPersonStart>(p, "start", Vector3.zero);
 		});
 		GameObject street = child(s, "street");
 		mover = child(s, "buggy").AddComponent<BuggyMover>();
@@ -62,15 +46,15 @@ public class BuggyTests : MiniGameTest
 		mover.rails.clip = Host.animationClip("street", 1);
 		mover.rails.clip.SetCurve("lanes", typeof(Transform), "localPosition.z", AnimationCurve.Linear(0, 0, 1, 20));
 		GameObject lanes = child(street, "lanes");
-		mover.joints = new[] { part<Transform>(lanes, "left", new Vector3(-1, 0, 0)), part<Transform>(lanes, "middle", Vector3.zero), part<Transform>(lanes, "right", new Vector3(1, 0, 0)) };
-		mover.baseRadius = part<SphereCollider>(mover.gameObject, "wheels", Vector3.zero);
+		mover.joints = new[] { thing<Transform>(lanes, "left", new Vector3(-1, 0, 0)), thing<Transform>(lanes, "middle", Vector3.zero), thing<Transform>(lanes, "right", new Vector3(1, 0, 0)) };
+		mover.baseRadius = thing<SphereCollider>(mover.gameObject, "wheels", Vector3.zero);
 		mover.baseRadius.radius = 0.3f;
 		mover.baseColliders = mover.baseNeutralColliders = mover.baseMoveableColliders = new Transform[0];
 		mover.buggy = child(mover.gameObject, "body").transform;
 		mover.regularWheel = child(mover.buggy.gameObject, "front wheels").transform;
 		mover.inverseWheel = child(mover.buggy.gameObject, "back wheels").transform;
-		mover.rotoTranslations = Enumerable.Range(0, 4).Select(i => part<Transform>(mover.buggy.gameObject, "wheel " + i, new Vector3(i % 2 - 0.5f, 0, i / 2 - 0.5f))).ToArray();
-		mover.rotoTranslationRay = part<Transform>(mover.buggy.gameObject, "axle", new Vector3(-0.5f, 0.2f, -0.5f));
+		mover.rotoTranslations = Enumerable.Range(0, 4).Select(i => thing<Transform>(mover.buggy.gameObject, "wheel " + i, new Vector3(i % 2 - 0.5f, 0, i / 2 - 0.5f))).ToArray();
+		mover.rotoTranslationRay = thing<Transform>(mover.buggy.gameObject, "axle", new Vector3(-0.5f, 0.2f, -0.5f));
 		mover.elementsAdvancing = new float[0];
 		mover.coins = monitor(s, "coins");
 		mover.points = monitor(s, "points");
@@ -80,7 +64,7 @@ public class BuggyTests : MiniGameTest
 		mover.buggyAnimation.clip = Host.animationClip("bump", 0.5f);
 		mover.helpSlides = mover.gameObject.AddComponent<HelpSlides>();
 		mover.broadcastGroup = street.transform;
-		DynamicCollider bumper = part<DynamicCollider>(mover.gameObject, "bumper", Vector3.zero);
+		DynamicCollider bumper = thing<DynamicCollider>(mover.gameObject, "bumper", Vector3.zero);
 		bumper.gameObject.AddComponent<BoxCollider>().isTrigger = true;
 		bumper.GetComponent<BoxCollider>().size = Vector3.one * 0.5f;
 		bumper.coins = mover.coins;
@@ -91,15 +75,15 @@ public class BuggyTests : MiniGameTest
 		coins.numberOfCoins = 2;
 		coins.coinReferences = new[] { child(street, "coin places").transform };
 		for (int i = 0; i < 2; i++)
-			part<CoinGroup>(coins.coinReferences[0].gameObject, "coin place " + i, new Vector3(-1.2f, 0, 6 + 6 * i)).group = i;
+			thing<CoinGroup>(coins.coinReferences[0].gameObject, "coin place " + i, new Vector3(-1.2f, 0, 6 + 6 * i)).group = i;
 		PeopleGenerator people = street.AddComponent<PeopleGenerator>();
 		people.people = new[] { Resources.Load<GameObject>("walker person") };
 		people.numberOfPeople = 1;
-		people.peopleReferences = new[] { part<Transform>(street, "corner", new Vector3(3, 0, 8)), part<Transform>(street, "crossing", new Vector3(3, 0, 14)) };
+		people.peopleReferences = new[] { thing<Transform>(street, "corner", new Vector3(3, 0, 8)), thing<Transform>(street, "crossing", new Vector3(3, 0, 14)) };
 		people.baseAnim = street.AddComponent<Animation>();
 		SewerCoverGenerator covers = street.AddComponent<SewerCoverGenerator>();
-		covers.covers = new[] { part<Transform>(street, "cover 1", new Vector3(4, 0, 4)), part<Transform>(street, "cover 2", new Vector3(4, 0, 10)) };
-		covers.workers = covers.covers.Select(c => part<Transform>(street, "worker at " + c.name, c.localPosition)).ToArray();
+		covers.covers = new[] { thing<Transform>(street, "cover 1", new Vector3(4, 0, 4)), thing<Transform>(street, "cover 2", new Vector3(4, 0, 10)) };
+		covers.workers = covers.covers.Select(c => thing<Transform>(street, "worker at " + c.name, c.localPosition)).ToArray();
 		foreach (Transform worker in covers.workers) worker.gameObject.SetActive(false);
 		covers.numberOfWorkers = 1;
 	}
@@ -135,7 +119,7 @@ public class BuggyTests : MiniGameTest
 		Transform hood = null;
 		startGame("home", s =>
 		{
-			Camera camera = part<Camera>(s, "camera", new Vector3(0, 0, -5));
+			Camera camera = thing<Camera>(s, "camera", new Vector3(0, 0, -5));
 			GameObject buggy = child(s, "buggy");
 			Animation steps = buggy.AddComponent<Animation>();
 			hood = child(buggy, "hood").transform;
@@ -150,11 +134,11 @@ public class BuggyTests : MiniGameTest
 			opening.touches = buggy.AddComponent<AutomataBankBasicTouches>();
 			opening.pos1 = buggy.AddComponent<BonePositionInformations>();
 			opening.pos1.positions = new[] { Vector3.zero };
-			opening.pos2 = part<BonePositionInformations>(buggy, "second", Vector3.zero);
+			opening.pos2 = thing<BonePositionInformations>(buggy, "second", Vector3.zero);
 			opening.pos2.positions = new[] { new Vector3(0, 0.5f, 0) };
-			opening.pos3 = part<BonePositionInformations>(buggy, "third", Vector3.zero);
+			opening.pos3 = thing<BonePositionInformations>(buggy, "third", Vector3.zero);
 			opening.pos3.positions = new[] { new Vector3(0, 1, 0), new Vector3(0, 1.5f, 0) };
-			BuggyTouch handle = part<BuggyTouch>(buggy, "handle", Vector3.zero);
+			BuggyTouch handle = thing<BuggyTouch>(buggy, "handle", Vector3.zero);
 			handle.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.4f;
 			handle.buggy = opening;
 		});

@@ -36,6 +36,16 @@ public static class Builders
 		return input;
 	}
 
+	// A button that sends ActionSelected to its object when tapped in its rect (pixels).
+	public static GameObject actionButton(GameObject parent, string name, Rect rect)
+	{
+		GameObject go = child(parent, name);
+		go.AddComponent<SimpleButton>();
+		go.AddComponent<TouchGesture>().area = go.AddComponent<DropAreaRect>();
+		go.GetComponent<DropAreaRect>().rect = rect;
+		return go;
+	}
+
 	// A message box, hidden until shown, that a tap anywhere closes while it shows.
 	public static TextBoxShower box(GameObject parent, string name)
 	{
@@ -62,6 +72,36 @@ public static class Builders
 		box.charMax = 5;
 		box.GetComponent<TouchGesture>().area = box.GetComponent<DropAreaRect>();
 		return box;
+	}
+
+	// A finger put down at from, moved along the path a quarter of each leg a frame, and lifted at its end.
+	public static void drag(Vector2 from, params Vector2[] path)
+	{
+		Host.touch(0, TouchPhase.Began, from);
+		Host.frame();
+		Vector2 last = from;
+		foreach (Vector2 p in path)
+		{
+			for (int i = 1; i <= 4; i++)
+			{
+				Host.touch(0, TouchPhase.Moved, Vector2.Lerp(last, p, i / 4f));
+				Host.frame();
+			}
+			last = p;
+		}
+		Host.touch(0, TouchPhase.Ended, last);
+		Host.frames(3);
+	}
+
+	// A coins (or points) counter of the screen.
+	public static TextMonitor monitor(GameObject parent, string name, TextMonitor.MonitorType type = TextMonitor.MonitorType.Coins)
+	{
+		GameObject go = child(parent, name);
+		go.AddComponent<TMPro.TextMeshProUGUI>();
+		TextMonitor monitor = go.AddComponent<TextMonitor>();
+		monitor.monitorType = type;
+		monitor.startSize = monitor.endSize = 36;
+		return monitor;
 	}
 
 	public static void tap(Vector2 position)

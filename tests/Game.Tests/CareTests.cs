@@ -231,16 +231,8 @@ public class IllnessTests : RoomTest
 
 	void dropOnBaby()
 	{
-		Vector2 from = new Vector2(64, 450), to = mainCamera.WorldToScreenPoint(room.transform.position);
-		Host.touch(0, TouchPhase.Began, from);
-		Host.frame();
-		for (int i = 1; i <= 4; i++)
-		{
-			Host.touch(0, TouchPhase.Moved, Vector2.Lerp(from, to, i / 4f));
-			Host.frame();
-		}
-		Host.touch(0, TouchPhase.Ended, to);
-		Host.frames(50);
+		Builders.drag(new Vector2(64, 450), mainCamera.WorldToScreenPoint(room.transform.position));
+		Host.frames(47);
 	}
 
 	[Fact]
@@ -536,16 +528,6 @@ public class CoinTests : RoomTest
 {
 	TextMonitor coins, points;
 	Animation ride;
-
-	static TextMonitor monitor(GameObject parent, string name, TextMonitor.MonitorType type)
-	{
-		GameObject go = child(parent, name);
-		go.AddComponent<TMPro.TextMeshProUGUI>();
-		TextMonitor monitor = go.AddComponent<TextMonitor>();
-		monitor.monitorType = type;
-		monitor.startSize = monitor.endSize = 36;
-		return monitor;
-	}
 
 	void road(GameObject s)
 	{

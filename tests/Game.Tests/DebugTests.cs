@@ -10,20 +10,11 @@ public class DebugTests : GameTest
 	TextBox delta, diaper;
 	TextBoxShower rateBox;
 
-	static GameObject tapped(GameObject s, string name, Rect rect)
-	{
-		GameObject go = child(s, name);
-		go.AddComponent<SimpleButton>();
-		go.AddComponent<TouchGesture>().area = go.AddComponent<DropAreaRect>();
-		go.GetComponent<DropAreaRect>().rect = rect;
-		return go;
-	}
-
 	void page(GameObject s)
 	{
 		Camera camera = child(s, "camera").AddComponent<Camera>();
 		camera.transform.position = new Vector3(0, 0, -10);
-		tapped(s, "advance day", new Rect(0, 0, 100, 60)).AddComponent<DebugAdvanceDay>().transitionTime = 0.1f;
+		actionButton(s, "advance day", new Rect(0, 0, 100, 60)).AddComponent<DebugAdvanceDay>().transitionTime = 0.1f;
 		delta = textBox(s, "delta seconds", 1, camera);
 		delta.gameObject.AddComponent<DebugDeltaSeconds>();
 		diaper = textBox(s, "diaper time", -1, camera);
@@ -33,7 +24,7 @@ public class DebugTests : GameTest
 		rateBox.texts = new SelectableText[3];
 		foreach (RateAction.ActionType type in new[] { RateAction.ActionType.Rate, RateAction.ActionType.DontRate, RateAction.ActionType.RemindsLater })
 		{
-			RateAction rate = tapped(rateBox.gameObject, type.ToString(), new Rect(400 + 200 * (int)type, 300, 150, 80)).AddComponent<RateAction>();
+			RateAction rate = actionButton(rateBox.gameObject, type.ToString(), new Rect(400 + 200 * (int)type, 300, 150, 80)).AddComponent<RateAction>();
 			rate.action = type;
 			rate.shower = rateBox;
 			rate.gameObject.AddComponent<MeshRenderer>();

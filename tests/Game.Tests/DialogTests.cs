@@ -7,14 +7,11 @@ public class DialogTests : GameTest
 	// A button tapped in its rect that sends ActionSelected, with its text on or off.
 	static GameObject textButton(GameObject parent, string name, Rect rect, bool on)
 	{
-		GameObject go = child(parent, name);
+		GameObject go = actionButton(parent, name, rect);
 		go.AddComponent<MeshRenderer>();
 		SelectableText text = go.AddComponent<SelectableText>();
 		text.activated = on;
 		text.enableOnSelect = false;
-		go.AddComponent<SimpleButton>();
-		go.AddComponent<TouchGesture>().area = go.AddComponent<DropAreaRect>();
-		go.GetComponent<DropAreaRect>().rect = rect;
 		return go;
 	}
 

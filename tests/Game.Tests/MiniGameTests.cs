@@ -13,6 +13,8 @@ public abstract class MiniGameTest : RoomTest
 		return new Rect(p.x - half, p.y - half, 2 * half, 2 * half);
 	}
 
+	protected Vector2 onScreen(Vector3 world) { return mainCamera.WorldToScreenPoint(world); }
+
 	protected T thing<T>(GameObject parent, string name, Vector3 position) where T : Component
 	{
 		GameObject go = child(parent, name);
@@ -32,6 +34,18 @@ public abstract class MiniGameTest : RoomTest
 		return play;
 	}
 
+	protected SlotPositioningGames gameSlot;
+
+	// The games bar and the game slot its items are dropped on.
+	protected ObjectViewer gamesBar(GameObject s)
+	{
+		ObjectViewer games = objectButton(child(s, "games bar").AddComponent<BarDragInfo>(), "games", new Rect(14, 200, 100, 100), InputHighlighterButton.DraggingType.SlotAccessories);
+		gameSlot = thing<SlotPositioningGames>(s, "game slot", Vector3.zero);
+		gameSlot.viewer = games;
+		gameSlot.gameObject.AddComponent<AreaActionDispatcher>();
+		return games;
+	}
+
 	// The camera's way to a game the hand (Use) is dropped on.
 	protected PlayAnimationUse useWay(GameObject game, CameraRotation rotation)
 	{
@@ -43,24 +57,6 @@ public abstract class MiniGameTest : RoomTest
 		play.cameraRotation = rotation;
 		play.guiInfo = info;
 		return play;
-	}
-
-	protected static void drag(Vector2 from, params Vector2[] path)
-	{
-		Host.touch(0, TouchPhase.Began, from);
-		Host.frame();
-		Vector2 last = from;
-		foreach (Vector2 p in path)
-		{
-			for (int i = 1; i <= 3; i++)
-			{
-				Host.touch(0, TouchPhase.Moved, Vector2.Lerp(last, p, i / 3f));
-				Host.frame();
-			}
-			last = p;
-		}
-		Host.touch(0, TouchPhase.Ended, last);
-		Host.frames(3);
 	}
 
 	protected static void back()
@@ -272,7 +268,6 @@ public class CarTests : MiniGameTest
 {
 	CarAction track;
 	ObjectiveCar objective;
-	SlotPositioningGames gameSlot;
 	Rect padRect;
 	Camera padCamera;
 
@@ -322,23 +317,17 @@ public class CarTests : MiniGameTest
 		track.totalCoins = 1;
 		track.fadeCamera = game.AddComponent<FullscreenFade>();
 		track.fadeTime = track.initialWait = track.waitAtEnd = track.waitForCoins = 0.1f;
-		GameObject monitor = child(s, "coin monitor");
-		monitor.AddComponent<TMPro.TextMeshProUGUI>();
-		track.coinMonitor = monitor.AddComponent<TextMonitor>();
-		track.coinMonitor.startSize = track.coinMonitor.endSize = 36;
+		track.coinMonitor = monitor(s, "coin monitor");
 		padCamera = thing<Camera>(s, "pad camera", new Vector3(0, 0, -5));
 		track.verticalPad = pad(s, "throttle", new Vector3(2, -1, 0), CarPad.Orientation.Vertical);
 		track.horizontalPad = pad(s, "steering", new Vector3(-2, -1, 0), CarPad.Orientation.Horizontal);
 		padRect = ((DropAreaRect)track.verticalPad.area).rect;
 
-		ObjectViewer games = objectButton(child(s, "games bar").AddComponent<BarDragInfo>(), "games", new Rect(14, 200, 100, 100), InputHighlighterButton.DraggingType.SlotAccessories);
+		ObjectViewer games = gamesBar(s);
 		Car car = item(games.GetComponent<ReorderableListBoxCollider>(), "red car").gameObject.AddComponent<Car>();
 		car.playAnimation = toTrack;
 		car.carAction = track;
 		car.car = "cars/red";
-		gameSlot = thing<SlotPositioningGames>(s, "game slot", Vector3.zero);
-		gameSlot.viewer = games;
-		gameSlot.gameObject.AddComponent<AreaActionDispatcher>();
 	}
 
 	[Fact]
@@ -375,7 +364,6 @@ public class CarTests : MiniGameTest
 public class RockingChairTests : MiniGameTest
 {
 	RockingChairAction rocking;
-	SlotPositioningGames gameSlot;
 	Objective objective;
 
 	void chair(GameObject s)
@@ -406,19 +394,13 @@ public class RockingChairTests : MiniGameTest
 		rocking.endAfter = 0.5f;
 		rocking.accelerationLimit = 1;
 		rocking.globalSpeedLimit = 2;
-		GameObject monitor = child(s, "coin monitor");
-		monitor.AddComponent<TMPro.TextMeshProUGUI>();
-		rocking.coinMonitor = monitor.AddComponent<TextMonitor>();
-		rocking.coinMonitor.startSize = rocking.coinMonitor.endSize = 36;
+		rocking.coinMonitor = monitor(s, "coin monitor");
 		rocking.coinSound = game.AddComponent<AudioSource>();
-		ObjectViewer games = objectButton(child(s, "games bar").AddComponent<BarDragInfo>(), "games", new Rect(14, 200, 100, 100), InputHighlighterButton.DraggingType.SlotAccessories);
+		ObjectViewer games = gamesBar(s);
 		RockingChair wood = item(games.GetComponent<ReorderableListBoxCollider>(), "wooden chair").gameObject.AddComponent<RockingChair>();
 		wood.playAnimation = rocking.playAnimation;
 		wood.rockingChairAction = rocking;
 		wood.rockingChair = "chairs/wood";
-		gameSlot = thing<SlotPositioningGames>(s, "game slot", Vector3.zero);
-		gameSlot.viewer = games;
-		gameSlot.gameObject.AddComponent<AreaActionDispatcher>();
 	}
 
 	[Fact]
@@ -445,7 +427,6 @@ public class WalkerTests : MiniGameTest
 {
 	WalkerAction walk;
 	ObjectiveWalker objective;
-	SlotPositioningGames gameSlot;
 	Transform track;
 
 	void walkerTrack(GameObject s)
@@ -516,27 +497,19 @@ public class WalkerTests : MiniGameTest
 		walk.draggableObjectManager = child(game, "floor").AddComponent<DraggableObjectManager>();
 		walk.draggableObjectManager.boxCollider = walk.draggableObjectManager.gameObject.AddComponent<BoxCollider>();
 		walk.draggableObjectManager.boxCollider.size = new Vector3(20, 0.01f, 60);
-		GameObject monitor = child(s, "coin monitor");
-		monitor.AddComponent<TMPro.TextMeshProUGUI>();
-		walk.coinMonitor = monitor.AddComponent<TextMonitor>();
-		walk.coinMonitor.startSize = walk.coinMonitor.endSize = 36;
+		walk.coinMonitor = monitor(s, "coin monitor");
 		BarDragInfo books = child(s, "book bar").AddComponent<BarDragInfo>();
 		walk.book = objectButton(books, "book", new Rect(1180, 600, 100, 100), InputHighlighterButton.DraggingType.Object);
 		item(walk.book.GetComponent<ReorderableListBoxCollider>(), "page");
 		walk.bookBar = books.gameObject;
 		walk.bookButton = walk.book.GetComponent<MyButton>();
 
-		ObjectViewer games = objectButton(child(s, "games bar").AddComponent<BarDragInfo>(), "games", new Rect(14, 200, 100, 100), InputHighlighterButton.DraggingType.SlotAccessories);
+		ObjectViewer games = gamesBar(s);
 		Walker walker = item(games.GetComponent<ReorderableListBoxCollider>(), "blue walker").gameObject.AddComponent<Walker>();
 		walker.playAnimation = toTrack;
 		walker.walkerAction = walk;
 		walker.walker = "walkers/blue";
-		gameSlot = thing<SlotPositioningGames>(s, "game slot", Vector3.zero);
-		gameSlot.viewer = games;
-		gameSlot.gameObject.AddComponent<AreaActionDispatcher>();
 	}
-
-	Vector2 onScreen(Vector3 world) { return mainCamera.WorldToScreenPoint(world); }
 
 	[Fact]
 	public void J42_AnObstacleStopsTheWalkerUntilItIsDraggedAsideThenItReachesTheEndWithItsCoins()
@@ -588,10 +561,7 @@ public class CarpetTests : MiniGameTest
 		carpet.helpAction = game.AddComponent<HelpAction>();
 		carpet.slides = game.AddComponent<HelpSlides>();
 		carpet.objectsDataString = "objects";
-		GameObject monitor = child(s, "coin monitor");
-		monitor.AddComponent<TMPro.TextMeshProUGUI>();
-		carpet.coinMonitor = monitor.AddComponent<TextMonitor>();
-		carpet.coinMonitor.startSize = carpet.coinMonitor.endSize = 36;
+		carpet.coinMonitor = monitor(s, "coin monitor");
 
 		BarDragInfo bar = child(s, "toy bar").AddComponent<BarDragInfo>();
 		toys = objectButton(bar, "toys", new Rect(14, 400, 100, 100), InputHighlighterButton.DraggingType.SlotRoom, SlotObject.Property.Pavimento);

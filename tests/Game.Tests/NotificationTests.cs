@@ -19,11 +19,7 @@ public class NotificationTests : GameTest
 
 	static void switchButton(GameObject s, bool on)
 	{
-		GameObject go = child(s, on ? "notifications on" : "notifications off");
-		go.AddComponent<SimpleButton>();
-		go.AddComponent<TouchGesture>().area = go.AddComponent<DropAreaRect>();
-		go.GetComponent<DropAreaRect>().rect = new Rect(on ? 0 : 200, 0, 100, 100);
-		go.AddComponent<ChangeNotificationState>().activateNotifications = on;
+		actionButton(s, on ? "notifications on" : "notifications off", new Rect(on ? 0 : 200, 0, 100, 100)).AddComponent<ChangeNotificationState>().activateNotifications = on;
 	}
 
 	[Fact]

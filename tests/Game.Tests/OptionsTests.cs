@@ -13,10 +13,7 @@ public class OptionsTests : GameTest
 
 	static GameObject option(GameObject s, string name, float x, float y)
 	{
-		GameObject go = child(s, name);
-		go.AddComponent<SimpleButton>();
-		go.AddComponent<TouchGesture>().area = go.AddComponent<DropAreaRect>();
-		go.GetComponent<DropAreaRect>().rect = new Rect(x, y, 100, 60);
+		GameObject go = actionButton(s, name, new Rect(x, y, 100, 60));
 		go.AddComponent<TMPro.TextMeshPro>();
 		return go;
 	}

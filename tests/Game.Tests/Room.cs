@@ -42,6 +42,16 @@ public abstract class RoomTest : GameTest
 		return b;
 	}
 
+	// A choice of the baby's clips: this one, looping, while the condition holds, else the next choice.
+	static CharacterComplexAnimationSelect select(GameObject animations, string name, string clip, Action<AnimationBoolean> when)
+	{
+		CharacterComplexAnimationSelect choice = part<CharacterComplexAnimationSelect>(animations, name + " choice");
+		choice.playFirst = condition(animations, name, when);
+		choice.firstAnimationString = clip;
+		choice.loop = true;
+		return choice;
+	}
+
 	// An animated model: its clips, a second long each, and a renderer with its own material.
 	static Animation model(GameObject go, params string[] names)
 	{
@@ -128,20 +138,11 @@ public abstract class RoomTest : GameTest
 			state.startDay = 7 * 3600;
 			state.stopDay = 20 * 3600;
 			GameObject animations = child(b, "animations");
-			CharacterComplexAnimationSelect walking = animations.AddComponent<CharacterComplexAnimationSelect>();
-			walking.playFirst = condition(animations, "walking", c => c.walking = AnimationBoolean.BooleanValue.True);
-			walking.firstAnimationString = "walk";
-			walking.loop = true;
-			CharacterComplexAnimationSelect crying = part<CharacterComplexAnimationSelect>(animations, "not walking");
+			CharacterComplexAnimationSelect walking = select(animations, "walking", "walk", c => c.walking = AnimationBoolean.BooleanValue.True);
+			CharacterComplexAnimationSelect crying = select(animations, "crying", "cry", c => c.crying = AnimationBoolean.BooleanValue.True);
 			walking.secondAnimation = crying;
-			crying.playFirst = condition(animations, "crying", c => c.crying = AnimationBoolean.BooleanValue.True);
-			crying.firstAnimationString = "cry";
-			crying.loop = true;
-			CharacterComplexAnimationSelect sleeping = part<CharacterComplexAnimationSelect>(animations, "awake");
+			CharacterComplexAnimationSelect sleeping = select(animations, "sleeping", "sleep", c => c.sleeping = AnimationBoolean.BooleanValue.True);
 			crying.secondAnimation = sleeping;
-			sleeping.playFirst = condition(animations, "sleeping", c => c.sleeping = AnimationBoolean.BooleanValue.True);
-			sleeping.firstAnimationString = "sleep";
-			sleeping.loop = true;
 			CharacterComplexAnimationGrowthEvent growth = part<CharacterComplexAnimationGrowthEvent>(animations, "growth");
 			sleeping.secondAnimation = growth;
 			growth.doTransition = condition(animations, "touched", c => c.touched = AnimationBoolean.BooleanValue.True);

@@ -215,19 +215,7 @@ public class SlotTests : RoomTest
 		child(s, "remove sound").AddComponent<AudioSource>().tag = "removeSound";
 	}
 
-	static void drag(Vector2 from, Transform to)
-	{
-		Vector2 end = Camera.main.WorldToScreenPoint(to.position);
-		Host.touch(0, TouchPhase.Began, from);
-		Host.frame();
-		for (int i = 1; i <= 4; i++)
-		{
-			Host.touch(0, TouchPhase.Moved, Vector2.Lerp(from, end, i / 4f));
-			Host.frame();
-		}
-		Host.touch(0, TouchPhase.Ended, end);
-		Host.frames(3);
-	}
+	static void drag(Vector2 from, Transform to) { Builders.drag(from, Camera.main.WorldToScreenPoint(to.position)); }
 
 	static string held(SlotPositioning slot) { return slot.transform.Cast<Transform>().Where(t => t.name != "hand area").Select(t => t.name).FirstOrDefault(); }
 
@@ -501,19 +489,6 @@ public class CameraTests : RoomTest
 		observe.maxTheta = 80;
 	}
 	Observe observe;
-
-	static void drag(Vector2 from, Vector2 to)
-	{
-		Host.touch(0, TouchPhase.Began, from);
-		Host.frame();
-		for (int i = 1; i <= 4; i++)
-		{
-			Host.touch(0, TouchPhase.Moved, Vector2.Lerp(from, to, i / 4f));
-			Host.frame();
-		}
-		Host.touch(0, TouchPhase.Ended, to);
-		Host.frames(3);
-	}
 
 	[Fact]
 	public void J29_TheRotateButtonTurnsTheCameraWithinItsLimitsBackResetsItAndADropOnTheBabyZooms()

@@ -31,11 +31,7 @@ public class ShopTests : MiniGameTest
 	internal static ChangeOptions restoreButton(GameObject s)
 	{
 		shopPrefab();
-		GameObject button = child(s, "restore");
-		button.AddComponent<SimpleButton>();
-		button.AddComponent<TouchGesture>().area = button.AddComponent<DropAreaRect>();
-		button.GetComponent<DropAreaRect>().rect = new Rect(0, 0, 200, 100);
-		ChangeOptions restore = button.AddComponent<ChangeOptions>();
+		ChangeOptions restore = actionButton(s, "restore", new Rect(0, 0, 200, 100)).AddComponent<ChangeOptions>();
 		restore.scene = s.GetComponent<SwapScene>();
 		restore.restorePurchases = true;
 		restore.retrieveBox = box(s, "failed");
@@ -58,10 +54,7 @@ public class ShopTests : MiniGameTest
 		List<InputObject> inputs = new List<InputObject>();
 		foreach (bool coins in new[] { true, false })
 		{
-			GameObject buy = child(s, coins ? "buy with coins" : "buy");
-			buy.AddComponent<SimpleButton>();
-			buy.AddComponent<TouchGesture>().area = buy.AddComponent<DropAreaRect>();
-			buy.GetComponent<DropAreaRect>().rect = new Rect(coins ? 900 : 1100, 20, 150, 80);
+			GameObject buy = actionButton(s, coins ? "buy with coins" : "buy", new Rect(coins ? 900 : 1100, 20, 150, 80));
 			BuyAction action = buy.AddComponent<BuyAction>();
 			action.scene = s.GetComponent<SwapScene>();
 			action.viewers = new[] { catalogue };

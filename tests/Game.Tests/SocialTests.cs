@@ -30,9 +30,7 @@ public class FacebookTests : GameTest
 		facebookButton(s, "connect", 0).connect = true;
 		FacebookSimpleAction post = facebookButton(s, "post", 200);
 		post.post = true;
-		post.coins = child(s, "coins").AddComponent<TextMonitor>();
-		post.coins.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
-		post.coins.startSize = post.coins.endSize = 36;
+		post.coins = monitor(s, "coins");
 		facebookButton(s, "invite", 400).invite = true;
 		toggle = facebookButton(s, "toggle", 600);
 		toggle.connect = toggle.disconnectWhenConnected = true;

@@ -7,7 +7,6 @@ using static Builders;
 public class ToyTests : MiniGameTest
 {
 	ObjectViewer games;
-	SlotPositioningGames gameSlot;
 	Objective cryPacifier, cryRattle, cryHouse, ducks;
 	ObjectViewer home;
 	SlotPositioning[] shelves = new SlotPositioning[2], bath = new SlotPositioning[2];
@@ -17,7 +16,7 @@ public class ToyTests : MiniGameTest
 		ObjectiveManager manager = objectiveManager(s);
 		cryPacifier = objective<ObjectiveSimple>(manager, "cryPacifier");
 		cryRattle = objective<ObjectiveSimple>(manager, "cryRattle");
-		games = objectButton(child(s, "games bar").AddComponent<BarDragInfo>(), "games", new Rect(14, 200, 100, 100), InputHighlighterButton.DraggingType.SlotAccessories);
+		games = gamesBar(s);
 		ReorderableListBoxCollider list = room.gamesObjects = games.GetComponent<ReorderableListBoxCollider>();
 		Host.prefab("pacifier", p => p.AddComponent<OggettoCiuccio>());
 		Ciuccio pacifier = item(list, "pacifier").gameObject.AddComponent<Ciuccio>();
@@ -69,9 +68,6 @@ public class ToyTests : MiniGameTest
 			bath[i] = slot(places, "bath " + i, new Vector3(-1 + 2 * i, -2, 0), games, SlotObject.Property.Pavimento);
 		}
 		duck.slots = bath;
-		gameSlot = thing<SlotPositioningGames>(s, "game slot", Vector3.zero);
-		gameSlot.viewer = games;
-		gameSlot.gameObject.AddComponent<AreaActionDispatcher>();
 	}
 
 	void enter()
@@ -127,8 +123,6 @@ public class ToyTests : MiniGameTest
 		Assert.False(baby.state.crying);
 	}
 
-	Vector2 onScreen(Transform t) { return mainCamera.WorldToScreenPoint(t.position); }
-
 	[Fact]
 	public void J45_TheMusicBoxPlaysOnATapAndTwoDucksFitTheBathNotAThird()
 	{
@@ -137,7 +131,7 @@ public class ToyTests : MiniGameTest
 		shelves[0].GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.SlotRoom);
 		Transform box = shelves[0].transform.Find("music box(Clone)");
 		Quaternion still = box.Find("dancer").localRotation;
-		tap(onScreen(box));
+		tap(onScreen(box.position));
 		Host.frames(20);
 		Assert.True(cryHouse.done);
 		Assert.True(box.GetComponent<AudioSource>().isPlaying);
@@ -147,7 +141,7 @@ public class ToyTests : MiniGameTest
 			give("duck");
 		Assert.All(bath, b => Assert.NotNull(b.transform.Find("duck(Clone)")));
 		Assert.Equal(2, Object.FindObjectsOfType<Paperella>().Length);
-		tap(onScreen(bath[1].transform));
+		tap(onScreen(bath[1].transform.position));
 		Assert.True(ducks.done);
 		Assert.True(bath[1].GetComponentInChildren<AudioSource>().isPlaying);
 	}
@@ -190,7 +184,7 @@ public class ToyTests : MiniGameTest
 	public void J45_TheBearSingsOnlyWhenItsHandleIsPulledLongAndTheMobileSwingsOnlyFromItsArea()
 	{
 		enterRoom(true, 12, crib);
-		Vector2 handle = onScreen(bear.transform);
+		Vector2 handle = onScreen(bear.transform.position);
 		drag(handle, handle + new Vector2(0, -30));
 		Host.frames(10);
 		Assert.False(bear.GetComponent<AudioSource>().isPlaying);
@@ -198,7 +192,7 @@ public class ToyTests : MiniGameTest
 		Host.frames(10);
 		Assert.True(bear.GetComponent<AudioSource>().isPlaying);
 
-		Vector2 swing = onScreen(mobile.transform);
+		Vector2 swing = onScreen(mobile.transform.position);
 		drag(swing + Vector2.right * 200, swing + new Vector2(200, -100));
 		Assert.Equal(Vector2.zero, mobile.linearSpeed);
 		drag(swing, swing + Vector2.right * 40);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static Builders;
 
 public class BarTests : GameTest
 {
@@ -63,6 +64,29 @@ public class BarTests : GameTest
 		Assert.True(shown.activeSelf);
 		Assert.True(accessory.terminated);
 		Assert.False(observe.terminated);
+	}
+
+	[Fact]
+	public void J11_TheColumnsPreselectedIconRunsItsActionAtStartAndStaysSelectedWhenTheColumnOpens()
+	{
+		DraggableIcon buggy = null;
+		GameObject ride = null;
+		startGame("room", s =>
+		{
+			IconPannel column = iconColumn(s);
+			icon(column, "observe", 0.3f);
+			buggy = icon(column, "buggy", 0.6f);
+			ShowOnly show = buggy.gameObject.AddComponent<ShowOnly>();
+			show.objects = child(s, "objects").AddComponent<ShowObjects>();
+			show.objectToShow = ride = child(show.objects.gameObject, "ride");
+			ride.SetActive(false);
+			column.selectedIcon = buggy;
+		});
+		Assert.True(ride.activeSelf);
+
+		swipe(new Vector2(60, 500), new Vector2(60, 470));
+		Assert.True(buggy.isSelected());
+		Assert.False(buggy.isEnabled());
 	}
 }
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // What the scenes hold that several areas' tests build alike: phrases of the English language, bar buttons
-// tapped in their screen rect, a plain tap.
+// tapped in their screen rect, the column of draggable icons, a plain tap and a swipe.
 public static class Builders
 {
 	public static GameObject child(GameObject parent, string name)
@@ -91,6 +91,43 @@ public static class Builders
 		}
 		Host.touch(0, TouchPhase.Ended, last);
 		Host.frames(3);
+	}
+
+	// A column of draggable icons along the screen's left edge, shown on a swipe and never hidden by time.
+	public static IconPannel iconColumn(GameObject parent)
+	{
+		IconPannel column = child(parent, "icons").AddComponent<IconPannel>();
+		column.IconSizeX = column.IconSizeY = 64;
+		column.hiddenTime = -1;
+		DraggableInputStateMachine machine = column.GetComponent<DraggableInputStateMachine>();
+		machine.area = new Rect(0, 0, 0.1f, 1);
+		machine.iconsPerColumn = 1;
+		machine.lenghtColumn = 1;
+		machine.leftSpace = 0.05f;
+		machine.draggable = true;
+		return column;
+	}
+
+	// An icon of the column at this height of the screen (0 to 1).
+	public static DraggableIcon icon(IconPannel column, string name, float y)
+	{
+		GameObject go = child(column.gameObject, name);
+		go.transform.localPosition = new Vector3(0.05f, y, 0);
+		go.AddComponent<GUITexture>();
+		DraggableIcon icon = go.AddComponent<DraggableIcon>();
+		icon.normal = icon.touched = new Texture2D(64, 64, TextureFormat.RGBA32, false);
+		return icon;
+	}
+
+	// A quick flick of one finger from one point to another, in a frame, and the frames that follow it.
+	public static void swipe(Vector2 from, Vector2 to)
+	{
+		Host.touch(0, TouchPhase.Began, from);
+		Host.frame();
+		Host.touch(0, TouchPhase.Moved, to);
+		Host.frame();
+		Host.touch(0, TouchPhase.Ended, to);
+		Host.frames(15);
 	}
 
 	// A coins (or points) counter of the screen.

@@ -462,22 +462,9 @@ public class CameraTests : RoomTest
 		babyView.AddComponent<ButtonRotationDrag>().rotation = buttonRotation;
 		babyView.AddComponent<AreaActionDispatcher>();
 
-		IconPannel column = child(s, "icons").AddComponent<IconPannel>();
-		column.IconSizeX = column.IconSizeY = 64;
-		column.hiddenTime = -1;
-		DraggableInputStateMachine machine = column.GetComponent<DraggableInputStateMachine>();
-		machine.area = new Rect(0, 0, 0.1f, 1);
-		machine.iconsPerColumn = 1;
-		machine.lenghtColumn = 1;
-		machine.leftSpace = 0.05f;
-		machine.draggable = true;
-		GameObject icon = child(column.gameObject, "observe icon");
-		icon.transform.localPosition = new Vector3(0.05f, 0.5f, 0);
-		icon.AddComponent<GUITexture>();
-		DraggableIcon draggable = icon.AddComponent<DraggableIcon>();
-		draggable.normal = draggable.touched = new Texture2D(64, 64, TextureFormat.RGBA32, false);
+		DraggableIcon draggable = icon(iconColumn(s), "observe icon", 0.5f);
 		draggable.dropArea = babyView.GetComponent<DropArea>();
-		observe = icon.AddComponent<Observe>();
+		observe = draggable.gameObject.AddComponent<Observe>();
 		observe.inputCamera = main;
 		observe.center = room.transform;
 		observe.radius = 2;
@@ -518,12 +505,7 @@ public class CameraTests : RoomTest
 
 		Host.reset();
 		enterRoom(true, 12, camera);
-		Host.touch(0, TouchPhase.Began, new Vector2(60, 500));
-		Host.frame();
-		Host.touch(0, TouchPhase.Moved, new Vector2(60, 470));
-		Host.frame();
-		Host.touch(0, TouchPhase.Ended, new Vector2(60, 470));
-		Host.frames(15);
+		swipe(new Vector2(60, 500), new Vector2(60, 470));
 		drag(new Vector2(64, 360), Camera.main.WorldToScreenPoint(room.transform.position));
 		drag(new Vector2(640, 550), new Vector2(900, 550));
 		Vector3 turned = Camera.main.transform.position;

@@ -41,6 +41,9 @@ public class IconPannel : MonoBehaviour {
 		multiTouchBank=new AutomataBankMultitouch(inputBank,basicBank,true);
 		timeStart=Time.time;
 		afterAction=false;
+	}
+	
+	protected void Start() {
 		if (selectedIcon!=null) {
 			changeSelection(selectedIcon);
 			selectedIcon.doAction(new Icon.FirstSelectionAction(selectedIcon));

@@ -74,7 +74,6 @@ public class BarTests : GameTest
 		startGame("room", s =>
 		{
 			IconPannel column = iconColumn(s);
-			icon(column, "observe", 0.3f);
 			buggy = icon(column, "buggy", 0.6f);
 			ShowOnly show = buggy.gameObject.AddComponent<ShowOnly>();
 			show.objects = child(s, "objects").AddComponent<ShowObjects>();

@@ -56,7 +56,7 @@ public class AudioLoop : MonoBehaviour
         double now = AudioSettings.dspTime + delay;
         if (overlap < 0)
         {
-            overlap = interleaveClip.clip.length;
+            overlap = interleaveClip != null ? interleaveClip.clip.length : 0;
         }
         if (introClip != null)
         {
@@ -68,7 +68,7 @@ public class AudioLoop : MonoBehaviour
             }
             if(calculateShiftSamples)
             {
-                shiftSamples = (introClip.clip.samples - introSamples + (exceedInCalculation ? 1 : 0)) / 2;
+                shiftSamples = (introClip.clip.samples - samples + (exceedInCalculation ? 1 : 0)) / 2;
             }
             shiftSamples += extraShiftSamples;
             lenIntro = (double)samples / introClip.clip.frequency - overlap / 2;

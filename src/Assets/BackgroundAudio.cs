@@ -88,6 +88,7 @@ public class BackgroundAudio : MonoBehaviour
             }
             wait -= Time.deltaTime;
             wait = Mathf.Max(wait, 0);
+            changeMusic = false;
         }
         else if (currentAudio == null)
         {
@@ -148,6 +149,6 @@ public class BackgroundAudio : MonoBehaviour
 
     public void setTime(float time)
     {
-        wait = Mathf.Min(0, time);
+        wait = Mathf.Min(wait, time);
     }
 }

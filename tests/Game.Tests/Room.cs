@@ -62,8 +62,8 @@ public abstract class RoomTest : GameTest
 		return a;
 	}
 
-	// A dress: its model follows the baby's clips, on the parts it covers.
-	static void dressPrefab(string name, CharacterManageDresses.DressPart dressPart, Part hides)
+	// A dress: its model follows the baby's clips, on the parts it covers; one on the hair's layer hides the hair.
+	static void dressPrefab(string name, CharacterManageDresses.DressPart dressPart, Part hides, int hairLayer = -1)
 	{
 		Host.prefab("dresses/" + name, d =>
 		{
@@ -71,6 +71,7 @@ public abstract class RoomTest : GameTest
 			dress.dressParts = new[] { dressPart };
 			dress.hideParts = new[] { hides };
 			dress.getChild = true;
+			dress.hideHairLayer = hairLayer;
 			model(child(d, "model"));
 		});
 	}
@@ -80,7 +81,8 @@ public abstract class RoomTest : GameTest
 		dressPrefab("shirt", CharacterManageDresses.DressPart.Trunk, Part.Upper);
 		dressPrefab("tshirt", CharacterManageDresses.DressPart.Trunk, Part.Upper);
 		dressPrefab("pants", CharacterManageDresses.DressPart.Legs, Part.Lower);
-		Host.prefab("hair", h => { model(h, clips); part<MeshRenderer>(h, "hair").sharedMaterial = new Material(); });
+		dressPrefab("cap", CharacterManageDresses.DressPart.Hat, Part.Hips, 0);
+		Host.prefab("hair", h => { model(h, clips); part<MeshRenderer>(h, "hair").sharedMaterial = new Material(); h.AddComponent<CharacterHideWithLayer>(); });
 		Host.prefab("baby", b =>
 		{
 			Character character = b.AddComponent<Character>();
@@ -334,7 +336,7 @@ public abstract class RoomTest : GameTest
 		room.premiumObject = part<ObjectViewerInfo>(lists, "premium");
 		room.premiumObject.premiumMode = true;
 		room.baseDresses = child(s, "base dresses").transform;
-		foreach (string dress in new[] { "shirt", "tshirt", "pants" })
+		foreach (string dress in new[] { "shirt", "tshirt", "pants", "cap" })
 		{
 			ObjectViewerInfo info = part<ObjectViewerInfo>(room.baseDresses.gameObject, dress);
 			info.index = dress;

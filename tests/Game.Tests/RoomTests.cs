@@ -120,6 +120,40 @@ public class BabyTests : RoomTest
 		Assert.Equal("hair/boy4", child.GetComponent<CharacterGenerateChild>().hairModel.find("hair").GetComponent<Renderer>().material.mainTexture.name);
 		Assert.Equal(0.3f, child.getDeform("belly"));
 	}
+
+	[Fact]
+	public void J22_TheBabyKnowsHowFarADeltaClipCarriesIt()
+	{
+		enterRoom(true, 12, s =>
+		{
+			Character character = room.child.GetComponent<Character>();
+			character.deltaAnimations = new[] { "walk" };
+			character.deltaAnimationReference = character.animationBaby.transform.Find("hips");
+		});
+		Assert.Equal(0.5f, child.getDeltaTransform("walk").position.z, 3);
+	}
+
+	[Fact]
+	public void J22_AClipPlayedTwiceInARowSwitchesToItsDuplicateOnEveryModel()
+	{
+		enterRoom(true, 12, s =>
+		{
+			Character character = room.child.GetComponent<Character>();
+			character.aliasAnimations = new[] { "idle1" };
+			character.GetComponentInChildren<CharacterComplexAnimationList>(true).animationStrings = new[] { "idle1" };
+			foreach (Animation model in new[] { character.animationBaby, Resources.Load<GameObject>("hair").GetComponent<Animation>() })
+				model.AddClip(Host.animationClip("idle1_duplicate", 1f), "idle1_duplicate");
+		});
+		baby.stopCry();
+		Host.frames(2);
+		Animation hair = child.GetComponent<CharacterGenerateChild>().hairModel.instance;
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.StartsWith("idle1", playing);
+			Assert.True(hair[playing].enabled);
+			Host.frames(31);
+		}
+	}
 }
 
 public class BabyStateTests : RoomTest
@@ -154,6 +188,37 @@ public class BabyStateTests : RoomTest
 		Assert.Equal("crawl", playing);
 		Assert.Equal(0, baby.state.touched);
 	}
+
+	[Fact]
+	public void J23_AGrowthsClipThatPlaysOnceIsPlayedAgainWhileTheGrowthLoops()
+	{
+		enterRoom(true, 12, s =>
+		{
+			room.growthManager = s.AddComponent<GrowthManager>();
+			child(s, "crawls").AddComponent<GrowthEventSimple>().growthEvent.name = "crawls";
+			CharacterComplexAnimationGrowthEvent growth = room.child.GetComponentInChildren<CharacterComplexAnimationGrowthEvent>(true);
+			growth.loop = true;
+			growth.animationList[0].loop = false;
+		});
+		baby.stopCry();
+		Host.frames(2);
+		Assert.Equal("crawl", playing);
+		Host.frames(100);
+		Assert.Equal("crawl", playing);
+	}
+
+	[Fact]
+	public void J23_TheBabyWakesWhenTheDayComesAndSleepsAgainAtNight()
+	{
+		enterRoom(true, 22);
+		Assert.True(baby.state.sleeping);
+		room.baseFakeSeconds = 12 * 3600;
+		Host.frames(400, 1f);
+		Assert.False(baby.state.sleeping);
+		room.baseFakeSeconds = 22 * 3600;
+		Host.frames(400, 1f);
+		Assert.True(baby.state.sleeping);
+	}
 }
 
 public class DressTests : RoomTest
@@ -183,6 +248,17 @@ public class DressTests : RoomTest
 		enterRoom(true, 12);
 		Assert.Equal(new[] { "tshirt" }, worn);
 		Assert.Equal(new[] { "tshirt" }, (data["dressed"].data as CharacterManageDresses.DressingData).dresses);
+	}
+
+	[Fact]
+	public void J24_ACapOnTheHairsLayerHidesTheHair()
+	{
+		enterRoom(true, 12);
+		Renderer hair = child.GetComponent<CharacterGenerateChild>().hairModel.find("hair").GetComponent<Renderer>();
+		Assert.True(hair.enabled);
+		Dress.addElement(catalogue["cap"].GetComponent<ConnectedPrefab>(), room);
+		Host.frame();
+		Assert.False(hair.enabled);
 	}
 }
 

@@ -49,6 +49,23 @@ public class IntroTests : GameTest
 		Assert.True(music.loopClip.isPlaying);
 		Assert.Equal(new[] { 0f, 0f, 1f }, new[] { music.introClip.volume, music.interleaveClip.volume, music.loopClip.volume });
 	}
+
+	[Fact]
+	public void J52_MusicWithNoBridgeGoesFromItsWholeIntroStraightToTheLoop()
+	{
+		AudioLoop music = null;
+		startGame("menu", s =>
+		{
+			music = s.AddComponent<AudioLoop>();
+			music.introClip = track(s, "intro", 4);
+			music.loopClip = track(s, "loop", 8);
+		});
+		Host.frames(22, 0.25f);
+		Assert.True(music.introClip.isPlaying && !music.loopClip.isPlaying);
+		Host.frames(4, 0.25f);
+		Assert.False(music.introClip.isPlaying);
+		Assert.True(music.loopClip.isPlaying);
+	}
 }
 
 // The room's background music: two day tracks and two night tracks.

@@ -52,7 +52,8 @@ public class ToyTests : MiniGameTest
 		Host.prefab("music box", m =>
 		{
 			m.AddComponent<CarillonAnimator>().target = child(m, "dancer").transform;
-			m.GetComponent<CarillonAnimator>().preTime = m.GetComponent<CarillonAnimator>().postTime = 0.1f;
+			m.GetComponent<CarillonAnimator>().preTime = 0.1f;
+			m.GetComponent<CarillonAnimator>().postTime = 1;
 			m.GetComponent<CarillonAnimator>().duration = 1;
 			m.GetComponent<CarillonAnimator>().acceleration = 30;
 			m.AddComponent<AudioSource>().clip = Host.audioClip("lullaby", 1);
@@ -68,6 +69,7 @@ public class ToyTests : MiniGameTest
 			bath[i] = slot(places, "bath " + i, new Vector3(-1 + 2 * i, -2, 0), games, SlotObject.Property.Pavimento);
 		}
 		duck.slots = bath;
+		child(s, "remove sound").AddComponent<AudioSource>().tag = "removeSound";
 	}
 
 	void enter()
@@ -144,6 +146,25 @@ public class ToyTests : MiniGameTest
 		tap(onScreen(bath[1].transform.position));
 		Assert.True(ducks.done);
 		Assert.True(bath[1].GetComponentInChildren<AudioSource>().isPlaying);
+	}
+
+	[Fact]
+	public void J45_TheRoomMusicComesBackTheMusicBoxsEndAfterTheBoxIsTakenAway()
+	{
+		enter();
+		BackgroundAudio music = mainCamera.GetComponent<BackgroundAudio>();
+		music.children = room;
+		music.clips = new[] { child(music.gameObject, "day").AddComponent<AudioSource>() };
+		music.clips[0].clip = Host.audioClip("day", 3);
+		choose(home, "music box");
+		shelves[0].GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.SlotRoom);
+		tap(onScreen(shelves[0].transform.Find("music box(Clone)").position));
+		Host.frames(20);
+		shelves[0].transform.Find("hand area").GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Use);
+		Host.frames(15);
+		Assert.False(music.clips[0].isPlaying);
+		Host.frames(30);
+		Assert.True(music.clips[0].isPlaying);
 	}
 
 	// The crib's toys: a bear whose handle pulled down sings, and a mobile swung by drags around it.

@@ -159,9 +159,10 @@ public class Character : MonoBehaviour
         {
             animationEnded();
         }
+        string ended = null;
         if (animationsQueue.Count > 0)
         {
-            animationsQueue.Dequeue();
+            ended = animationsQueue.Dequeue();
             animationBlendsQueue.Dequeue();
             animationTimesQueue.Dequeue();
         }
@@ -178,7 +179,7 @@ public class Character : MonoBehaviour
             {
                 foreach (CharacterModifier mod in modifiers)
                 {
-                    mod.endAnimation(name);
+                    mod.endAnimation(ended);
                 }                
             }
             setupAnimations(name, fade, time);
@@ -250,8 +251,10 @@ public class Character : MonoBehaviour
     protected void setupAnimations(string name = null, float fade = 0.0f, float time = 0.0f)
     {
         currentStates = new List<AnimationState>();
+        string last = lastName;
         foreach (Animation m in animations)
         {
+            lastName = last;
             setupAnimation(m, name, fade, time);
         }
         if (animationStarted != null)
@@ -309,7 +312,7 @@ public class Character : MonoBehaviour
             foreach (Animation animation in animations)
             {
                 AnimationState s = animation.PlayQueued(name, QueueMode.PlayNow);
-                s.normalizedTime = 0.0f;
+                s.normalizedTime = 1.0f;
                 animation.Sample();
             }
             DeltaTransform dt;

@@ -19,7 +19,7 @@ public class CharacterAddInstance : CharacterModifier
             return;
         }
         character.removeModel(instance);
-        Destroy(instance.gameObject);
+        if (instance != null) Destroy(instance.gameObject);
         enabled = true;
         initialize(character);
     }
@@ -42,7 +42,7 @@ public class CharacterAddInstance : CharacterModifier
         {
             return;
         }
-        BroadcastMessage("hideWithLayer", l, SendMessageOptions.DontRequireReceiver);
+        instance.BroadcastMessage("hideWithLayer", l, SendMessageOptions.DontRequireReceiver);
     }
 
     public override void initialize(Character c)

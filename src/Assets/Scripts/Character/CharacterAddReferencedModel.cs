@@ -33,18 +33,18 @@ public class CharacterAddReferencedModel : CharacterModifier
         if (_reference == null)
         {
             reference = Instantiate(Resources.Load(model)) as GameObject;
-            reference.SetActive(true);
-            reference.transform.parent = transform;
-            reference.transform.localPosition = Vector3.zero;
-            reference.transform.localRotation = Quaternion.identity;
-            reference.transform.localScale = Vector3.one;
+            _reference.SetActive(true);
+            _reference.transform.parent = transform;
+            _reference.transform.localPosition = Vector3.zero;
+            _reference.transform.localRotation = Quaternion.identity;
+            _reference.transform.localScale = Vector3.one;
         }
         if (character == null)
         {
             return;
         }
         firstTime = false;
-        character.addModel(reference.GetComponent<Animation>());
+        character.addModel(_reference.GetComponent<Animation>());
     }
 
     protected void OnEnable()

@@ -84,7 +84,9 @@ public class StandardAnimationStateManager:AnimationStateManager
 	public override void animationReplaced(int animation,Animation oldAnimation)
 	{
 		joinRouter(animator.animations[animation]);
-		joinClip(oldAnimation[name].clip,animator.animations[animation]);
+		clips[animation]=animator.animations[animation][name];
+		if(clips[animation]==null) return;
+		joinClip(clips[animation].clip,animator.animations[animation]);
 		if(play)
 		{
 			animator.animations[animation].Play(name);
@@ -98,8 +100,9 @@ public class StandardAnimationStateManager:AnimationStateManager
 		play=true;
 		foreach(Animation w in animator.animations)
 		{
-			if(transition!=0)
+			if(transition!=0 && previousState!=null)
 			{
+				if(w[name]==null) continue;
 				w[name].enabled=true;
 				w[name].weight=0.0f;
 				w[name].speed=1.0f;
@@ -133,7 +136,7 @@ public class StandardAnimationStateManager:AnimationStateManager
 	public override void setWeight(float w)
 	{
 		if(play)
-			foreach(AnimationState c in clips) c.weight=w;
+			foreach(AnimationState c in clips) if(c!=null) c.weight=w;
 	}
 	public override void frame()
 	{

@@ -761,6 +761,7 @@ public class CharacterBase : CharacterModifier {
                 sleepCoroutine = false;
             } else {
                 changeSleep(getTime(0, currentMaxSleepingTollerance));
+                sleepCoroutine = false;
             }
         }
     }
@@ -1123,6 +1124,7 @@ public class CharacterComplexAnimationGrowthEvent : CharacterComplexAnimation {
             while(!swapped && e.MoveNext()) {
                 yield return e.Current;
             }
+            if(!swapped) currentAnimation.reset();
             swapped = false;
         } while(loop);
     }

@@ -35,6 +35,29 @@ public class FrameworkTests : GameTest
 	}
 
 	[Fact]
+	public void J08_TwoFingersPinchedTogetherAreAScale()
+	{
+		Host.build(() =>
+		{
+			GameObject input = new GameObject("input");
+			input.AddComponent<InputGeneratorChain>().generators = new[] { input.AddComponent<InputGenerator>() };
+			new GameObject("controller").AddComponent<InputTest>().transform.parent = input.transform;
+		});
+		Host.frame();
+		Host.touch(0, TouchPhase.Began, new Vector2(200, 300));
+		Host.touch(1, TouchPhase.Began, new Vector2(600, 300));
+		Host.frame();
+		for (int x = 20; x <= 160; x += 20)
+		{
+			Host.touch(0, TouchPhase.Moved, new Vector2(200 + x, 300));
+			Host.touch(1, TouchPhase.Moved, new Vector2(600 - x, 300));
+			Host.frame();
+		}
+
+		Assert.Equal("Scale", lines().Last());
+	}
+
+	[Fact]
 	public void J08_TwoTapsFarApartAreTwoSingleTaps()
 	{
 		Host.build(() =>

@@ -366,6 +366,22 @@ public class ViewerTests : RoomTest
 
 	string central { get { return toys.objectsToExpand.list[toys.centralObject].name; } }
 
+	// A GUI arrow near the top right corner: one that fades in by itself, or one that the viewer turns off while open.
+	static PushableGUI arrow(GameObject s, bool selfSufficient)
+	{
+		PushableGUI arrow = child(s, "arrow").AddComponent<PushableGUI>();
+		arrow.transform.position = new Vector3(0.8f, 0.8f, 0);
+		arrow.transform.localScale = new Vector3(0.1f, 0.1f, 1);
+		arrow.selfSufficient = selfSufficient;
+		arrow.enableWithObject = new MonoBehaviour[] { arrow.gameObject.AddComponent<ChoiceLog>() };
+		arrow.enableWithObject[0].enabled = false;
+		arrow.enableWithObjectFast = new MonoBehaviour[0];
+		arrow.GetComponent<DragGesture>().area = arrow.GetComponent<DropAreaRect>();
+		return arrow;
+	}
+
+	static void owned(Data d) { foreach (string toy in new[] { "ball", "car", "doll" }) (d["objects"].data as ObjectsData).owned[toy] = 1; }
+
 	[Fact]
 	public void J26_TheViewerOpensOnItsItemsSwipesJumpsAndClosesWithTheChoice()
 	{
@@ -396,6 +412,55 @@ public class ViewerTests : RoomTest
 		Host.key(KeyCode.Escape, false);
 		Host.frames(20);
 		Assert.False(toys.expanded);
+	}
+
+	[Fact]
+	public void J26_AGUIThatFollowsTheViewerIsOffWhileItIsOpen()
+	{
+		PushableGUI gui = null;
+		enterRoom(true, 12, s => { bar(s); toys.sendEnabling = new[] { gui = arrow(s, false) }; }, owned);
+		tap(new Vector2(64, 450));
+		Host.frames(20);
+		Assert.False(gui.enabled);
+		Host.key(KeyCode.Escape, true);
+		Host.frame();
+		Host.key(KeyCode.Escape, false);
+		Host.frames(20);
+		Assert.True(gui.enabled);
+	}
+
+	[Fact]
+	public void J26_ADragOnAGUIWhileItFadesInLetsItFinish()
+	{
+		PushableGUI gui = null;
+		enterRoom(true, 12, s => { gui = arrow(s, true); gui.showTime = 2; }, owned);
+		Vector2 at = new Vector2(0.8f * Screen.width, 0.8f * Screen.height);
+		drag(at, at + new Vector2(40, 0));
+		Host.frames(60);
+		Assert.Equal(1f, gui.alpha);
+		Assert.True(gui.enableWithObject[0].enabled);
+	}
+
+	[Fact]
+	public void J26_AfterASwipeTheNextOneMovesEachNeighbourFromItsOwnSide()
+	{
+		enterRoom(true, 12, bar, d => { foreach (string toy in new[] { "ball", "car", "doll" }) (d["objects"].data as ObjectsData).owned[toy] = 1; });
+		tap(new Vector2(64, 450));
+		Host.frames(20);
+		swipe(900, 300);
+		Transform car = GameObject.Find("car(Clone)").transform, ball = GameObject.Find("ball(Clone)").transform;
+		Assert.True(car.position.x > ball.position.x);
+		float x = car.position.x;
+		Host.touch(0, TouchPhase.Began, new Vector2(300, 300));
+		Host.frame();
+		for (int i = 1; i <= 3; i++)
+		{
+			Host.touch(0, TouchPhase.Moved, new Vector2(300 + 200 * i, 300));
+			Host.frame();
+		}
+		Host.touch(0, TouchPhase.Ended, new Vector2(900, 300));
+		Host.frames(4);
+		Assert.True(car.position.x > x);
 	}
 }
 

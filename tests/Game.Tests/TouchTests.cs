@@ -49,4 +49,25 @@ public class TouchTests : GameTest
 
 		Assert.Equal(new[] { "button tapped", "viewer swiped right" }, lines().Where(l => l.Contains("tapped") || l.Contains("swiped")).ToArray());
 	}
+
+	[Fact]
+	public void J07_AStackSwitchedOffAndOnAgainRoutesEachTapOnce()
+	{
+		startGame("room", s =>
+		{
+			s.AddComponent<InputOptions>();
+			gesture<TouchGesture>(s, "button", 0);
+			gesture<SwipeGesture>(s, "viewer", 1).directions = new[] { HedgehogTeam.EasyTouch.EasyTouch.SwipeDirection.Right };
+		});
+		InputStack stack = SwapScene.GetScene().GetComponent<InputStack>();
+		stack.enabled = false;
+		Host.frame();
+		stack.enabled = true;
+		Host.frames(2);
+		touch(new Vector2(100, 100));
+		touch(new Vector2(100, 300), new Vector2(250, 300), new Vector2(400, 300), new Vector2(550, 300));
+		touch(new Vector2(100, 100));
+
+		Assert.Equal(new[] { "button tapped", "viewer swiped right", "button tapped" }, lines().Where(l => l.Contains("tapped") || l.Contains("swiped")).ToArray());
+	}
 }

@@ -156,8 +156,12 @@ public class PushableGUI : MonoBehaviour, DragGesture.IDragGesture {
 		enabled = true;
 		if (!gameObject.activeSelf) {
 			restoreImmediately = true;
+			inDynamic = false;
 		} else if (selfSufficient) {
 			StartCoroutine(showHide(/*show*/ false));
+		} else {
+			enabled = false;
+			inDynamic = false;
 		}
 	}
 
@@ -208,7 +212,7 @@ public class PushableGUI : MonoBehaviour, DragGesture.IDragGesture {
 	protected void elaborateInput(bool firstCall, bool inArea, bool end) {
 		if (firstCall || isGrowing != inArea || end) {
 			isGrowing = inArea;
-			StopAllCoroutines();
+			StopCoroutine("doAnimation");
 			StartCoroutine("doAnimation", inArea && !end);
 		}
 	}

@@ -330,6 +330,7 @@ public class InputGenerator : MonoBehaviour
                         evt.type = InputTypes.EndRotoTranslateScale;
                         evt.data = lastRotoTranslateScaleInfo;
                         mask = genMask(dispatcher.dispatchEvent(evt, mask));
+                        multiTouch = false;
                         break;
                     }
 
@@ -372,7 +373,7 @@ public class InputGenerator : MonoBehaviour
                 lastRotoTranslateScaleInfo.speed = speed.magnitude;
 
                 // Rotation
-                lastRotoTranslateScaleInfo.rotation = Vector2.Angle(start, stop) * Mathf.Deg2Rad;
+                lastRotoTranslateScaleInfo.rotation = (Mathf.Atan2(stop.y, stop.x) - Mathf.Atan2(start.y, start.x) + Mathf.PI * 2) % (Mathf.PI * 2);
 
                 // Zoom
                 lastRotoTranslateScaleInfo.scale = Mathf.Sqrt(stop.sqrMagnitude / start.sqrMagnitude);
@@ -391,7 +392,7 @@ public class InputGenerator : MonoBehaviour
                     float trans =
                         lastRotoTranslateScaleInfo.delta.magnitude * translationStrength /
                             Math.Min(Screen.width, Screen.height) * 4;
-                    float scale = Mathf.Log (lastRotoTranslateScaleInfo.scale) * scaleStrength * 4;
+                    float scale = Mathf.Abs(Mathf.Log (lastRotoTranslateScaleInfo.scale)) * scaleStrength * 4;
                     lastRotoTranslateScaleInfo.rotationStrength = rot;
                     lastRotoTranslateScaleInfo.translationStrength = trans;
                     lastRotoTranslateScaleInfo.scaleStrength = scale;

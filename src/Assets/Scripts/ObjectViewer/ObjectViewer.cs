@@ -460,7 +460,7 @@ public class ObjectViewer : MonoBehaviour, IBackStack {
 					t.activate(false);
 			}
 		}
-		if (coinPriceAction != null && currentInfo.changeCoins) {
+		if (coinPriceAction != null && currentInfo != null && currentInfo.changeCoins) {
 			coinPriceAction.coins = currentInfo.withCoins;
 			coinPriceAction.withCoins = currentInfo.withCoins;
 			coinPriceSyncronizer.baseString = currentInfo.withCoins ? baseStringCoins : baseStringMoney;
@@ -1001,13 +1001,18 @@ public class ObjectViewer : MonoBehaviour, IBackStack {
 		i[3] = left ? getPrevious(i[1]) : getNext(i[2]);
 		load(i[3]);
 		if(objLength <= 1) {
+			inSwipe = swiping = false;
 			yield break;
 		}
 		if (!circular) {
-			if(!left && i[0] == 0)
+			if(!left && i[0] == 0) {
+				inSwipe = swiping = false;
 				yield break;
-			if(left && i[0] == objLength - 1)
+			}
+			if(left && i[0] == objLength - 1) {
+				inSwipe = swiping = false;
 				yield break;
+			}
 		}
 		input.blocked = true;
 		GameObject[] objects = new GameObject[] {
@@ -1091,8 +1096,8 @@ public class ObjectViewer : MonoBehaviour, IBackStack {
 		Destroy(objects[oldObject]);
 		setRenderers(objects[0], show);
 
-		leftObject = objects[left ? 3 : 0];
-		rightObject = objects[left ? 0 : 3];
+		leftObject = objects[left ? 0 : 3];
+		rightObject = objects[left ? 3 : 0];
 
 		TransformInfo temp = new TransformInfo();
 		objectsToExpand.list[i[newObject]].gameObject.SetActive(true);

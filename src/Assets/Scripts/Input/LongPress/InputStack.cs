@@ -86,7 +86,7 @@ public class InputStack : MonoBehaviour
         objects = new List<InputObject>();
     }
 
-    protected void Destroy()
+    protected void OnDestroy()
     {
         foreach (var io in objects)
             foreach (var input in io.getAllTheElements())
@@ -214,6 +214,8 @@ public class InputStack : MonoBehaviour
         EasyTouch.On_TouchStart2Fingers -= OnTouchStart2Fingers;
         EasyTouch.On_Pinch -= OnPinch;
         EasyTouch.On_PinchEnd -= OnPinchEnd;
+
+        StopAllCoroutines();
     }
 
     public bool isInBasecondition()

@@ -16,10 +16,10 @@ public partial class InputManager : MonoBehaviour {
     }
     public bool disabled {
         get {
-            return dispatcher.enabled;
+            return !dispatcher.enabled;
         }
         set {
-            dispatcher.enabled = value;
+            dispatcher.enabled = !value;
         }
     }
 

@@ -25,6 +25,9 @@ public class ObjectOwnerDresses : ObjectOwner {
 			string indexc = info.index;
 			dict [index + i] = indexc;
 		}
+		int n = dressManager.dresses.Count;
+		while (dict.Remove (index + n))
+			n++;
 	}
 
 	public override void load(Dictionary<string, string> dict){

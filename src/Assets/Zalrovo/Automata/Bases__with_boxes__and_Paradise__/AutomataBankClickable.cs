@@ -49,7 +49,7 @@ public abstract class AutomataBankClickable
         release(touch);
         if (skipInput(touch)) return;
 
-        endTouch(touch.position); num = 0;
+        endTouch(touch.position);
     }
     void cancelTouch(Touch touch)
     {

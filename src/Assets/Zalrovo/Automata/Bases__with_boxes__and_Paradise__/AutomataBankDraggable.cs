@@ -66,7 +66,7 @@ public abstract class AutomataBankDraggable
     }
     void executeDrag(Vector2 delta)
     {
-        deltaPosition += delta;
+        deltaPosition = delta;
         if (!draggableDelta()) { position = boundaryReposition(); return; }
 
         position += deltaPosition; drag(position);

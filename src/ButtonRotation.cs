@@ -86,7 +86,7 @@ public class ButtonRotation : AreaActionBase, IBackStack {
     }
 
     public void doDragAction() {
-        _inClickAction = true;
+        _inDragAction = true;
         input.clicked = true;
 
         // forced input:

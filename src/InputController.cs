@@ -38,7 +38,7 @@ public abstract class InputController : MonoBehaviour {
 		filter &= ~InputTypes.TouchEvent;
 		filter &= ~InputTypes.PartialTouch;
 		filter &= ~InputTypes.Cancel;
-		filter &= InputTypes.Revert;
+		filter &= ~InputTypes.Revert;
 		cancelAsEnd = InputTypes.All;
 		changeAsRevert = 0;
 		changeAsCancel = 0;

@@ -162,11 +162,11 @@ public class Observe : MonoBehaviour {
                 theta = modulus(theta, maxRadians);
                 phi = modulus(phi, maxRadians);
 
-                if (!inRange(theta, minPhiRad, maxPhiRad))
-                    theta = nearValue(theta, minPhiRad, maxPhiRad, maxRadians);
+                if (!inRange(theta, minThetaRad, maxThetaRad))
+                    theta = nearValue(theta, minThetaRad, maxThetaRad, maxRadians);
 
-                if (!inRange(phi, minThetaRad, maxThetaRad))
-                    phi = nearValue(phi, minThetaRad, maxThetaRad, maxRadians);
+                if (!inRange(phi, minPhiRad, maxPhiRad))
+                    phi = nearValue(phi, minPhiRad, maxPhiRad, maxRadians);
 
                 float sinTheta = Mathf.Sin(theta);
                 float cosTheta = Mathf.Cos(theta);

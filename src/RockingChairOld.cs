@@ -186,8 +186,8 @@ public class RockingChairOld : MonoBehaviour {
         float al = ac.sqrMagnitude;
         float bl = bc.sqrMagnitude;
 
-        float x = s * (b.y * al - a.y * bl);
-        float y = s * (a.x * bl - b.x * al);
+        float x = s * (bc.y * al - ac.y * bl);
+        float y = s * (ac.x * bl - bc.x * al);
 
         center = c + new Vector2(x, y);
         radius = (center - c).magnitude;

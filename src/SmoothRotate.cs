@@ -22,7 +22,7 @@ public class SmoothRotate : MonoBehaviour {
 		float t = (Time.time - startTime) / duration;
 		transform.LookAt(target);
 		var additionalRotation = Quaternion.Euler(rotateX, rotateY, rotateZ);
-		transform.rotation = Quaternion.Slerp(startRotation, additionalRotation, t);
+		transform.rotation = Quaternion.Slerp(startRotation, transform.rotation * additionalRotation, t);
 		if (GetComponent<Camera>() != null && fov >= 0)
 			GetComponent<Camera>().fieldOfView = Mathf.Lerp(startFov, fov, t);
 	}

@@ -129,7 +129,7 @@ public class Sonaglio : MonoBehaviour, IBackStack {
 				if (!GetComponent<AudioSource>().isPlaying) {
 					GetComponent<AudioSource>().Play();
 					if (!inShake)
-						StartCoroutine(shake());
+						StartCoroutine("shake");
 				}
 			} else if (!GetComponent<AudioSource>().isPlaying) {
 				setupPosition(0);

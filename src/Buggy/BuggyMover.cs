@@ -459,7 +459,7 @@ public class BuggyMover : MonoBehaviour
 
     protected void Awake()
     {
-        deltaCollisionNormal = baseRadius.transform.TransformPoint(baseRadius.center) - currentNormalizedTransform.position;
+        deltaCollisionNormal = baseRadius.transform.TransformPoint(baseRadius.center) - transform.position;
 
         end = null;
 

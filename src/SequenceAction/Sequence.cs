@@ -23,6 +23,8 @@ public class Sequence : SequenceAction, IBackStack {
 
 	protected bool				inExecution;
 	protected SequenceAction	currentAction;
+	protected Coroutine			execution, currentRun;
+	protected HelpAction		currentHelpAction;
 
 	protected bool				tutorialUpdated;
 
@@ -93,7 +95,8 @@ public class Sequence : SequenceAction, IBackStack {
 
 	public void executeActions (SequenceAction[] actions, HelpAction helpAction = null) {
 		if (inExecution) return;
-		StartCoroutine (doExecution (actions, helpAction));
+		currentHelpAction = helpAction;
+		execution = StartCoroutine (doExecution (actions, helpAction));
 	}
 
 	protected IEnumerator doExecution (SequenceAction[] actions, HelpAction helpAction = null) {
@@ -105,7 +108,7 @@ public class Sequence : SequenceAction, IBackStack {
 		withBack = false;
 		foreach (SequenceAction action in actions) {
 			currentAction = action;
-			yield return StartCoroutine (action.act (scene));
+			yield return currentRun = StartCoroutine (action.act (scene));
 		}
 		if (wb) {
 			scene.backStack.removeElement (this);
@@ -121,9 +124,13 @@ public class Sequence : SequenceAction, IBackStack {
 		if (!inExecution) return false;
 
 		inExecution = false;
-		StopAllCoroutines ();
+		StopCoroutine (execution);
+		StopCoroutine (currentRun);
 		if (currentAction != null) {
 			currentAction.SendMessage ("back", SendMessageOptions.DontRequireReceiver);
+		}
+		if (currentHelpAction != null) {
+			currentHelpAction.terminated ();
 		}
 
 		return true;

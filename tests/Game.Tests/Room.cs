@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using static Builders;
 using Part = CharacterManageDresses.BodyPart;
@@ -431,6 +432,22 @@ public abstract class RoomTest : GameTest
 		input.rotateCamera = mainCamera.transform;
 		input.cryStepPerSecond = 1;
 		return hug;
+	}
+
+	// The nursery scene started: three of the baby prefab in five cradles. Returns the cradles.
+	protected Transform[] enterNursery()
+	{
+		Transform[] places = null;
+		startGame("nursery", s =>
+		{
+			GenerateChildrenNursery nursery = s.AddComponent<GenerateChildrenNursery>();
+			nursery.babyPrefab = Resources.Load<GameObject>("baby").transform;
+			nursery.babyPositions = places = Enumerable.Range(0, 5).Select(i => child(s, "cradle " + i).transform).ToArray();
+			nursery.targs = places.Select(p => p.gameObject.AddComponent<MeshRenderer>()).ToArray<Renderer>();
+			nursery.generator = s.AddComponent<SeedGenerator>();
+		});
+		Host.frames(3);
+		return places;
 	}
 
 	// The game saved with an account and this baby, started from its splash, which swaps to the room at that hour.

@@ -26,16 +26,7 @@ public class RoomTests : RoomTest
 
 		Host.reset();
 		babyPrefab();
-		Transform[] places = null;
-		startGame("nursery", s =>
-		{
-			GenerateChildrenNursery nursery = s.AddComponent<GenerateChildrenNursery>();
-			nursery.babyPrefab = Resources.Load<GameObject>("baby").transform;
-			nursery.babyPositions = places = Enumerable.Range(0, 5).Select(i => child(s, "cradle " + i).transform).ToArray();
-			nursery.targs = places.Select(p => p.gameObject.AddComponent<MeshRenderer>()).ToArray<Renderer>();
-			nursery.generator = s.AddComponent<SeedGenerator>();
-		});
-		Host.frames(3);
+		Transform[] places = enterNursery();
 		CharacterGenerateChild[] babies = places.Select(p => p.GetComponentInChildren<CharacterGenerateChild>()).Where(b => b != null).ToArray();
 		Assert.Equal(3, babies.Length);
 		CharacterGenerateChild white = babies.Skip(1).Single(b => !b.babyData.black && b.babyData != data["baby"].data);
@@ -57,6 +48,9 @@ public class NewGameTests : GameTest
 			naming.stopLookingAt = child(s, "look").AddComponent<SmoothLookAt>();
 			naming.rotate = child(s, "camera").AddComponent<SmoothRotate>();
 			naming.stopLookingAt.target = naming.rotate.target = child(s, "baby").transform;
+			naming.rotate.transform.position = new Vector3(0, 0, -4);
+			naming.rotate.target.position = new Vector3(3, 0, 0);
+			naming.rotate.duration = 0.5f;
 			naming.wait = s.AddComponent<SequenceWait>();
 			naming.text = child(s, "name").AddComponent<TextMesh>();
 			naming.button = button(s, "name button", new Rect(0, 0, 100, 100));
@@ -88,6 +82,8 @@ public class NewGameTests : GameTest
 		Assert.Equal("Giovan", naming.text.text);
 		Assert.Equal("Giovan", (MySceneManager.getCurrent().data["baby"].data as BabyData).name);
 		Assert.True(naming.wait.terminated);
+		Host.frames(15);
+		Assert.Equal(0.6f, naming.rotate.transform.forward.x, 3);
 	}
 }
 
@@ -205,6 +201,22 @@ public class BabyStateTests : RoomTest
 		Assert.Equal("crawl", playing);
 		Host.frames(100);
 		Assert.Equal("crawl", playing);
+	}
+
+	[Fact]
+	public void J23_ANurseryBabyWithOneQuietClipPlaysItAgain()
+	{
+		babyPrefab();
+		GameObject prefab = Resources.Load<GameObject>("baby");
+		prefab.GetComponent<CharacterBase>().environment = Character.Environment.Room;
+		CharacterNurseryMovements moves = prefab.GetComponent<CharacterNurseryMovements>();
+		moves.quietAnimations = new[] { "idle2" };
+		moves.activeAnimations = new[] { "crawl" };
+		moves.minimumTime = moves.maximumTime = 0.5f;
+		Transform[] cradles = enterNursery();
+		Host.frames(60);
+		CharacterNurseryMovements quiet = cradles.Select(c => c.GetComponentInChildren<CharacterNurseryMovements>()).First(m => m != null && m.isQuiet);
+		Assert.True(quiet.GetComponent<Character>().animationBaby["idle2"].enabled);
 	}
 
 	[Fact]
@@ -618,6 +630,28 @@ public class CameraTests : RoomTest
 	}
 	Observe observe;
 
+	// A hint shown while the camera is turned by a drop on the baby, not by the button.
+	GameObject hint(GameObject s)
+	{
+		GameObject hint = child(s, "drop hint");
+		ButtonRotationAccepter byDrop = rotate.gameObject.AddComponent<ButtonRotationAccepter>();
+		byDrop.acceptingDrags = ButtonRotationAccepter.Value.Actived;
+		hint.AddComponent<GUISync>().behaviours = new MonoBehaviour[] { hint.AddComponent<SequenceWait>() };
+		hint.AddComponent<GUIState>().accepters = new MonoBehaviour[] { byDrop };
+		return hint;
+	}
+
+	[Fact]
+	public void J29_ADropOnTheBabyShowsTheDropHint()
+	{
+		GameObject shown = null;
+		enterRoom(true, 12, s => { camera(s); shown = hint(s); });
+		Assert.False(shown.GetComponent<SequenceWait>().enabled);
+		drag(new Vector2(64, 450), Camera.main.WorldToScreenPoint(room.transform.position));
+		Host.frames(40);
+		Assert.True(shown.GetComponent<SequenceWait>().enabled);
+	}
+
 	[Fact]
 	public void J29_TheRotateButtonTurnsTheCameraWithinItsLimitsBackResetsItAndADropOnTheBabyZooms()
 	{
@@ -652,5 +686,16 @@ public class CameraTests : RoomTest
 		Vector3 turned = Camera.main.transform.position;
 		Assert.True(Vector3.Distance(turned, new Vector3(0, 0, -5)) > 1);
 		Assert.Equal(5f, turned.magnitude, 1);
+	}
+
+	[Fact]
+	public void J29_AFingerTurnsTheViewAroundTheBabyNoFurtherThanItsSideLimit()
+	{
+		enterRoom(true, 12, s => { camera(s); observe.minTheta = -30; observe.maxTheta = 30; });
+		swipe(new Vector2(60, 500), new Vector2(60, 470));
+		drag(new Vector2(64, 360), Camera.main.WorldToScreenPoint(room.transform.position));
+		drag(new Vector2(640, 360), new Vector2(800, 360));
+		Vector3 turned = Camera.main.transform.position;
+		Assert.Equal(30f, Mathf.Abs(Mathf.Atan2(turned.x, -turned.z) * Mathf.Rad2Deg), 1);
 	}
 }

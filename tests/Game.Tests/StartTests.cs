@@ -50,4 +50,16 @@ public class StartTests : GameTest
 		Assert.Same(data, MySceneManager.getCurrent().data);
 		Assert.Same(backStack, MySceneManager.getCurrent().backStack);
 	}
+
+	[Fact]
+	public void J01_ASceneAskedForWhileTheLastOneIsLoadingLoadsToo()
+	{
+		Host.scene("menu", () => scene("menu", null));
+		Host.scene("room", () => scene("room", null));
+		MySceneManager manager = startGame("splash");
+		manager.loadScene("menu");
+		manager.loadScene("room");
+		Host.frames(10);
+		Assert.Equal("room", MySceneManager.getCurrent().sceneName);
+	}
 }

@@ -65,6 +65,16 @@ public class SyncTests : GameTest
 	}
 
 	[Fact]
+	public void J03_TheBoxClosedBeforeItsChoicesShowStaysClosed()
+	{
+		conflict(startGame("room", conflictBox));
+		local.SendMessage("ActionSelected");
+		Host.frames(90);
+		Assert.False(box.input.enabled || box.gui.enabled);
+		Assert.False(MySceneManager.getCurrent().inputStack.exclusiveMode);
+	}
+
+	[Fact]
 	public void TheRemoteChoiceReloadsTheSceneWithTheRemoteData()
 	{
 		Host.scene("room", () => scene("room", null));

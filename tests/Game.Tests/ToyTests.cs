@@ -28,6 +28,8 @@ public class ToyTests : MiniGameTest
 		rattle.shakeMin = child(rattle.gameObject, "min").transform;
 		rattle.shakeMax = child(rattle.gameObject, "max").transform;
 		rattle.shakeNeutral = child(rattle.gameObject, "neutral").transform;
+		rattle.shakeMin.localPosition = Vector3.left;
+		rattle.shakeMax.localPosition = Vector3.right;
 		rattle.sonaglio = child(rattle.gameObject, "model").transform;
 		rattle.sonaglio.gameObject.SetActive(false);
 		rattle.minimumStopCrying = rattle.maximumStopCrying = 1;
@@ -121,6 +123,8 @@ public class ToyTests : MiniGameTest
 		Assert.False(cryRattle.done);
 		hold(30, true);
 		Assert.True(cryRattle.done);
+		hold(20, false);
+		Assert.Equal(Vector3.zero, Object.FindObjectOfType<Sonaglio>().sonaglio.localPosition);
 		Host.frames(30);
 		Assert.False(baby.state.crying);
 	}

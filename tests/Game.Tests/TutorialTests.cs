@@ -156,6 +156,21 @@ public class TutorialTests : GameTest
 		Assert.False(info.drLive || doctor.clicked);
 		Assert.True(hud.activeSelf);
 	}
+
+	[Fact]
+	public void J15_BackDuringTheHelpEndsIt()
+	{
+		start(false, true);
+		tap(new Vector2(50, 310));
+		Host.frames(5);
+		Assert.True(info.drLive);
+		Host.key(KeyCode.Escape, true);
+		Host.frame();
+		Host.key(KeyCode.Escape, false);
+		Host.frames(5);
+		Assert.False(info.drLive || doctor.clicked);
+		Assert.True(hud.activeSelf);
+	}
 }
 
 public class HelpSlidesTests : GameTest

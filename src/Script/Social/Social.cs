@@ -232,12 +232,12 @@ public class Social : MonoBehaviour
 	public void connect(Action<bool> result = null)
 	{
 		this.setup();
-		this.StartCoroutine(this.doConnect());
+		this.StartCoroutine(this.doConnect(result));
 	}
 	
-	public IEnumerator doConnect()
+	public IEnumerator doConnect(Action<bool> result = null)
 	{
-		var operation = new FacebookConnect(null);
+		var operation = new FacebookConnect(result);
 		foreach (object step in operation.act())
 			yield return step;
 	}

@@ -76,7 +76,7 @@ public class HairBar : MonoBehaviour, IBackStack, TouchGesture.ITouchGesture, Dr
             backStack = BackStack.getBackStack();
             canvas = GetComponent<Canvas>();
 
-            float start = getXElement(stopFade, true);
+            float start = getXElement(startFade, true);
             float stop = getXElement(stopFade, false);
             float fadeSize = Mathf.Abs(getXElement(stopFade, true) - stop);
             Shader.SetGlobalFloat("_StartFade", start);

@@ -59,7 +59,7 @@ public class CharacterNurseryMovements : CharacterModifier
             {
                 newAnimation = quietAnimations[rand.Next(quietAnimations.Length)];
             }
-            while (newAnimation == currentAnimation);
+            while (newAnimation == currentAnimation && quietAnimations.Length > 1);
 
             character.resetAnimations();
             character.appendAnimation(newAnimation, first ? 0 : -1, 0f, false);

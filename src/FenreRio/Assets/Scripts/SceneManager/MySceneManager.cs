@@ -65,7 +65,7 @@ public class MySceneManager : MonoBehaviour {
     }
 	
 	protected IEnumerator loadSceneCoroutine(string next) {
-		unloaded = false;
+		unloaded = current == null;
 		if (current != null) {
             current.exitSwap();
 		}

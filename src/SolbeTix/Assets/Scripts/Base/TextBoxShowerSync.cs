@@ -8,7 +8,7 @@ public class TextBoxShowerSync : TextBoxShower {
     protected override void setup(bool enable)
     {
         StopCoroutine("setupCoroutine");
-        StartCoroutine(setupCoroutine(enable));
+        StartCoroutine("setupCoroutine", enable);
     }
 
     protected IEnumerator setupCoroutine(bool enable)

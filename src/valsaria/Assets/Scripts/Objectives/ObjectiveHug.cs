@@ -56,7 +56,7 @@ public class ObjectiveHug : Objective
     protected override void doneTrigger ()
     {
         base.doneTrigger ();
-        _param = "1";
+        _param = ((int)totalPoints).ToString ();
     }
 
     public override string ToString ()

@@ -128,6 +128,7 @@ namespace UnityEngine
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
 			Application.quit = false;
+			Application.platform = RuntimePlatform.LinuxPlayer;
 		}
 	}
 }

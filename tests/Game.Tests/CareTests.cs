@@ -522,6 +522,15 @@ public class PlayAnimationTests : RoomTest
 		Host.frames(40);
 		Assert.Equal(0f, mainCamera.transform.localPosition.y, 2);
 	}
+
+	[Fact]
+	public void J36_AnAnimatedActionWithoutACameraRotationPlaysToo()
+	{
+		enterRoom(true, 12, s => { shelf(s); lookUp.cameraRotation = null; });
+		lookUp.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Use);
+		Host.frames(40);
+		Assert.Equal(2f, mainCamera.transform.localPosition.y, 2);
+	}
 }
 
 public class CoinTests : RoomTest

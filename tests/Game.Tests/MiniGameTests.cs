@@ -262,6 +262,39 @@ public class CrawlTests : MiniGameTest
 		Assert.True(premiumBox.gui.enabled);
 		Assert.Same(scene.transform, room.transform.parent);
 	}
+
+	// The crawl's help slide, shown on the first run, closed with a tap anywhere.
+	void slide(GameObject s)
+	{
+		pad(s);
+		crawl.slides.crawl = crawl;
+		crawl.slides.slides = new[] { "slides/crawl" };
+		crawl.slides.slidesCamera = Host.prefab("slidesCamera", c =>
+		{
+			c.AddComponent<Camera>();
+			GameObject plane = child(c, "plane");
+			plane.AddComponent<Reference>().reference = 20;
+			plane.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+		}).GetComponent<Camera>();
+		GameObject next = child(crawl.slides.gameObject, "next");
+		next.AddComponent<NextSlide>();
+		next.AddComponent<TouchGesture>();
+		crawl.slides.inputs = new[] { next.GetComponent<InputObject>() };
+		next.GetComponent<InputObject>().enabled = false;
+	}
+
+	[Fact]
+	public void J39_TheCrawlStartsFromTheBeginningAfterTheHelpSlide()
+	{
+		enterRoom(true, 12, slide);
+		toPad.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Use);
+		Host.frames(150);
+		Assert.True(crawl.terminateSlides);
+		tap(new Vector2(640, 360));
+		Host.frames(30);
+		Assert.False(crawl.terminateSlides);
+		Assert.True(crawl.anim["crawl"].normalizedTime < 0.1f);
+	}
 }
 
 public class CarTests : MiniGameTest
@@ -509,6 +542,16 @@ public class WalkerTests : MiniGameTest
 		walker.playAnimation = toTrack;
 		walker.walkerAction = walk;
 		walker.walker = "walkers/blue";
+	}
+
+	[Fact]
+	public void J42_FewerObstaclesThanPlacesFillOnlySomePlaces()
+	{
+		enterRoom(true, 12, s => { walkerTrack(s); walk.obstacleNumbers = new[] { 1 }; });
+		gameSlot.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.SlotAccessories);
+		Host.frames(30);
+		Assert.Single(walk.draggableObjectManager.objects);
+		Assert.Equal(2, Object.FindObjectsOfType<Coin>().Length);
 	}
 
 	[Fact]

@@ -519,6 +519,17 @@ public class GiftTests : RoomTest
 		Assert.Equal(2, objects.gifts.Count);
 		Assert.DoesNotContain(first.index, objects.gifts);
 	}
+
+	[Fact]
+	public void J27_OtherObjectsAreGivenAsGiftsToo()
+	{
+		enterRoom(true, 12, s => { gifts(s); room.gamesObjects.list.Clear(); item(room.otherObjects, "blanket"); });
+		BabyStatusData status = data["babyStatus"].data as BabyStatusData;
+		status.parentPoints = 600;
+		status.change();
+		Host.frames(3);
+		Assert.Contains("blanket", room.giftList.Select(g => g.index));
+	}
 }
 
 public class QuiltTests : RoomTest

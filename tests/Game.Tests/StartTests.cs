@@ -52,6 +52,21 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void J01_AnObjectOfTheSceneIsOffOnlyOnItsPlatform()
+	{
+		Host.platform(RuntimePlatform.IPhonePlayer);
+		GameObject android = null, ios = null;
+		startGame("splash", s =>
+		{
+			(android = new GameObject("android hint")).AddComponent<DisableOnPlatform>().platform = DisableOnPlatform.Platform.Android;
+			(ios = new GameObject("ios hint")).AddComponent<DisableOnPlatform>().platform = DisableOnPlatform.Platform.IOS;
+		});
+		Host.frame();
+		Assert.True(android.activeSelf);
+		Assert.False(ios.activeSelf);
+	}
+
+	[Fact]
 	public void J01_ASceneAskedForWhileTheLastOneIsLoadingLoadsToo()
 	{
 		Host.scene("menu", () => scene("menu", null));

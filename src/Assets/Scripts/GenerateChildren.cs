@@ -142,7 +142,7 @@ public class GenerateChildren : MonoBehaviour
         ReorderableListBoxCollider[] testLists = { dressesObjects, homeObjects, gamesObjects, otherObjects };
         bool[] selections = { withDressesObjects, withHomeObjects, withGameObjects, withOtherObjects };
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < testLists.Length; i++)
         {
             var list = testLists[i];
             var select = selections[i];
@@ -251,10 +251,13 @@ public class GenerateChildren : MonoBehaviour
             characterBase.generateChildren = this;
         }
 
-        var babyData = scene.data["baby"].data;
-        (babyData as BabyData).cap = false;
-        babyData.change();
-        deltaSeconds = (babyData as BabyData).deltaSeconds;
+        var babyData = scene.data["baby"].data as BabyData;
+        if (babyData != null)
+        {
+            (babyData as BabyData).cap = false;
+            babyData.change();
+            deltaSeconds = (babyData as BabyData).deltaSeconds;
+        }
 
         if (babyData != null)
         {

@@ -82,7 +82,8 @@ public class LookAtTarg : AreaActionBase {
                 
                 continue;
             } else {
-				
+				string lastText = keyboard.text.Substring(0, Mathf.Min(keyboard.text.Length, charMax));
+				if (textPro != null) textPro.text = lastText; else text.text = lastText;
 				break;
 			}
         }

@@ -215,7 +215,7 @@ public class PlayGames : MonoBehaviour {
 	public IEnumerator disconnect() {
 		Awake();
 		changingState++;
-		while(isChangingState() || operation || iosAuthenticating) {
+		while(changingState > 1 || operation || iosAuthenticating) {
 			yield return null;
 		}
 

@@ -323,7 +323,7 @@ public class WalkerInGame : MonoBehaviour {
         Vector3 position = baseElement.localPosition;
 
         do {
-            float oldTimeValue = time;
+            float oldTimeValue = Time.time;
             bool inPaused = false;
 
             while(paused) {
@@ -331,7 +331,7 @@ public class WalkerInGame : MonoBehaviour {
                 yield return null;
             }
 
-            if(inPaused) time -= (Time.time - oldTimeValue);
+            if(inPaused) time += (Time.time - oldTimeValue);
 
             float t = (Time.time - time) / backOnHitTime;
 

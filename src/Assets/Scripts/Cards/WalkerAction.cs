@@ -141,7 +141,7 @@ public class WalkerAction : MonoBehaviour
 			
 			//spawno
 			var allInputs = new List<InputObject>();
-			for(var ii = 0; ii < passingTransforms.Count; ii++)
+			for(var ii = 0; ii < Mathf.Min(passingTransforms.Count, passingObstacles.Length); ii++)
 			{
 				allInputs.AddRange(draggableObjectManager.add(
 					Resources.Load<GameObject>(passingObstacles[ii]),

@@ -285,7 +285,9 @@ public class CrawlAction : MonoBehaviour {
         int currentFallingTime = 0;
         float normalizedTimeDone = 0;
         while (true) {
+            float pausedFrom = startTimeOfGame;
             yield return StartCoroutine(waitPause());
+            startTime += startTimeOfGame - pausedFrom;
             float t = Time.time - startTime;
             state.normalizedTime = normalizedTimeDone + interpolate(t * speed);
             int fallingsToDo = 0;

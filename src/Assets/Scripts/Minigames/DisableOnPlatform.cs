@@ -6,7 +6,7 @@ public class DisableOnPlatform : MonoBehaviour {
 
 	void Start () {
         bool disableMe = false;
-        disableMe = (platform == Platform.Android);
+        disableMe = (platform == Platform.Android && Application.platform == RuntimePlatform.Android) || (platform == Platform.IOS && Application.platform == RuntimePlatform.IPhonePlayer);
         if (disableMe) {
             gameObject.SetActive(false);
         }

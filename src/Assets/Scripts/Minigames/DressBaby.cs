@@ -112,7 +112,7 @@ public class DressBaby : MonoBehaviour {
         }
         if (!sequence.tutorial) {
             yield return StartCoroutine(fade(false));
-            playAnimation.locked = false;
         }
+        playAnimation.locked = false;
     }
 }

@@ -25,7 +25,7 @@ public class InfoOperation : InfoValue {
             case Operation.Divides:
                 return v2 != 0 ? v1 / v2 : 0;
             case Operation.Modulus:
-                return v1 % v2;
+                return v2 != 0 ? v1 % v2 : 0;
             default:
                 return 0;
         }

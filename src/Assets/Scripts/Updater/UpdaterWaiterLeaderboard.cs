@@ -20,7 +20,7 @@ public class UpdaterWaiterLeaderboard : UpdaterWaiter {
 	}
 
 	protected override IEnumerator doWaiter () {
-		StopAllCoroutines ();
+		StopCoroutine ("update");
 		CancelInvoke ();
 		InvokeRepeating ("doUpdate", updateTime, updateTime);
 		foreach (SyncronizeTextWithLeaderboard s in GetComponentsInChildren <SyncronizeTextWithLeaderboard>(true)) {
@@ -31,12 +31,12 @@ public class UpdaterWaiterLeaderboard : UpdaterWaiter {
 		foreach (GameObject o in updatingObjects) {
 			o.SetActive (true);
 		}
-		yield return StartCoroutine (update ());
+		yield return StartCoroutine ("update");
 	}
 	protected bool updating;
 	protected void doUpdate () {
 		if (!updating) {
-			StartCoroutine (update ());
+			StartCoroutine ("update");
 		}
 	}
 	protected IEnumerator update () {

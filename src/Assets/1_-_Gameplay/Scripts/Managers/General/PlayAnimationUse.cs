@@ -96,7 +96,7 @@ public class PlayAnimationUse : AreaActionBase, IBackStack
             return;
         }
 
-        if (cameraRotation.actived)
+        if (cameraRotation != null && cameraRotation.actived)
         {
             cameraRotation.back();
         }

@@ -15,7 +15,9 @@ public class DropAreaBaby : DropArea
             if (child == null)
                 return float.NegativeInfinity;
             if (childCollider == null)
-                childCollider = child.transform.GetComponent<DropArea>();
+                rescan();
+            if (childCollider == null)
+                return float.NegativeInfinity;
             return childCollider.priority; } }
 
     protected void Start()
@@ -59,19 +61,24 @@ public class DropAreaBaby : DropArea
         }
 
 
-        childCollider.rescan();
+        if (childCollider)
+            childCollider.rescan();
     }
 
     public override DropArea drop(Vector2 point)
     {
         if (childCollider == null)
             rescan();
+        if (childCollider == null)
+            return null;
         return childCollider.drop(point);
     }
     public override DropArea drop(Vector2 point, InputHighlighterButton.DraggingType type)
     {
         if (childCollider == null)
             rescan();
+        if (childCollider == null)
+            return null;
         foreach (InputHighlighterButton.DraggingType t in types)
         {
             if (t == type)
@@ -88,6 +95,8 @@ public class DropAreaBaby : DropArea
     {
         if (childCollider == null)
             rescan();
+        if (childCollider == null)
+            return null;
         foreach (InputHighlighterButton.DraggingType t in types)
         {
             if (t == type)

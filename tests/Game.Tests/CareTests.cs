@@ -75,6 +75,56 @@ public class ObjectiveTests : RoomTest
 		Assert.False(manager.objectives["feed"].done);
 		Assert.Equal(5, manager.currentObjectives.Count);
 	}
+
+	// A line of the objectives' list: its phrase, "{0}" followed by text, shows the parameter given.
+	static TextMesh line(GameObject s, GameObject english, string name, string text, InternationalizationStringParameter parameter)
+	{
+		InternationalizationValue phrase = english.AddComponent<InternationalizationValue>();
+		phrase.propertyName = name;
+		phrase.propertyValue = "{0}" + text;
+		phrase.parameters = new[] { parameter };
+		TextMesh mesh = child(s, name).AddComponent<TextMesh>();
+		mesh.gameObject.AddComponent<SyncronizeOverText>().baseString = name;
+		return mesh;
+	}
+
+	[Fact]
+	public void J30_TheObjectivesListNamesObjectivesWithoutAStrokeAndShowsStartedOnesInTheNormalColour()
+	{
+		TextMesh feed = null, care = null;
+		GameObject english = null;
+		enterRoom(true, 12, s =>
+		{
+			objectives(s);
+			Reference list = s.AddComponent<Reference>();
+			list.reference = 4;
+			list.referenced = manager.transform;
+			foreach (Objective o in manager.GetComponentsInChildren<Objective>())
+			{
+				o.renderers = new Renderer[0];
+				o.texts = new TextMesh[0];
+				o.textsPro = new TMPro.TextMeshPro[0];
+			}
+			manager.transform.Find("feed").GetComponent<Objective>().actionString = "feedAction";
+			InternationalizationStringParameterFromObjective one = english.AddComponent<InternationalizationStringParameterFromObjective>();
+			one.objectiveName = "feed";
+			one.managerReference = 4;
+			feed = line(s, english, "feed line", "", one);
+			InternationalizationStringParameterFromObjectiveNumeric count = english.AddComponent<InternationalizationStringParameterFromObjectiveNumeric>();
+			count.objectiveNames = new[] { "wash", "dress" };
+			count.managerReference = 4;
+			care = line(s, english, "care line", " of 2", count);
+			manager.transform.Find("dress").GetComponent<Objective>().texts = new[] { care };
+		}, services: m =>
+		{
+			english = m.transform.Find("internationalization/English").gameObject;
+			phrases(m, new System.Collections.Generic.Dictionary<string, string> { { "feedAction", "Feed the baby" } });
+		});
+		Host.frames(3);
+		Assert.Equal("Feed the baby", feed.text);
+		Assert.Equal("0 of 2", care.text);
+		Assert.Equal(Color.black, care.color);
+	}
 }
 
 public class HugTests : RoomTest
@@ -165,6 +215,17 @@ public class FeedTests : RoomTest
 		feed.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Food);
 		Host.frames(80);
 		Assert.False(baby.state.feeding || baby.state.hugging);
+	}
+
+	[Fact]
+	public void J31_ABottleWithNoHugAreaFeedsTheBabyToo()
+	{
+		enterRoom(true, 12, s => { bottle(s); feed.hugBaby = null; });
+		feed.milk.realPosition = 0.5f;
+		feed.GetComponent<AreaActionDispatcher>().dispatchAction(InputHighlighterButton.DraggingType.Food);
+		Host.frames(80);
+		Assert.False(baby.state.feeding);
+		Assert.Equal("1", objective.parameter.Split(' ')[2]);
 	}
 
 	[Fact]

@@ -46,4 +46,34 @@ public class DropAreaTests : GameTest
 		Assert.Null(areas.drop(onBaby, Type.Dress, none));
 		Assert.Null(areas.drop(new Vector2(640, 100), Type.Object, none));
 	}
+
+	[Fact]
+	public void J12_ABabyAreaTakesItsReferencedPartAndNothingWhileTheBabyOrItsAreaIsMissing()
+	{
+		DropAreaCollection areas = null;
+		DropAreaCollider body = null, diaper = null;
+		Host.build(() =>
+		{
+			new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
+			areas = new GameObject("areas").AddComponent<DropAreaCollection>();
+			DropAreaBaby part = area<DropAreaBaby>(areas.transform, "diaper area", Vector3.zero, Type.Observe);
+			part.baby = new GameObject("baby").transform;
+			part.reference = 11;
+			body = area<DropAreaCollider>(part.baby, "child", new Vector3(3, 0, 10));
+			body.gameObject.AddComponent<Character>();
+			body.gameObject.AddComponent<SphereCollider>().radius = 1;
+			diaper = area<DropAreaCollider>(body.transform, "diaper", new Vector3(-3, 0, 10));
+			diaper.gameObject.AddComponent<SphereCollider>().radius = 1;
+			diaper.gameObject.AddComponent<Reference>().reference = 11;
+			area<DropAreaBaby>(areas.transform, "empty cradle", Vector3.zero, Type.Observe).baby = new GameObject("cradle").transform;
+			DropAreaBaby noArea = area<DropAreaBaby>(areas.transform, "baby without area", Vector3.zero, Type.Observe);
+			noArea.baby = new GameObject("other baby").transform;
+			new GameObject("other child").AddComponent<Character>().transform.parent = noArea.baby;
+		});
+		Host.frame();
+		SlotObject.Property[] none = new SlotObject.Property[0];
+
+		Assert.Same(diaper, areas.drop(Camera.main.WorldToScreenPoint(diaper.transform.position), Type.Observe, none));
+		Assert.Null(areas.drop(Camera.main.WorldToScreenPoint(body.transform.position), Type.Observe, none));
+	}
 }

@@ -64,6 +64,19 @@ public class LanguageTests : GameTest
 	}
 
 	[Fact]
+	public void J04_ASelectorWithNoSavedLanguageSpeaksItsDefault()
+	{
+		TextMesh greeting = null;
+		startGame("room", s => greeting = text(s, "greeting"), m =>
+		{
+			greetings(m);
+			m.transform.Find("internationalization").GetComponent<LanguageSelector>().languageDataString = "";
+		});
+		Host.frames(3);
+		Assert.StartsWith("Hello", greeting.text);
+	}
+
+	[Fact]
 	public void J05_AChosenLanguageSwitchesTheTextsAndIsSpokenAfterARestart()
 	{
 		TextMesh greeting = null;

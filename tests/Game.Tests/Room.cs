@@ -450,8 +450,9 @@ public abstract class RoomTest : GameTest
 		return places;
 	}
 
-	// The game saved with an account and this baby, started from its splash, which swaps to the room at that hour.
-	protected void enterRoom(bool male, float hour, Action<GameObject> extra = null, Action<Data> saved = null)
+	// The game saved with an account and this baby, started from its splash, which swaps to the room at that hour;
+	// services adds to the SceneManager object.
+	protected void enterRoom(bool male, float hour, Action<GameObject> extra = null, Action<Data> saved = null, Action<GameObject> services = null)
 	{
 		Data data = null;
 		Host.build(() => data = new GameObject("data").AddComponent<Data>());
@@ -467,7 +468,7 @@ public abstract class RoomTest : GameTest
 			SwapSceneAfterTime splash = s.AddComponent<SwapSceneAfterTime>();
 			splash.continueSceneName = "stanzetta";
 			splash.time = 0.1f;
-		});
+		}, services);
 		Host.frames(12);
 	}
 }

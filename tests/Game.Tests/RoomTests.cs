@@ -564,6 +564,14 @@ public class QuiltTests : RoomTest
 	}
 
 	[Fact]
+	public void J28_AQuiltLetGoMostOfTheWayUpSpreads()
+	{
+		enterRoom(false, 12, changer);
+		drag(0, 100);
+		Assert.True(roomData.quiltExpanded);
+	}
+
+	[Fact]
 	public void J28_TheQuiltSpreadsOnADragUpAndComesBackOnlyWhileTheBabySleeps()
 	{
 		enterRoom(false, 12, changer);

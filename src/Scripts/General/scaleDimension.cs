@@ -81,16 +81,16 @@ public class scaleDimension : MonoBehaviour {
 				break;
 			case Skip.Y :
 				if ( ! invert ){
-					localScale.z = localScale.z * localScale.x;
+					localScale.z = localScale.z * deltaRatio;
 				} else {
-					localScale.x = localScale.x * localScale.z;
+					localScale.x = localScale.x * deltaRatio;
 				}
 				break;
 			case Skip.Z :
 				if ( ! invert ){
-					localScale.y = localScale.y * localScale.x;
+					localScale.y = localScale.y * deltaRatio;
 				} else {
-					localScale.x = localScale.x * localScale.y;
+					localScale.x = localScale.x * deltaRatio;
 				}
 				break;
 			}

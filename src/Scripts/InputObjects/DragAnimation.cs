@@ -299,7 +299,7 @@ public class DragAnimation : MonoBehaviour, DragGesture.IDragGesture
 
         if (info.start)
         {
-            startingT = (section + t) / (positions.positions.Length);
+            startingT = (section + t) / (positions.positions.Length - 1);
             setupPosition(section, t, null, null);
         }
 
@@ -308,7 +308,7 @@ public class DragAnimation : MonoBehaviour, DragGesture.IDragGesture
         if (info.stop)
         {
             float reallyNewT;
-            reallyNewT = (section + t) / (positions.positions.Length);
+            reallyNewT = (section + t) / (positions.positions.Length - 1);
             bool expand = startingT > 0.5f;
             bool changeEx = false;
 
@@ -346,7 +346,7 @@ public class DragAnimation : MonoBehaviour, DragGesture.IDragGesture
         float t;
         int section = getPosition(getPoint(joint.position), out t);
         float newT;
-        newT = (section + t) / (positions.positions.Length );
+        newT = (section + t) / (positions.positions.Length - 1);
         StartCoroutine(doAnimation(expansion, newT, true, false, time));
     }
 

@@ -32,6 +32,11 @@ public class InternationalizationGroup : InternationalizationBase
 
     public override Material getFont(string propertyName, Language language, string[] tags)
     {
+        start();
+
+        if (!dictionary.ContainsKey(propertyName))
+            return null;
+
         foreach (var d in dictionary[propertyName])
         {
             if (d.match(propertyName, language, tags))
@@ -60,6 +65,9 @@ public class InternationalizationGroup : InternationalizationBase
     public override Parameters genericParameters(string propertyName, Language language, string[] tags)
     {
         start();
+
+        if (!dictionary.ContainsKey(propertyName))
+            return new Parameters();
 
         foreach (var d in dictionary[propertyName])
         {

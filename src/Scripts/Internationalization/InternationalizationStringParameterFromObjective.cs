@@ -69,7 +69,8 @@ public class InternationalizationStringParameterFromObjective : Internationaliza
 
         var value = scene.internationalization.getValue(objective.showedObjective.actionString, null, null);
 
-        objective.stroke.actived = objective.actived;
+        if (objective.stroke != null)
+            objective.stroke.actived = objective.actived;
 
         Color color;
 
@@ -110,7 +111,7 @@ public class InternationalizationStringParameterFromObjective : Internationaliza
             tPro.color = colorText;
 
         if (textMeshes == null)
-            textMeshes = objective.stroke.GetComponentsInChildren<TextMeshPro>();
+            textMeshes = objective.stroke != null ? objective.stroke.GetComponentsInChildren<TextMeshPro>() : new TextMeshPro[0];
 
         foreach (var tPro in textMeshes)
             tPro.color = colorText;

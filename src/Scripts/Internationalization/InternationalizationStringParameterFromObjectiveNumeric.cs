@@ -79,7 +79,7 @@ public class InternationalizationStringParameterFromObjectiveNumeric : Internati
         if (objective.stroke)
             objective.stroke.line.material.color = color;
 
-        Color colorText = current != objectiveNames.Length ? normalColorText : earlyColorText;
+        Color colorText = current == objectiveNames.Length ? normalColorText : earlyColorText;
 
         foreach (var r in objective.renderers)
             r.material.color = colorText;

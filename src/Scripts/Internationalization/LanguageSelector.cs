@@ -49,7 +49,7 @@ public class LanguageSelector : InternationalizationBase
         started = true;
 
         if (languageDataString == string.Empty)
-            return;
+            languageDataString = null;
 
         if (languageDataString != null)
         {

@@ -93,7 +93,8 @@ public class FeedMilk : AreaActionBase, IBackStack
 
         cb.exitSleepNow();
 
-        hugBaby.GetComponent<InputHugBaby>().canStopCrying = false;
+        if (hugBaby != null)
+            hugBaby.GetComponent<InputHugBaby>().canStopCrying = false;
 
         biberon = child.GetComponentsInChildren<MilkReference>(true)[0];
 

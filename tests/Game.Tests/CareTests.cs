@@ -585,6 +585,27 @@ public class PlayAnimationTests : RoomTest
 	}
 
 	[Fact]
+	public void J36_ASpriteStandsWhereItsReferenceIsOnTheScreen()
+	{
+		ManageSpriteInScene sprite = null;
+		Host.build(() =>
+		{
+			Camera view = new GameObject("camera").AddComponent<Camera>();
+			view.transform.position = new Vector3(0, 0, -5);
+			GameObject go = new GameObject("sprite");
+			go.AddComponent<SpriteRenderer>();
+			sprite = go.AddComponent<ManageSpriteInScene>();
+			sprite.camera = view;
+			sprite.followers = new MonoBehaviour[0];
+			sprite.reference = new GameObject("marker").AddComponent<GUITexture>();
+			sprite.reference.transform.position = new Vector3(0.5f, 0.5f, 0);
+		});
+		Host.frame();
+		Assert.Equal(5f, sprite.transform.position.z, 3);
+		Assert.Equal(0f, sprite.transform.position.x, 3);
+	}
+
+	[Fact]
 	public void J36_AnAnimatedActionWithoutACameraRotationPlaysToo()
 	{
 		enterRoom(true, 12, s => { shelf(s); lookUp.cameraRotation = null; });

@@ -708,6 +708,21 @@ public class CameraTests : RoomTest
 	}
 
 	[Fact]
+	public void J29_AReversedLookAtTurnsItsBackToItsTarget()
+	{
+		LookAt look = null;
+		Host.build(() =>
+		{
+			look = new GameObject("sign").AddComponent<LookAt>();
+			look.lookAt = new GameObject("viewer").transform;
+			look.lookAt.position = new Vector3(0, 0, 5);
+			look.reverse = true;
+		});
+		Host.frame();
+		Assert.Equal(-1f, look.transform.forward.z, 3);
+	}
+
+	[Fact]
 	public void J29_AFingerTurnsTheViewAroundTheBabyNoFurtherThanItsSideLimit()
 	{
 		enterRoom(true, 12, s => { camera(s); observe.minTheta = -30; observe.maxTheta = 30; });

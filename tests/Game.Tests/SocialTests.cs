@@ -75,7 +75,7 @@ public class FacebookTests : GameTest
 public class LeaderboardTests : RoomTest
 {
 	ObjectViewer book;
-	GameObject errorSign;
+	GameObject errorSign, signInHint;
 	SyncronizeTextWithLeaderboard[] rows = new SyncronizeTextWithLeaderboard[3];
 
 	void page(GameObject s)
@@ -94,12 +94,14 @@ public class LeaderboardTests : RoomTest
 		waiter.bookText.objects = new[] { updater };
 		book.pages = new[] { waiter.bookText };
 		errorSign = child(page, "error sign");
+		signInHint = child(page, "sign in hint");
 		for (int i = 0; i < rows.Length; i++)
 		{
 			rows[i] = child(page, "row " + (i + 1)).AddComponent<SyncronizeTextWithLeaderboard>();
 			rows[i].position = i + 1;
 			rows[i].waiter = waiter;
 			rows[i].enableInError = new[] { errorSign };
+			rows[i].enableWhenDisconnected = new[] { signInHint };
 			rows[i].highlightedColor = Color.red;
 			rows[i].formatters = new FontFormatterBase[3];
 			for (int f = 0; f < 3; f++)
@@ -135,7 +137,7 @@ public class LeaderboardTests : RoomTest
 
 		PlayGameServices.testSignIn("me", "Me");
 		Host.frames(63, 1f);
-		Assert.False(errorSign.activeSelf);
+		Assert.False(errorSign.activeSelf || signInHint.activeSelf);
 		Assert.Equal("1 Ann 300; 2 Me 200 *; 3 Bob 100", shown());
 
 		PlayGameServices.testScore("general", "bob", "Bob", 900);

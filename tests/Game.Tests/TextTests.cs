@@ -61,5 +61,52 @@ public class TextTests : GameTest
 		Assert.Equal("one two three four five six seven", page.first);
 		Assert.Equal("eight nine ten eleven twelve", page.last);
 		Assert.Equal("", pages.splitInPage("one two").last);
+		page = pages.splitInPage("seventyseventhousandsevenhundredandseventyseven times");
+		Assert.Equal("seventyseventhousandsevenhundredandseventyseven", page.first);
+		Assert.Equal("times", page.last);
+	}
+
+	[Fact]
+	public void J17_ASlowTextKeepsItsDottedSpeedsOnACommaLocale()
+	{
+		System.Globalization.CultureInfo before = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("it-IT");
+		try
+		{
+			SlowShowFontFormatter slow = null;
+			startGame("room", s =>
+			{
+				slow = text<SlowShowFontFormatter>(s, "slow");
+				slow.utilityText = child(s, "measure").AddComponent<TextMesh>();
+				slow.utilityText.gameObject.AddComponent<MeshRenderer>();
+				slow.maxWidth = 1000;
+			});
+			slow.rawText = "<speed=0.2>Ciao</speed>";
+			Host.frames(45);
+			Assert.Contains("Ciao", slow.GetComponent<TextMesh>().text);
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = before; }
+	}
+
+	[Fact]
+	public void J17_AStrokeUnderlinesItsTextAndTheTextDrawnBesideIt()
+	{
+		FontStroke stroke = null;
+		startGame("room", s =>
+		{
+			GameObject feed = child(s, "feed");
+			feed.AddComponent<MeshRenderer>();
+			feed.AddComponent<TMPro.TextMeshPro>().text = "Feed";
+			GameObject rest = child(s, "the baby");
+			rest.transform.position = new Vector3(5, 0, 0);
+			rest.AddComponent<MeshRenderer>();
+			rest.AddComponent<TMPro.TextMeshPro>().text = "the baby";
+			stroke = feed.AddComponent<FontStroke>();
+			stroke.line = child(feed, "line").AddComponent<MeshRenderer>();
+			stroke.extraDraws = new Renderer[] { rest.GetComponent<Renderer>() };
+			stroke.extraActiveDraws = stroke.extraInactiveDraws = new Renderer[0];
+		});
+		Host.frame();
+		Assert.Equal(4.3f, stroke.line.transform.position.x, 1);
 	}
 }

@@ -48,7 +48,7 @@ public class Icon : MonoBehaviour {
 		float hSize=h/Screen.height/transform.lossyScale.y;
 		transform.localScale = new Vector3(wSize, hSize, 1f);
 		foreach (var x2 in transform) {
-			Icon icon = x2 as Icon;
+			Icon icon = ((Transform)x2).GetComponent<Icon>();
 			if (icon != null) {
 				icon.setSize(x,y);
 			}
@@ -60,7 +60,7 @@ public class Icon : MonoBehaviour {
 		w=transform.lossyScale.x*Screen.width;
 		h=transform.lossyScale.y*Screen.height;
 		foreach (var x2 in transform) {
-			Icon icon = x2 as Icon;
+			Icon icon = ((Transform)x2).GetComponent<Icon>();
 			if (icon != null) {
 				icon.setSize(vector);
 			}

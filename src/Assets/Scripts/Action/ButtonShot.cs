@@ -74,6 +74,10 @@ public class ButtonShot : MonoBehaviour
 
 		inShot = true;
 
+		if (t1 != null)
+			Destroy (t1);
+		if (t2 != null)
+			Destroy (t2);
 		t1 = new Texture2D (Screen.width, Screen.height, TextureFormat.RGB24, false);
 		t2 = new Texture2D (Screen.width, Screen.height, TextureFormat.RGB24, false);
 
@@ -109,6 +113,7 @@ public class ButtonShot : MonoBehaviour
 		t1.ReadPixels (new Rect(0, 0, Screen.width, Screen.height), 0, 0);
 		t1.Apply ();
 
+		Destroy (shotCamera.targetTexture);
 		shotCamera.targetTexture = tt;
 		RenderTexture.active = rt;
 

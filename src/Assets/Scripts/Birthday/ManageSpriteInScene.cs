@@ -24,7 +24,7 @@ public class ManageSpriteInScene : MonoBehaviour {
     protected void Start() {
         this.started = true;
         if (camera == null) {
-            this.camera = Camera.current;
+            this.camera = Camera.current != null ? Camera.current : Camera.main;
         }
         if (this.reference == null) {
             Vector3 pos = camera.WorldToScreenPoint(transform.parent.position);
@@ -35,7 +35,7 @@ public class ManageSpriteInScene : MonoBehaviour {
             pos.x = pos.x * Screen.width;
             pos.y = pos.y * Screen.height;
             pos.z = this.depth;
-            transform.position = pos;
+            transform.position = camera.ScreenToWorldPoint(pos);
         }
         this.animator = GetComponent<Animator>();
         this.renderer = GetComponent<SpriteRenderer>();

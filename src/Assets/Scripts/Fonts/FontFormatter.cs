@@ -305,7 +305,7 @@ public class FontFormatter : FontFormatterBase
         {
             if (m.HasProperty("_TextSize"))
             {
-                m.SetFloat("_FontSize", textMesh.fontSize * imageMultiplier);
+                m.SetFloat("_TextSize", textMesh.fontSize * imageMultiplier);
             }
 
             if (m.HasProperty("_ScreenHeight"))

@@ -192,6 +192,7 @@ public class FontFormatterTextPro : FontFormatterBase
 
                 while (textMesh.textInfo.pageCount != 1 || d.first == string.Empty)
                 {
+                    if (newRawWords.Count == 0) { d.first = words[0]; newRawWords.AddLast(words[0]); break; }
                     newRawWords.RemoveLast();
                     d.first = string.Join(" ", newRawWords.ToArray());
                     textMesh.text = getText(d.first);

@@ -61,13 +61,13 @@ public class FontStroke: MonoBehaviour {
     }
 
     protected Bounds getBounds(Renderer r) {
-        TextMeshPro textTMP = GetComponent<TextMeshPro>();
+        TextMeshPro textTMP = r.GetComponent<TextMeshPro>();
         if (textTMP == null) {
             return r.bounds;
         }
         textTMP.ForceMeshUpdate();
-        Vector3 center = transform.TransformPoint (textTMP.bounds.center);
-        Vector3 size = transform.TransformVector(textTMP.bounds.size);
+        Vector3 center = r.transform.TransformPoint (textTMP.bounds.center);
+        Vector3 size = r.transform.TransformVector(textTMP.bounds.size);
         return new Bounds(center, size);
     }
 

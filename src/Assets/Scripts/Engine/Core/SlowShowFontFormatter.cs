@@ -29,7 +29,7 @@ public class SlowShowFontFormatter: FontBreakFormatter {
                                                    bool outline, bool ending=true) {
         if(tag.name == "speed") {
             if(open)
-                speeds.Push(float.Parse(tag.attributes));
+                speeds.Push(float.Parse(tag.attributes, System.Globalization.CultureInfo.InvariantCulture));
             else if(!ending)
                 speeds.Pop();
             return string.Empty;
@@ -39,7 +39,7 @@ public class SlowShowFontFormatter: FontBreakFormatter {
 
     protected override string arrow() {
         if(setArrowTime) {
-            return string.Format("<speed={0}>{1}</speed>", arrowTime, base.arrow());
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "<speed={0}>{1}</speed>", arrowTime, base.arrow());
         }
         return base.arrow();
     }

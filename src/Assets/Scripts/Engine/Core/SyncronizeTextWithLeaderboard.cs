@@ -47,10 +47,10 @@ public class SyncronizeTextWithLeaderboard: MonoBehaviour {
                 .GetScene(null).data[playGamesDataString].data as PlayGamesData;
 
         foreach(GameObject g in enableWhenDisconnected) {
-            g.SetActive(playGamesData.connected);
+            g.SetActive(!playGamesData.connected);
         }
         foreach(GameObject g in disableWhenDisconnected) {
-            g.SetActive(!playGamesData.connected);
+            g.SetActive(playGamesData.connected);
         }
         if(inError) {
             foreach(FontFormatterBase f in formatters)

@@ -15,6 +15,6 @@ public class FullscreenPlaneBackground : MonoBehaviour {
         //Scale it in the X axis and Z axis
         Vector2 screenSize=(Vector2)camera.WorldToScreenPoint(plane.bounds.max);
         plane.transform.localScale =
-            new Vector3(1/screenSize.x,1,1/screenSize.y);
+            new Vector3((Screen.width/2)/(screenSize.x-Screen.width/2),1,(Screen.height/2)/(screenSize.y-Screen.height/2));
     }
 }

@@ -14,7 +14,7 @@ public class LookAt : MonoBehaviour
 		if(reverse)
 		{
 			Quaternion rot=transform.rotation;
-			rot.w=-1.0f;
+			rot=rot*Quaternion.AngleAxis(180.0f,Vector3.up);
 			transform.rotation=rot;
 		}
 		enabled=enabled && !onlyAtStart;

@@ -141,6 +141,14 @@ public static class Builders
 		return monitor;
 	}
 
+	// The device's Back key pressed for a frame and released.
+	public static void back()
+	{
+		Host.key(KeyCode.Escape, true);
+		Host.frame();
+		Host.key(KeyCode.Escape, false);
+	}
+
 	public static void tap(Vector2 position)
 	{
 		Host.touch(0, TouchPhase.Began, position);

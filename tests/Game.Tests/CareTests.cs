@@ -543,13 +543,6 @@ public class PlayAnimationTests : RoomTest
 		lookUp.currentMaxWaitCryIn = 700;
 	}
 
-	static void back()
-	{
-		Host.key(KeyCode.Escape, true);
-		Host.frame();
-		Host.key(KeyCode.Escape, false);
-	}
-
 	// Started, Back refused mid-clip, at the shelf with its cry timings, then Back to the room.
 	void visit(System.Action start)
 	{

@@ -13,17 +13,22 @@ public class FrameworkTests : GameTest
 		Assert.Equal(new[] { "s1", "s2", "s3" }, lines().Where(l => l.StartsWith("s")).ToArray());
 	}
 
-	[Fact]
-	public void J08_TouchBecomesDragCallsOnTheInputController()
+	// The raw input chain: one generator, and the example controller that writes what reaches it; first frame run.
+	static void inputChain()
 	{
 		Host.build(() =>
 		{
 			GameObject input = new GameObject("input");
-			InputGeneratorChain chain = input.AddComponent<InputGeneratorChain>();
-			chain.generators = new[] { input.AddComponent<InputGenerator>() };
+			input.AddComponent<InputGeneratorChain>().generators = new[] { input.AddComponent<InputGenerator>() };
 			new GameObject("controller").AddComponent<InputTest>().transform.parent = input.transform;
 		});
 		Host.frame();
+	}
+
+	[Fact]
+	public void J08_TouchBecomesDragCallsOnTheInputController()
+	{
+		inputChain();
 		Host.touch(0, TouchPhase.Began, new Vector2(100, 100));
 		Host.frame();
 		Host.touch(0, TouchPhase.Moved, new Vector2(160, 100));
@@ -37,13 +42,7 @@ public class FrameworkTests : GameTest
 	[Fact]
 	public void J08_TwoFingersPinchedTogetherAreAScale()
 	{
-		Host.build(() =>
-		{
-			GameObject input = new GameObject("input");
-			input.AddComponent<InputGeneratorChain>().generators = new[] { input.AddComponent<InputGenerator>() };
-			new GameObject("controller").AddComponent<InputTest>().transform.parent = input.transform;
-		});
-		Host.frame();
+		inputChain();
 		Host.touch(0, TouchPhase.Began, new Vector2(200, 300));
 		Host.touch(1, TouchPhase.Began, new Vector2(600, 300));
 		Host.frame();
@@ -60,13 +59,7 @@ public class FrameworkTests : GameTest
 	[Fact]
 	public void J08_TwoTapsFarApartAreTwoSingleTaps()
 	{
-		Host.build(() =>
-		{
-			GameObject input = new GameObject("input");
-			input.AddComponent<InputGeneratorChain>().generators = new[] { input.AddComponent<InputGenerator>() };
-			new GameObject("controller").AddComponent<InputTest>().transform.parent = input.transform;
-		});
-		Host.frame();
+		inputChain();
 		foreach (Vector2 p in new[] { new Vector2(100, 100), new Vector2(600, 400) })
 		{
 			Host.touch(0, TouchPhase.Began, p);

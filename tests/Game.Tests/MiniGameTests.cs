@@ -59,13 +59,6 @@ public abstract class MiniGameTest : RoomTest
 		return play;
 	}
 
-	protected static void back()
-	{
-		Host.key(KeyCode.Escape, true);
-		Host.frame();
-		Host.key(KeyCode.Escape, false);
-	}
-
 	protected int coins { get { return (data["objects"].data as ObjectsData).winCoins; } }
 }
 

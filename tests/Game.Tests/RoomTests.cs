@@ -397,7 +397,7 @@ public class ViewerTests : RoomTest
 	[Fact]
 	public void J26_TheViewerOpensOnItsItemsSwipesJumpsAndClosesWithTheChoice()
 	{
-		enterRoom(true, 12, bar, d => { foreach (string toy in new[] { "ball", "car", "doll" }) (d["objects"].data as ObjectsData).owned[toy] = 1; });
+		enterRoom(true, 12, bar, owned);
 		swipe(900, 300);
 		Assert.Equal("ball", central);
 		Assert.False(toys.expanded);
@@ -434,9 +434,7 @@ public class ViewerTests : RoomTest
 		tap(new Vector2(64, 450));
 		Host.frames(20);
 		Assert.False(gui.enabled);
-		Host.key(KeyCode.Escape, true);
-		Host.frame();
-		Host.key(KeyCode.Escape, false);
+		back();
 		Host.frames(20);
 		Assert.True(gui.enabled);
 	}
@@ -456,7 +454,7 @@ public class ViewerTests : RoomTest
 	[Fact]
 	public void J26_AfterASwipeTheNextOneMovesEachNeighbourFromItsOwnSide()
 	{
-		enterRoom(true, 12, bar, d => { foreach (string toy in new[] { "ball", "car", "doll" }) (d["objects"].data as ObjectsData).owned[toy] = 1; });
+		enterRoom(true, 12, bar, owned);
 		tap(new Vector2(64, 450));
 		Host.frames(20);
 		swipe(900, 300);

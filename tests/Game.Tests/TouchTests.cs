@@ -34,15 +34,18 @@ public class TouchTests : GameTest
 		Host.frames(3);
 	}
 
+	// A button taking taps and, above it, a viewer taking swipes to the right.
+	static void buttonAndViewer(GameObject s)
+	{
+		s.AddComponent<InputOptions>();
+		gesture<TouchGesture>(s, "button", 0);
+		gesture<SwipeGesture>(s, "viewer", 1).directions = new[] { HedgehogTeam.EasyTouch.EasyTouch.SwipeDirection.Right };
+	}
+
 	[Fact]
 	public void J07_ATapReachesTheTouchTargetAndASwipeTheSwipeTargetWithItsDirection()
 	{
-		startGame("room", s =>
-		{
-			s.AddComponent<InputOptions>();
-			gesture<TouchGesture>(s, "button", 0);
-			gesture<SwipeGesture>(s, "viewer", 1).directions = new[] { HedgehogTeam.EasyTouch.EasyTouch.SwipeDirection.Right };
-		});
+		startGame("room", buttonAndViewer);
 		Host.frames(2);
 		touch(new Vector2(100, 100));
 		touch(new Vector2(100, 300), new Vector2(250, 300), new Vector2(400, 300), new Vector2(550, 300));
@@ -53,12 +56,7 @@ public class TouchTests : GameTest
 	[Fact]
 	public void J07_AStackSwitchedOffAndOnAgainRoutesEachTapOnce()
 	{
-		startGame("room", s =>
-		{
-			s.AddComponent<InputOptions>();
-			gesture<TouchGesture>(s, "button", 0);
-			gesture<SwipeGesture>(s, "viewer", 1).directions = new[] { HedgehogTeam.EasyTouch.EasyTouch.SwipeDirection.Right };
-		});
+		startGame("room", buttonAndViewer);
 		InputStack stack = SwapScene.GetScene().GetComponent<InputStack>();
 		stack.enabled = false;
 		Host.frame();

@@ -164,9 +164,7 @@ public class TutorialTests : GameTest
 		tap(new Vector2(50, 310));
 		Host.frames(5);
 		Assert.True(info.drLive);
-		Host.key(KeyCode.Escape, true);
-		Host.frame();
-		Host.key(KeyCode.Escape, false);
+		back();
 		Host.frames(5);
 		Assert.False(info.drLive || doctor.clicked);
 		Assert.True(hud.activeSelf);

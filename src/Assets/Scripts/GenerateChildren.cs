@@ -254,9 +254,9 @@ public class GenerateChildren : MonoBehaviour
         var babyData = scene.data["baby"].data as BabyData;
         if (babyData != null)
         {
-            (babyData as BabyData).cap = false;
+            babyData.cap = false;
             babyData.change();
-            deltaSeconds = (babyData as BabyData).deltaSeconds;
+            deltaSeconds = babyData.deltaSeconds;
         }
 
         if (babyData != null)

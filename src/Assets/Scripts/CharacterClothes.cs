@@ -59,14 +59,14 @@ public class CharacterDress : AreaActionBase {
 
 		if (this.model == null) {
 			if (this.getChild) {
-				this.model = base.transform.GetChild(0);
+				this.model = transform.GetChild(0);
 			} else {
-				this.model = base.transform;
+				this.model = transform;
 			}
 		}
 
 		if (this.position == null && this.positionReference != string.Empty) {
-			foreach (Transform t in base.GetComponentsInChildren<Transform>(true)) {
+			foreach (Transform t in GetComponentsInChildren<Transform>(true)) {
 				if (t.name == this.positionReference) {
 					this.position = t;
 					break;
@@ -104,7 +104,7 @@ public class CharacterDress : AreaActionBase {
 
 	public void fastSetup(CharacterManageDresses _manager) {
 		this.manager = _manager;
-		GetComponent<AreaSelector>().target = base.transform;
+		GetComponent<AreaSelector>().target = transform;
 	}
 
 	public void setupDress(Character character, CharacterManageDresses _manager) {
@@ -173,7 +173,7 @@ public class CharacterHideWithLayer : MonoBehaviour {
 			return;
 		}
 
-		this.renderers = base.GetComponentsInChildren<Renderer>(true);
+		this.renderers = GetComponentsInChildren<Renderer>(true);
 	}
 
 	protected void hideWithLayer(int l) {
@@ -319,7 +319,7 @@ public class CharacterManageDresses : CharacterModifier {
 		this.started = true;
 		this.owner = GetComponent<ObjectOwnerDresses>();
 		this.generateChild = this.child.GetComponent<CharacterGenerateChild>();
-		this.scene = SwapScene.GetScene(base.transform);
+		this.scene = SwapScene.GetScene(transform);
 		this.dressingData = this.scene.data[this.dressingDataString].data as DressingData;
 
 		foreach (CharacterDress cd in this.dresses) {
@@ -328,7 +328,7 @@ public class CharacterManageDresses : CharacterModifier {
 	}
 			
 	public override void initialize(Character character) {
-		if (!base.enabled) {
+		if (!enabled) {
 			return;
 		}
 
@@ -423,13 +423,13 @@ public class CharacterManageDresses : CharacterModifier {
 	}
 
 	public void save() {
-		List<string> dcis = new List<string>();
+		List<string> dressIndexes = new List<string>();
 
 		foreach (CharacterDress cd in this.dresses) {
-			dcis.Add(cd.info.index);
+			dressIndexes.Add(cd.info.index);
 		}
 
-		this.dressingData.dresses = dcis.ToArray();
+		this.dressingData.dresses = dressIndexes.ToArray();
 		this.dressingData.change();
 	}
 
@@ -502,7 +502,7 @@ public class CharacterManageDresses : CharacterModifier {
 
 		// set scene
 		if (this.scene == null) {
-			this.scene = SwapScene.GetScene(base.transform);
+			this.scene = SwapScene.GetScene(transform);
 		}
 
 		// add actions
@@ -562,7 +562,7 @@ public class CharacterManageDresses : CharacterModifier {
 		this.actuate();
 
 		if (this.scene == null) {
-			this.scene = SwapScene.GetScene(base.transform);
+			this.scene = SwapScene.GetScene(transform);
 		}
 
 		SendMessage("setupAreaActions", SendMessageOptions.DontRequireReceiver);

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -55,8 +56,6 @@ public class CharacterMaterialReferenceFromModel : CharacterMaterialReference {
 			return base.getMaterials();
 		}
 
-		return System.Linq.Enumerable.ToArray<Material>(
-			System.Linq.Enumerable.Select<Renderer, Material>(this.materialRenderers, mr => mr.material)
-		);
+		return this.materialRenderers.Select(mr => mr.material).ToArray();
 	}
 }

@@ -202,7 +202,7 @@ public class GenerateChildren : MonoBehaviour
         bool firstTime = (objectData.owned.Count == 0);
 
         ReorderableListBoxCollider[] testLists = { dressesObjects, homeObjects, gamesObjects, otherObjects };
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < testLists.Length; i++)
         {
             var list = testLists[i];
             for (int j = 0; j < list.list.Count; j++)
@@ -261,7 +261,7 @@ public class GenerateChildren : MonoBehaviour
 
         if (babyData != null)
         {
-            generateChild.babyData = babyData as BabyData;
+            generateChild.babyData = babyData;
             babyData.change();
         }
         else
@@ -307,7 +307,7 @@ public class GenerateChildren : MonoBehaviour
         objectData.objects = new List<ObjectViewerInfo>();
 
         ReorderableListBoxCollider[] testLists = { dressesObjects, homeObjects, gamesObjects, otherObjects, hairObjects };
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < testLists.Length; i++)
         {
             var list = testLists[i];
             for (int j = 0; j < list.list.Count; j++)
@@ -327,14 +327,7 @@ public class GenerateChildren : MonoBehaviour
         }
 
         {
-            var testListsNext = ((from x in (((from y in dressesObjects
-                                               select y).Concat(homeObjects)))
-                                  select x).Concat(
-                                      from y in gamesObjects
-                                      select y).Concat(
-                                          from y in otherObjects
-                                          select y));
-
+            var testListsNext = dressesObjects.Concat(homeObjects).Concat(gamesObjects).Concat(otherObjects);
 
             var objs = from x in testListsNext
                        select x.GetComponent<ObjectViewerInfo>();
@@ -380,10 +373,7 @@ public class GenerateChildren : MonoBehaviour
                     {
                         var obj = list.list[j].GetComponent<ObjectViewerInfo>();
 
-                        bool always = false;
-                        always = obj.giveAlwaysToGold;
-
-                        if ((objectData.premium && obj.giveAlwaisToPremium) || obj.giveAlways || always)
+                        if ((objectData.premium && obj.giveAlwaisToPremium) || obj.giveAlways || obj.giveAlwaysToGold)
                         {
                             if (obj.forBaby && !obj.buyed)
                             {
@@ -652,7 +642,7 @@ public class GenerateChildren : MonoBehaviour
         if (forceLightState != null)
             return forceLightState.Value;
         float seconds = getSeconds(true);
-        float x = (float)((float)(seconds - minSeconds) / (maxSeconds - minSeconds));
+        float x = (seconds - minSeconds) / (maxSeconds - minSeconds);
         float fact = Mathf.Cos(x * Mathf.PI);
         var sign = fact > 0;
         factor = Mathf.Pow(Mathf.Abs(fact), powFactor);

@@ -41,7 +41,7 @@ public class GenerateChildrenNursery : SwapSceneAction {
 		BabyData mainBaby = swapScene.data [babyData].data as BabyData;
 
 		foreach (int i in indexes) {
-			Transform child = Object.Instantiate (babyPrefab) as Transform;
+			Transform child = Object.Instantiate (babyPrefab);
 			child.parent = babyPositions [i];
 			child.localPosition = Vector3.zero;
 			child.localRotation = Quaternion.identity;

@@ -19,7 +19,7 @@ public class GenerateChildrenOutdoor : MonoBehaviour {
 		guiInfo = GetComponentInParent <GUIInfo> ();
 		
 		// Activate the bodies
-		baby = Object.Instantiate (child) as Transform;
+		baby = Object.Instantiate (child);
 		baby.parent = transform;
 		baby.localPosition = Vector3.zero;
 		baby.localRotation = Quaternion.identity;

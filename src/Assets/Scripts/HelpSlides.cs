@@ -130,7 +130,7 @@ public class HelpSlides : MonoBehaviour {
 		}
 
 		SwapScene scene = SwapScene.GetScene (transform);
-		currentCamera = Instantiate(slidesCamera) as Camera;
+		currentCamera = Instantiate(slidesCamera);
 		currentCamera.transform.parent = scene.transform;
 		
 		Reference[] refs = currentCamera.GetComponentsInChildren <Reference> ();

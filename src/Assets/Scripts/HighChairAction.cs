@@ -115,8 +115,7 @@ public class HighChairAction : MonoBehaviour {
 
 		int counter = 0;
 		foreach (float x in relativeXsForMiniSpoons) {
-			ref Rect r = ref miniSpoonRects [counter++];
-			r = new Rect (x * Screen.width, barY + relativeYForMiniSpoons * Screen.height, spoonLife.width / factor * spoonSize, spoonLife.height / factor * spoonSize);
+			miniSpoonRects [counter++] = new Rect (x * Screen.width, barY + relativeYForMiniSpoons * Screen.height, spoonLife.width / factor * spoonSize, spoonLife.height / factor * spoonSize);
 		}
 		
 		indicatorMax = (Screen.width * (0.5f - indicatorSize) + barWidth / 2.0f);

@@ -12,7 +12,7 @@ public class Paperella : MonoBehaviour, TouchGesture.ITouchGesture {
 
 	protected void instantiated() {
 		InputObject inputObject = GetComponent<InputObject>();
-		if ((bool)inputObject) {
+		if (inputObject) {
 			inputObject.enabled = true;
 		}
 		audioSources = GetComponents<AudioSource>();

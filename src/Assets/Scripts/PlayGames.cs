@@ -258,9 +258,7 @@ public class PlayGames : MonoBehaviour {
 
 	#region Communication-functions
 	public void sendPoints(long parentPoints, long happinessPoints) {
-		long rParentPoints=parentPoints;
-		long rHappinessPoints=happinessPoints;
-		StartCoroutine(sendPoints(rParentPoints, rHappinessPoints, (string err) => {
+		StartCoroutine(sendPoints(parentPoints, happinessPoints, (string err) => {
 		}));
 	}
 

@@ -78,7 +78,7 @@ public class RockingChairAction : MonoBehaviour {
 	}
 
 	public void setup(GameObject rockingChair) {
-		rockingChairBase = Object.Instantiate(rockingChair) as GameObject;
+		rockingChairBase = Object.Instantiate(rockingChair);
 		currentRockingChair = rockingChairBase.GetComponentInChildren<RockingChairInGame>();
 		rockingChairBase.SetActive(false);
 	}
@@ -120,7 +120,7 @@ public class RockingChairAction : MonoBehaviour {
 			}
 			fadeCamera.factor = t;
 			
-			if ((t >= 1 && fadeIn != false) || (t <= 0 && !fadeIn)) {
+			if ((t >= 1 && fadeIn) || (t <= 0 && !fadeIn)) {
 				break;
 			}
 		}
@@ -258,7 +258,7 @@ public class RockingChairAction : MonoBehaviour {
 	}
 
 	protected void goBackLater() {
-		backStack.goBack((IBackStack) playAnimation);
+		backStack.goBack(playAnimation);
 	}
 
 	protected IEnumerator anim() {

@@ -58,10 +58,10 @@ public class TextBox : MonoBehaviour, TouchGesture.ITouchGesture {
 		var allY = (from v in allVectors select v.y).ToArray();
 		if(rect == null) rect = GetComponent<DropAreaRect>();
 		rect.rect = Rect.MinMaxRect(
-			(float) allX.Min(), 
-			(float) allY.Min(), 
-			(float) allX.Max(), 
-			(float) allY.Max()
+			allX.Min(), 
+			allY.Min(), 
+			allX.Max(), 
+			allY.Max()
 		);
 
 		if(!fast)

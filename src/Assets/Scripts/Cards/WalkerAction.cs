@@ -90,9 +90,9 @@ public class WalkerAction : MonoBehaviour
 	{
 		backStack = BackStack.getBackStack();
 		
-		var cards = SwapScene.GetScene(transform);
-		objectsData = cards.data[objectsDataString].data as ObjectsData;
-		inputStack = cards.inputStack;
+		var scene = SwapScene.GetScene(transform);
+		objectsData = scene.data[objectsDataString].data as ObjectsData;
+		inputStack = scene.inputStack;
 	}
 
 	protected void setupObjects(bool show)
@@ -156,7 +156,7 @@ public class WalkerAction : MonoBehaviour
 			allocatedCoins = new List<GameObject>();
 			foreach(var t in passingCoinsTransforms)
 			{
-				var go = (GameObject) Instantiate(coin, t.position, t.rotation);
+				var go = Instantiate(coin, t.position, t.rotation);
 				go.transform.parent = t;
 				allocatedCoins.Add(go);
 			}

@@ -52,7 +52,7 @@ public class CharacterAddInstance : CharacterModifier
         {
             return;
         }
-        instance = ((Transform)Instantiate(model)).GetComponent<Animation>();
+        instance = Instantiate(model).GetComponent<Animation>();
         if (!skipTransforms)
         {
             refBone = reference == string.Empty ? instance.transform : find(instance.transform, reference);

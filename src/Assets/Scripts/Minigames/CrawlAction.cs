@@ -198,9 +198,9 @@ public class CrawlAction : MonoBehaviour {
         }
         CharacterBase.State state = characterBase.state;
         state.crawling = crawling;
-        state.crawlingDown = (crawlingUp ? false : crawlingDown);
+        state.crawlingDown = (!crawlingUp && crawlingDown);
         state.crawlingUp = (crawlingUp && !crawlingDown);
-        state.crawlingUpDown = (crawlingUp ? crawlingDown : false);
+        state.crawlingUpDown = (crawlingUp && crawlingDown);
         state.crawlingStop = crawlingStop;
         characterBase.state = state;
     }

@@ -5,8 +5,7 @@ public class DisableOnPlatform : MonoBehaviour {
     public Platform platform;
 
 	void Start () {
-        bool disableMe = false;
-        disableMe = (platform == Platform.Android && Application.platform == RuntimePlatform.Android) || (platform == Platform.IOS && Application.platform == RuntimePlatform.IPhonePlayer);
+        bool disableMe = (platform == Platform.Android && Application.platform == RuntimePlatform.Android) || (platform == Platform.IOS && Application.platform == RuntimePlatform.IPhonePlayer);
         if (disableMe) {
             gameObject.SetActive(false);
         }

@@ -182,11 +182,9 @@ public class ObjectViewer : MonoBehaviour, IBackStack {
 		worldPosition.z = wantedPosition.z;
 		go.transform.position = worldPosition;
 		go.transform.localScale = Vector3.one;
-		Vector2 screenSize;
-		screenSize = (Vector2)expansionCamera.WorldToScreenPoint(go.GetComponent<BoxCollider>().bounds.max) - rect.center;
+		Vector2 screenSize = (Vector2)expansionCamera.WorldToScreenPoint(go.GetComponent<BoxCollider>().bounds.max) - rect.center;
 		screenSize *= 2;
-		Vector3 scaling;
-		scaling = Vector3.zero;
+		Vector3 scaling = Vector3.zero;
 		float xFactor = size.width / screenSize.x;
 		float yFactor = size.height / screenSize.y;
 		float minimumFactor = Mathf.Min(xFactor, yFactor);
@@ -198,9 +196,7 @@ public class ObjectViewer : MonoBehaviour, IBackStack {
 
 	protected void endingPosition(GameObject go) {
 		go.transform.localRotation = Quaternion.identity;
-		float x, y;
-		x = y = 0;
-		Vector3 wantedPosition = new Vector3(x, y, expansionCamera.transform.localPosition.z + depth);
+		Vector3 wantedPosition = new Vector3(0, 0, expansionCamera.transform.localPosition.z + depth);
 		go.transform.position = wantedPosition;
 		go.transform.localScale = Vector3.one;
 		Vector2 screenSize = (Vector2)expansionCamera.WorldToScreenPoint(go.GetComponent<BoxCollider>().bounds.max) - (Vector2)expansionCamera.WorldToScreenPoint(wantedPosition);
@@ -611,7 +607,7 @@ public class ObjectViewer : MonoBehaviour, IBackStack {
 		}
 
 		if(expansion)
-			base.SendMessage ("setupExpansionMessage", SendMessageOptions.DontRequireReceiver);
+			SendMessage ("setupExpansionMessage", SendMessageOptions.DontRequireReceiver);
 
 		StopCoroutine("doHideShowText");
 		if(expansion)
@@ -637,8 +633,8 @@ public class ObjectViewer : MonoBehaviour, IBackStack {
 			if (parentBar != null)
 				parentBar.stopAutoRetract();
 			if (buyMode) {
-				foreach(BoxCollider objc in objectsToExpand) {
-					ObjectViewerInfo info = objc.GetComponent<ObjectViewerInfo>();
+				foreach(BoxCollider obj in objectsToExpand) {
+					ObjectViewerInfo info = obj.GetComponent<ObjectViewerInfo>();
 					if(info != null) {
 						info.partialBuy = false;
 					}
@@ -675,9 +671,9 @@ public class ObjectViewer : MonoBehaviour, IBackStack {
 		if(!expansion && objLength != 0) {
 			objectsToExpand.list[i[0]].BroadcastMessage("expansionObject", false, SendMessageOptions.DontRequireReceiver);
 		}
-		if(expansion & objLength != 0) {
-			leftObject = Instantiate(objectsToExpand.list[i[1]].gameObject) as GameObject;
-			rightObject = Instantiate(objectsToExpand.list[i[2]].gameObject) as GameObject;
+		if(expansion && objLength != 0) {
+			leftObject = Instantiate(objectsToExpand.list[i[1]].gameObject);
+			rightObject = Instantiate(objectsToExpand.list[i[2]].gameObject);
 			StartCoroutine(goSetupMaterial(objectsToExpand.list[i[0]].GetComponent<ObjectViewerInfo>()));
 			StartCoroutine(goSetupMaterial(leftObject.GetComponent<ObjectViewerInfo>()));
 			StartCoroutine(goSetupMaterial(rightObject.GetComponent<ObjectViewerInfo>()));
@@ -905,10 +901,10 @@ public class ObjectViewer : MonoBehaviour, IBackStack {
 	}
 
 	protected void load(int i) {
-		int length = getCurrent(i);
-		if(length < 0)
+		int current = getCurrent(i);
+		if(current < 0)
 			return;
-		if(preloadingPower < 0 || showers[length].isLoaded())
+		if(preloadingPower < 0 || showers[current].isLoaded())
 			return;
 		SortedList<int, int> toUnload = new SortedList<int, int>();
 		int index;
@@ -925,7 +921,7 @@ public class ObjectViewer : MonoBehaviour, IBackStack {
 				toUnload[index] = 0;
 			}
 		}
-		index = currentShowed = length;
+		index = currentShowed = current;
 		toUnload.Remove(currentShowed);
 		showers[index].loadPreview(this);
 		for(int k = 0; k < maximumShowers; k++) {
@@ -1016,9 +1012,9 @@ public class ObjectViewer : MonoBehaviour, IBackStack {
 		}
 		input.blocked = true;
 		GameObject[] objects = new GameObject[] {
-			Instantiate(objectsToExpand.list[i[0]].gameObject) as GameObject,
+			Instantiate(objectsToExpand.list[i[0]].gameObject),
 			rightObject, leftObject,
-			Instantiate(objectsToExpand.list[i[3]].gameObject) as GameObject
+			Instantiate(objectsToExpand.list[i[3]].gameObject)
 		};
 		objects[0].transform.parent = scene.transform;
 		objects[3].transform.parent = scene.transform;

@@ -115,7 +115,7 @@ public class IllnessObjective : Objective
         get
         {
             if (daysToIllness == 0 && !done && healtyAtTicks >= 0)
-                return Mathf.Clamp01(1f - (healtyAtTicks - DateTime.UtcNow.Ticks) / 10000000 / (float)secondsForCure);
+                return Mathf.Clamp01(1f - (healtyAtTicks - DateTime.UtcNow.Ticks) / TimeSpan.TicksPerSecond / (float)secondsForCure);
             return 0;
         }
     }
@@ -157,7 +157,7 @@ public class IllnessObjective : Objective
         if (healtyAtTicks >= 0)
             return;
 
-        setParam(0, -1, DateTime.UtcNow.Ticks + secondsForCure * 10000000L, termometerGiven, curingDisease);
+        setParam(0, -1, DateTime.UtcNow.Ticks + secondsForCure * TimeSpan.TicksPerSecond, termometerGiven, curingDisease);
         manager.change();
     }
 

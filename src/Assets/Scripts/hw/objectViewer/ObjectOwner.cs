@@ -26,9 +26,9 @@ public class ObjectOwner : MonoBehaviour {
 
 	public virtual void load(Dictionary<string, string> dict){
 		try{
-			ObjectViewerInfo print = collection.getElement (dict [index]);
-			GetComponent<SlotPositioning> ().addObject (print.GetComponent<ConnectedPrefab> ());			
-			owned = print;
+			ObjectViewerInfo element = collection.getElement (dict [index]);
+			GetComponent<SlotPositioning> ().addObject (element.GetComponent<ConnectedPrefab> ());			
+			owned = element;
 		}catch{
 		}
 	}

@@ -20,10 +20,9 @@ public class ObjectOwnerDresses : ObjectOwner {
 	public override void save(ref Dictionary<string, string> dict){
 		init ();
 		for(int i=0; i<dressManager.dresses.Count; i++){
-			ConnectedObject reff = dressManager.dresses [i].GetComponent<ConnectedObject> ();
-			ObjectViewerInfo info = reff.connectedObject.GetComponent<ObjectViewerInfo> ();
-			string indexc = info.index;
-			dict [index + i] = indexc;
+			ConnectedObject connected = dressManager.dresses [i].GetComponent<ConnectedObject> ();
+			ObjectViewerInfo info = connected.connectedObject.GetComponent<ObjectViewerInfo> ();
+			dict [index + i] = info.index;
 		}
 		int n = dressManager.dresses.Count;
 		while (dict.Remove (index + n))
@@ -36,14 +35,14 @@ public class ObjectOwnerDresses : ObjectOwner {
 			foreach (KeyValuePair<string, string> kv in dict) {
 				if (!kv.Key.StartsWith (index))
 					continue;
-				ConnectedPrefab print = collection.getElement (kv.Value).GetComponent<ConnectedPrefab> ();
+				ConnectedPrefab prefab = collection.getElement (kv.Value).GetComponent<ConnectedPrefab> ();
 				ObjectViewerInfo o = GetComponent<ObjectViewerInfo>();
-				ConnectedObject g = print.gameObject.AddComponent<ConnectedObject>();
-				g.connectedObject = print.gameObject;
+				ConnectedObject g = prefab.gameObject.AddComponent<ConnectedObject>();
+				g.connectedObject = prefab.gameObject;
 				if (o != null) {
 					o.selected = true;
 				}
-				dressManager.addDress (print, o);
+				dressManager.addDress (prefab, o);
 			}
 		}catch{
 		}

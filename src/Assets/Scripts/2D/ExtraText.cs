@@ -25,12 +25,12 @@ public class ExtraText : MonoBehaviour
 
         foreach (var r in renderers)
         {
-            r.gameObject.SetActive(matched ? doActive : false);
+            r.gameObject.SetActive(matched && doActive);
         }
 
         foreach (var t in textMeshesPro)
         {
-            t.gameObject.SetActive(matched ? doActive : false);
+            t.gameObject.SetActive(matched && doActive);
         }
 
         if (syncronizer != null)

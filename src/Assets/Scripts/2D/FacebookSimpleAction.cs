@@ -146,9 +146,7 @@ public class FacebookSimpleAction : MonoBehaviour, TouchGesture.ITouchGesture
                     if (!string.IsNullOrEmpty(nextSceneContinue))
                     {
                         var dataGame = (GameData) SwapScene.GetScene(transform).data[gameDataString].data;
-                        bool withAccountInEnd = dataGame.withAccount;
-
-                        if (withAccountInEnd)
+                        if (dataGame.withAccount)
                         {
                             nextScene = nextSceneContinue;
                         }

@@ -42,9 +42,7 @@ public class FontBreakFormatter : FontFormatter
 
             string str = setupText(chars.GetRange(lastAccepted, i - lastAccepted), false);
             utilityText.text = str;
-            var bounds = utilityTextRenderer.bounds;
-            var size = bounds.size;
-            float sizeX = size.x;
+            float sizeX = utilityTextRenderer.bounds.size.x;
 
             var tag = myChar.tag;
 

@@ -84,7 +84,7 @@ public class FontFormatter : FontFormatterBase
         public string ToString(OpenClose oc)
         {
             string str = "<";
-            string bD = ">";
+            string closing = ">";
 
             if (oc == OpenClose.Close)
             {
@@ -92,10 +92,10 @@ public class FontFormatter : FontFormatterBase
             }
             else if (oc == OpenClose.Literal)
             {
-                bD = "/>";
+                closing = "/>";
             }
 
-            return (oc == OpenClose.Close) ? (str + name + bD) : (str + name + sep + attributes + bD);
+            return (oc == OpenClose.Close) ? (str + name + closing) : (str + name + sep + attributes + closing);
         }
 
         public string ToString()
@@ -450,13 +450,13 @@ public class FontFormatter : FontFormatterBase
 
         number = olds.Count == 0 ? 0 : n;
 
-        foreach (var newt in news)
+        foreach (var newTag in news)
         {
             if (number-- > 0)
             {
                 continue;
             }
-            str += openCloseFilteredTag(newt, true, outline, ending);
+            str += openCloseFilteredTag(newTag, true, outline, ending);
         }
 
         return str;

@@ -58,7 +58,7 @@ public class TextMonitor : MonoBehaviour {
 	}
 	
 	protected void Start () {
-		float resizeLength = (float)(textUI != null ? textUI.fontSize : text.fontSize) / startSize;
+		float resizeLength = (textUI != null ? textUI.fontSize : text.fontSize) / startSize;
 		startSize *= resizeLength;
 		endSize *= resizeLength;
 		update (true);

@@ -5,11 +5,11 @@ public class TextResizer : MonoBehaviour {
 	public float maxHeight = 10f;
 	public void setupSubStringMessage () {
 		transform.localScale = Vector3.one;
-		float temp = GetComponent<Renderer> ().bounds.size.x;
-		if (temp > maxHeight) {
+		float width = GetComponent<Renderer> ().bounds.size.x;
+		if (width > maxHeight) {
 			Vector3 s = transform.localScale;
-			s.x = s.x * (maxHeight / (temp));
-			s.y = s.y * (maxHeight / (temp));
+			s.x = s.x * (maxHeight / (width));
+			s.y = s.y * (maxHeight / (width));
 			transform.localScale = s;
 		}
 	}

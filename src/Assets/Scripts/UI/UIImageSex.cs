@@ -10,8 +10,8 @@ public class UIImageSex : MonoBehaviour {
 
 	void Start () {
 		Image img = GetComponent <Image>();
-		SwapScene tscene = SwapScene.GetScene (this.transform);
-		BabyData data = tscene.data [babyDataString].data as BabyData;
+		SwapScene scene = SwapScene.GetScene (this.transform);
+		BabyData data = scene.data [babyDataString].data as BabyData;
 		img.sprite = data.male ? maleSprite : femaleSprite;
 	}
 

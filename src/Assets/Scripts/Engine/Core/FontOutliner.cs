@@ -97,7 +97,7 @@ public class FontOutliner: MonoBehaviour{
             float angle=Mathf.PI*j/(quality * 2);
             for(int k=1;k<=density;k++) {
                 displacings[i] = size / k * new Vector2(Mathf.Cos (angle), Mathf.Sin (angle));
-                Transform newText = (Transform)Instantiate(textAsset);
+                Transform newText = Instantiate(textAsset);
                 newText.gameObject.layer = gameObject.layer;
                 if(layer != -1)
                     newText.gameObject.layer = layer;

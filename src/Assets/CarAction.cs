@@ -123,7 +123,7 @@ public class CarAction : MonoBehaviour
 			return;
 		}
 
-		currentCoinTransform = (Instantiate(coin) as GameObject).transform;
+		currentCoinTransform = Instantiate(coin).transform;
 		currentCoinTransform.parent = coinPositions[currentCoin++];
 		currentCoinTransform.localPosition = Vector3.zero;
 		currentCoinTransform.localRotation = Quaternion.identity;
@@ -386,7 +386,7 @@ public class CarAction : MonoBehaviour
 			fadeCamera.factor = t;
 
 			
-			if((t >= 1f && fadeIn != false)
+			if((t >= 1f && fadeIn)
 			   || (t <= 0 && !fadeIn))
 			{
 				break;

@@ -125,8 +125,6 @@ public class SimpleWalkCycle : MonoBehaviour
     {
         triggerStarted = true;
         currentAnim = anim;
-        Vector3 pos = mainJoint.position;
-        Quaternion rot = mainJoint.rotation;
 
         if(moveJoint)
         {
@@ -143,11 +141,7 @@ public class SimpleWalkCycle : MonoBehaviour
     protected void interpolatePosition()
     {
         previousCorrection = lastPosition - previousPosition;
-        Vector3 pos = baseJoint.position;
-        Vector3 final = pos + previousCorrection;
-        float time = Time.time;
-
-        baseJoint.position = final;
+        baseJoint.position += previousCorrection;
     }
 
     public IEnumerator goTo(Transform t, Transform d = null, float r = -1, bool changeInitialState = true, bool changeFinalState = true)

@@ -15,13 +15,13 @@ public class AutomataBankTouch3D
     {
         protected AutomataBankTouch3D p;
         protected RaycastHit hit, lastHit;
-        protected bool hitb;
+        protected bool hasHit;
 
         public Clickable(AutomataBankBasicTouches basicTouches, AutomataBankTouch3D parent, float deltaTime, bool enable) : base(basicTouches, deltaTime, enable)
         {
             p = parent;
             input.MoveTouchDelegate += new AutomataBankBasicTouches.TouchDelegateType(drag);
-            hitb = false;
+            hasHit = false;
         }
 
         protected override bool clickablePoint(Vector2 position)
@@ -34,32 +34,32 @@ public class AutomataBankTouch3D
         protected override void touched(Vector2 position, int times)
         {
             Touch3DType info = new Touch3DType() { position = position, times = times };
-            hit.collider.SendMessage("touch3D", info, SendMessageOptions.DontRequireReceiver); lastHit = hit; hitb = true;
+            hit.collider.SendMessage("touch3D", info, SendMessageOptions.DontRequireReceiver); lastHit = hit; hasHit = true;
         }
         protected override void endTouch(Vector2 position)
         {
-            if (!hitb) return;
+            if (!hasHit) return;
 
             Collider col = lastHit.collider;
             col.SendMessage("endTouch3D", position, SendMessageOptions.DontRequireReceiver);
         }
         protected override void cancelTouch()
         {
-            if (!hitb) return;
+            if (!hasHit) return;
 
             Collider col = lastHit.collider;
             col.SendMessage("cancelTouch3D", null, SendMessageOptions.DontRequireReceiver);
         }
         protected override void finishTouch(int times)
         {
-            if (!hitb) return;
+            if (!hasHit) return;
 
             Collider col = lastHit.collider;
             col.SendMessage("finishTouch3D", times, SendMessageOptions.DontRequireReceiver);
         }
         protected override void releaseTouch()
         {
-            if (!hitb) return;
+            if (!hasHit) return;
 
             Collider col = lastHit.collider;
             col.SendMessage("releaseTouch3D", null, SendMessageOptions.DontRequireReceiver);
@@ -67,7 +67,7 @@ public class AutomataBankTouch3D
 
         void drag(Touch touch)
         {
-            if (!hitb) return;
+            if (!hasHit) return;
 
             Collider col = lastHit.collider;
             col.SendMessage("dragTouch3D", touch.deltaPosition, SendMessageOptions.DontRequireReceiver);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Linq;
 
 public class DropAreaRendererBounds : DropArea {
 	public Renderer bounds;
@@ -32,11 +33,11 @@ public class DropAreaRendererBounds : DropArea {
 			}
 		}
 		
-		float xMin = System.Linq.Enumerable.Min(System.Linq.Enumerable.Select(points,p => p.x));
-		float yMin = System.Linq.Enumerable.Min(System.Linq.Enumerable.Select(points,p => p.y));
+		float xMin = points.Min(p => p.x);
+		float yMin = points.Min(p => p.y);
 		
-		float xMax = System.Linq.Enumerable.Max(System.Linq.Enumerable.Select(points,p => p.x));
-		float yMax = System.Linq.Enumerable.Max(System.Linq.Enumerable.Select(points,p => p.y));
+		float xMax = points.Max(p => p.x);
+		float yMax = points.Max(p => p.y);
 		
 		return Rect.MinMaxRect(xMin,yMin,xMax,yMax);
 	}

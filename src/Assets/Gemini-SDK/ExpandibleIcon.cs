@@ -171,15 +171,12 @@ public class ExpandibleIcon : Icon {
 	protected void refreshSize(){
 		sm=GetComponent<DraggableInputStateMachine>();
 		sm.iconsPerColumn=0;
-		Component c;
-		foreach (var f in transform) {
-			c=(Component)f;
+		foreach (Component c in transform) {
 			if (c.GetComponent<Icon>()!=null)
 				sm.iconsPerColumn++;
 		}
 		
-		IconPannel pannel;
-		pannel=DraggableInputStateMachine.getPannel(sm.transform);
+		IconPannel pannel=DraggableInputStateMachine.getPannel(sm.transform);
 		DraggableInputStateMachine pannelSm=pannel.GetComponent<DraggableInputStateMachine>();
 		float mult=1;
 		
@@ -213,14 +210,12 @@ public class ExpandibleIcon : Icon {
 		Type automataState=sm.automata.currentState.GetType();
 		if (automataState==typeof(DraggableInputStateMachine.DraggableInputAutomata.Hidden)) {
 			if (expanded) {
-				DraggableInputStateMachine.DraggableInputAutomata.Hidden st;
-				st=sm.automata.currentState as DraggableInputStateMachine.DraggableInputAutomata.Hidden;
+				DraggableInputStateMachine.DraggableInputAutomata.Hidden st=sm.automata.currentState as DraggableInputStateMachine.DraggableInputAutomata.Hidden;
 				st.show();
 			}
 		}else if (automataState==typeof(DraggableInputStateMachine.DraggableInputAutomata.Draggable)) {
 			if (!expanded) {
-				DraggableInputStateMachine.DraggableInputAutomata.Draggable st;
-				st=sm.automata.currentState as DraggableInputStateMachine.DraggableInputAutomata.Draggable;
+				DraggableInputStateMachine.DraggableInputAutomata.Draggable st=sm.automata.currentState as DraggableInputStateMachine.DraggableInputAutomata.Draggable;
 				st.hideAct();
 			}
 		}

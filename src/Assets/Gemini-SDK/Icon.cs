@@ -47,8 +47,8 @@ public class Icon : MonoBehaviour {
 		float wSize=w/Screen.width/transform.lossyScale.x;
 		float hSize=h/Screen.height/transform.lossyScale.y;
 		transform.localScale = new Vector3(wSize, hSize, 1f);
-		foreach (var x2 in transform) {
-			Icon icon = ((Transform)x2).GetComponent<Icon>();
+		foreach (Transform child in transform) {
+			Icon icon = child.GetComponent<Icon>();
 			if (icon != null) {
 				icon.setSize(x,y);
 			}
@@ -59,8 +59,8 @@ public class Icon : MonoBehaviour {
 		transform.localScale = new Vector3(1f, 1f, 1f);
 		w=transform.lossyScale.x*Screen.width;
 		h=transform.lossyScale.y*Screen.height;
-		foreach (var x2 in transform) {
-			Icon icon = ((Transform)x2).GetComponent<Icon>();
+		foreach (Transform child in transform) {
+			Icon icon = child.GetComponent<Icon>();
 			if (icon != null) {
 				icon.setSize(vector);
 			}
@@ -80,10 +80,8 @@ public class Icon : MonoBehaviour {
 	}
 
 	public void setOrder(float o) {
-		Transform icon;
 		transform.position=new Vector3(transform.position.x,transform.position.y,o);
-		foreach (var transform2 in transform) {
-			icon = transform2 as Transform;
+		foreach (Transform icon in transform) {
 			SetupOrder so = icon.GetComponent<SetupOrder>();
 			if (so!=null) {
 				so.setOrder(o);
@@ -199,8 +197,7 @@ public class Icon : MonoBehaviour {
 	}
 	
 	public virtual void activate(bool b=true) {
-		bool b1 = b!=bactive;
-		if (b1) {
+		if (b!=bactive) {
 			bactive=b;
 			parent.doAction(new ActiveAction(this,b));
 		}

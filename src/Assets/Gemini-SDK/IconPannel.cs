@@ -51,8 +51,7 @@ public class IconPannel : MonoBehaviour {
 	}
 	
 	protected void Update() {
-		DraggableInputStateMachine.DraggableInputAutomata.Draggable st;
-		st=sm.automata.currentState as DraggableInputStateMachine.DraggableInputAutomata.Draggable;
+		DraggableInputStateMachine.DraggableInputAutomata.Draggable st=sm.automata.currentState as DraggableInputStateMachine.DraggableInputAutomata.Draggable;
 		if (st==null || sm.iconAction) {
 			timeStart=Time.time;
 			return;

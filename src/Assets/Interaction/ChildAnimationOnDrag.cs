@@ -119,7 +119,7 @@ public class ChildAnimationOnDrag : MonoBehaviour, DragGesture.IDragGesture {
 		DropArea newFaceArea = faceArea.drop(info.endPos);
 
 		bool oldInDrop = this.inDrop;
-		this.inDrop = (bool)newArea || (bool)newFaceArea;
+		this.inDrop = newArea || newFaceArea;
 		if(inDrop) {
 			currentWash += dt;
 			currentPosition = info.endPos;
@@ -167,7 +167,7 @@ public class ChildAnimationOnDrag : MonoBehaviour, DragGesture.IDragGesture {
 		while(true) {
 			yield return new WaitForSeconds((float)random.NextDouble() * (dropMaxTime - dropMinTime) + dropMinTime);
 			
-			Drop dr = Instantiate(drop) as Drop;
+			Drop dr = Instantiate(drop);
 			drops.Add(dr);
 			dr.generator = this;
 			dr.setupPosition(this.currentPosition);

@@ -71,7 +71,7 @@ public class ChildAnimationOnDragGeneric : MonoBehaviour, DragGesture.IDragGestu
 
 		if(!started) return;
 
-		this.inDrop = (bool)babyArea.drop(info.endPos);
+		this.inDrop = babyArea.drop(info.endPos);
 		if(inDrop) {
 			currentPosition = info.endPos;
 		}

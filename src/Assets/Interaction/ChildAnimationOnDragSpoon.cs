@@ -42,7 +42,7 @@ public class ChildAnimationOnDragSpoon : MonoBehaviour, DragGesture.IDragGesture
 
 	protected void setupPlate(bool spoonAdded) {
 		float c = highChair.spoons + ((spoonAdded)?1:0);
-		float alpha = (float)c / (highChair.spoonsNumbers.Length - 1);
+		float alpha = c / (highChair.spoonsNumbers.Length - 1);
 		this.highChair.setupPlate( alpha );
 	}
 
@@ -98,8 +98,8 @@ public class ChildAnimationOnDragSpoon : MonoBehaviour, DragGesture.IDragGesture
 		bool oldInDrop = this.inDrop;
 		bool oldInPlate = this.inPlate;
 
-		this.inPlate |= (bool)plateArea.drop(info.endPos);
-		this.inDrop = (bool)this.inPlate && (bool)faceArea.drop(info.endPos);
+		this.inPlate |= plateArea.drop(info.endPos);
+		this.inDrop = this.inPlate && faceArea.drop(info.endPos);
 
 		if(this.inPlate != oldInPlate) {
 			if(this.inPlate) {
@@ -167,7 +167,7 @@ public class ChildAnimationOnDragSpoon : MonoBehaviour, DragGesture.IDragGesture
 		while(true) {
 			yield return new WaitForSeconds((float)random.NextDouble() * (dropMaxTime - dropMinTime) + dropMinTime);
 			
-			DropSpoon dr = Instantiate(drop) as DropSpoon;
+			DropSpoon dr = Instantiate(drop);
 			drops.Add(dr);
 			dr.generator = this;
 			dr.setupPosition(this.currentPosition);

@@ -94,7 +94,7 @@ public class ChildAnimationOnDragWater : MonoBehaviour, DragGesture.IDragGesture
 
 		if(!started) return;
 
-		this.inDrop = (bool)babyArea.drop(info.endPos);
+		this.inDrop = babyArea.drop(info.endPos);
 		if(inDrop) {
 			currentPosition = info.endPos;
 		}

@@ -26,8 +26,7 @@ namespace Utilities
             Vector2 pOrigin = point - origin;
             float shadow1 = Vector2.Dot(e1, pOrigin);
             float shadow2 = Vector2.Dot(e2, pOrigin);
-            bool value=shadow1 > 0 && (shadow1 < e1.sqrMagnitude) && shadow2 > 0 && (shadow2 < e2.sqrMagnitude);
-            return value;
+            return shadow1 > 0 && (shadow1 < e1.sqrMagnitude) && shadow2 > 0 && (shadow2 < e2.sqrMagnitude);
         }
     }
     public static class Utilities

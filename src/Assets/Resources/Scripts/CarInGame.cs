@@ -276,15 +276,15 @@ public class CarInGame : MonoBehaviour
 
 		{
 			Vector3 force = maxForce * targetController.x * forwardReference.forward.normalized;
-			Vector3 prePrama = Vector3.Dot(force, wheelReference.forward.normalized) * wheelReference.forward.normalized;
-			speed = Vector3.ClampMagnitude(prePrama * Time.deltaTime, maxSpeed);
+			Vector3 wheelForce = Vector3.Dot(force, wheelReference.forward.normalized) * wheelReference.forward.normalized;
+			speed = Vector3.ClampMagnitude(wheelForce * Time.deltaTime, maxSpeed);
 
-			Vector3 prepreptd = Vector3.Dot(speed, forwardReference.forward.normalized) * forwardReference.forward.normalized;
+			Vector3 forwardSpeed = Vector3.Dot(speed, forwardReference.forward.normalized) * forwardReference.forward.normalized;
 
 			oldPosition = forwardReference.position;
 
-			Vector3 prepreptd2 = Vector3.Dot(prePrama, forwardReference.forward.normalized) * forwardReference.forward.normalized;
-			rigidBody.AddForce(prepreptd2);
+			Vector3 forwardForce = Vector3.Dot(wheelForce, forwardReference.forward.normalized) * forwardReference.forward.normalized;
+			rigidBody.AddForce(forwardForce);
 
 			if (carSound != null) {
 				float r = force.sqrMagnitude / (maxForce * maxForce);
@@ -292,11 +292,11 @@ public class CarInGame : MonoBehaviour
 				carSound.volume = Easer.Ease(volumeCurve, minVolume, maxVolume, r);
 			}
 
-			Vector3 prepreprepptd = prePrama - prepreptd2;
-			rigidBody.AddTorque(0f, prepreprepptd.magnitude * angularSpeedMultiplier * Mathf.Sign(targetController.x) * Mathf.Sign(angle), 0f);
+			Vector3 lateralForce = wheelForce - forwardForce;
+			rigidBody.AddTorque(0f, lateralForce.magnitude * angularSpeedMultiplier * Mathf.Sign(targetController.x) * Mathf.Sign(angle), 0f);
 
 			foreach (Transform wheel in wheels) {
-				wheel.Rotate(prepreptd.magnitude * Time.deltaTime / wheelRadius * 2 * Mathf.PI, 0, 0);
+				wheel.Rotate(forwardSpeed.magnitude * Time.deltaTime / wheelRadius * 2 * Mathf.PI, 0, 0);
 			}
 		}
 	}

@@ -176,11 +176,7 @@ public class CarPad : MonoBehaviour, DragGesture.IDragGesture
 			return;
 		}
 
-		bool v = true;
-
-		if (v) {
-			StartCoroutine (returnBack ());
-		}
+		StartCoroutine (returnBack ());
 
 		swipeIndex = -1;
 	}

@@ -135,7 +135,7 @@ public class CarpetAction : MonoBehaviour
 
 			fadeCamera.factor = t;
 
-			if (t >= 1 && fadeIn == true || t <= 0 && fadeIn == false) {
+			if (t >= 1 && fadeIn || t <= 0 && !fadeIn) {
 				if (!fadeIn) {
 					backStack.locked = false;
 				}

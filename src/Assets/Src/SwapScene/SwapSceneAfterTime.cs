@@ -15,8 +15,7 @@ public class SwapSceneAfterTime : SwapSceneAction {
 		string scene = sceneName;
 		if (continueSceneName != string.Empty) {
 			GameData gameData = (GameData)SwapScene.GetScene (transform).data[game].data;
-			bool use = gameData.withAccount;
-			if (use) {
+			if (gameData.withAccount) {
 				scene = continueSceneName;
 			}
 		}

@@ -446,7 +446,7 @@ public class DraggableInputStateMachine : MonoBehaviour, Icon.IAction
                 float iconScale = parent.horizontal ? parent.icons[index].transform.lossyScale.x : parent.icons[index].transform.lossyScale.y;
                 iconScale /= parent.horizontal ? parent.icons[index].transform.localScale.x : parent.icons[index].transform.localScale.y;
                 float horizontalPos = parent.leftSpace + parent.horizontalInnerSpace * row;
-                float verticalPosNormal = 1f - (0.5f + column) / parent.iconsPerColumn * parent.lenghtColumn / (float)iconScale - parent.initialSpace / (float)iconScale;
+                float verticalPosNormal = 1f - (0.5f + column) / parent.iconsPerColumn * parent.lenghtColumn / iconScale - parent.initialSpace / iconScale;
                 if (parent.inverseDirection)
 				{
 					verticalPosNormal = 1.0f - verticalPosNormal;
@@ -488,11 +488,11 @@ public class DraggableInputStateMachine : MonoBehaviour, Icon.IAction
                         float height = parent.icons[index].getHeight();
                         sizeNormal = (height / 2f) / (float)Screen.height;
                     }
-                    sizeNormal /= (float)iconScale;
-                    verticalPosHide = 1f + sizeNormal + (parent.extraStartSpace) / (float)iconScale - parent.initialSpace / (float)iconScale;
+                    sizeNormal /= iconScale;
+                    verticalPosHide = 1f + sizeNormal + (parent.extraStartSpace) / iconScale - parent.initialSpace / iconScale;
                     if (parent.inverseDirection)
 				    {
-					    verticalPosHide = -sizeNormal - (parent.extraStartSpace) / (float)iconScale + parent.initialSpace / (float)iconScale;
+					    verticalPosHide = -sizeNormal - (parent.extraStartSpace) / iconScale + parent.initialSpace / iconScale;
 				    }
                 }
 

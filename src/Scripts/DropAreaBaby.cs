@@ -53,10 +53,10 @@ public class DropAreaBaby : DropArea
             childCollider = childTransform.GetComponent<DropArea>();
         if (childCollider)
         {
-            var populator = GetComponent<AreaSelector>();
-            if (populator != null)
+            var selector = GetComponent<AreaSelector>();
+            if (selector != null)
             {
-                populator.target = childCollider.transform;
+                selector.target = childCollider.transform;
             }
         }
 

@@ -32,15 +32,15 @@ public class ReorderableListBoxColliderCathegories : ReorderableListBoxCollider 
     }
 
     protected int comparer(BoxCollider b1, BoxCollider b2){
-        var cathegory1 = b1.GetComponent<ObjectViewerInfo>();
-        var cathegory2 = b2.GetComponent<ObjectViewerInfo>();
+        var info1 = b1.GetComponent<ObjectViewerInfo>();
+        var info2 = b2.GetComponent<ObjectViewerInfo>();
                 
-        var paraCathegorias = System.Array.IndexOf( orderOfCathegories, cathegory1.swipeCathegory);
-        var paraCathegorias2 = System.Array.IndexOf( orderOfCathegories, cathegory2.swipeCathegory);
+        var order1 = System.Array.IndexOf( orderOfCathegories, info1.swipeCathegory);
+        var order2 = System.Array.IndexOf( orderOfCathegories, info2.swipeCathegory);
         
-        var result = paraCathegorias2.CompareTo( paraCathegorias );
+        var result = order2.CompareTo( order1 );
         if ( result == 0 ){
-            result = cathegory2.ordering.CompareTo( cathegory1.ordering );
+            result = info2.ordering.CompareTo( info1.ordering );
         }
         if ( result == 0 ){
             return String.Compare( b2.name, b1.name );

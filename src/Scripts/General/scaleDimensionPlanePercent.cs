@@ -26,9 +26,7 @@ public class scaleDimensionPlanePercent : MonoBehaviour {
 		/* Set the scale as 1x1x1 first of all. */
 		transform.localScale = Vector3.one;
 				
-		Vector3 topLeft;
-		var renderBounds = GetComponent<Renderer>().bounds;
-		topLeft = renderBounds.min - referenceCamera.transform.position;
+		Vector3 topLeft = GetComponent<Renderer>().bounds.min - referenceCamera.transform.position;
 		Vector3 boundSize = referenceCamera.ScreenToWorldPoint( new Vector3(0,0,topLeft.z) ) - referenceCamera.transform.position;
 
 		/* Calculate the resize depending on the resizeMode enum. */

@@ -185,10 +185,9 @@ public class DragAnimation : MonoBehaviour, DragGesture.IDragGesture
         AnimationState samples = a[animationClipName];
         samples.enabled = false;
 
-        float nt;
         int length = positions.positions.Length;
 
-        nt = (segment + t) / (length - 1);
+        float nt = (segment + t) / (length - 1);
         nt = Mathf.Clamp(nt, minimumOpen, maximumOpen) * (length - 1);
         int clampedSegment = (int)Mathf.Clamp(Mathf.Floor(nt), 0, length - 1);
         t = Mathf.Clamp(nt - clampedSegment, 0, 1);
@@ -255,8 +254,7 @@ public class DragAnimation : MonoBehaviour, DragGesture.IDragGesture
             bool keepGoing;
             do
             {
-                float delta;
-                delta = newSpeed * Time.deltaTime;
+                float delta = newSpeed * Time.deltaTime;
                 int section = (int)Mathf.Floor(normalT * (positions.positions.Length - 1));
                 float t = normalT * (positions.positions.Length - 1) - section;
                 if (!expand)
@@ -307,8 +305,7 @@ public class DragAnimation : MonoBehaviour, DragGesture.IDragGesture
 
         if (info.stop)
         {
-            float reallyNewT;
-            reallyNewT = (section + t) / (positions.positions.Length - 1);
+            float reallyNewT = (section + t) / (positions.positions.Length - 1);
             bool expand = startingT > 0.5f;
             bool changeEx = false;
 
@@ -345,8 +342,7 @@ public class DragAnimation : MonoBehaviour, DragGesture.IDragGesture
         }
         float t;
         int section = getPosition(getPoint(joint.position), out t);
-        float newT;
-        newT = (section + t) / (positions.positions.Length - 1);
+        float newT = (section + t) / (positions.positions.Length - 1);
         StartCoroutine(doAnimation(expansion, newT, true, false, time));
     }
 

@@ -13,12 +13,12 @@ public class InternationalizationAffectionIndex : InternationalizationStringPara
 
     protected string getValue()
     {
-        int tt = objectiveData.daysNumber;
+        int days = objectiveData.daysNumber;
 
-        if (tt == 0)
+        if (days == 0)
             return unknownString;
 
-        float t = (float)babyStatusData.points / tt;
+        float t = (float)babyStatusData.points / days;
 
         for (int i = 0; i < values.Length; i++)
         {

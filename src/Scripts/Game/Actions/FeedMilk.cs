@@ -48,13 +48,12 @@ public class FeedMilk : AreaActionBase, IBackStack
         cb.state = state;
 
         biberon.gameObject.SetActive(false);
-        float tol = tollerance;
 
         if (!inBack)
         {
             foreach (ObjectiveFeed o in objectives)
             {
-                if (o.current && !o.done && position <= o.calculatedMaxValue + tol)
+                if (o.current && !o.done && position <= o.calculatedMaxValue + tollerance)
                 {
                     o.tryDone();
                 }
@@ -111,8 +110,7 @@ public class FeedMilk : AreaActionBase, IBackStack
         biberon.gameObject.SetActive(true);
 
         Animation biberonAnim = biberon.GetComponent<Animation>();
-        AnimationState biberonState;
-        biberonState = biberonAnim.PlayQueued(biberonAnimation, QueueMode.PlayNow);
+        AnimationState biberonState = biberonAnim.PlayQueued(biberonAnimation, QueueMode.PlayNow);
 
         position = milk.position;
 

@@ -93,8 +93,7 @@ public class FeedMedicine : MonoBehaviour
 
         Animation anim = referencedObject.GetComponentInChildren<Animation>(true);
         anim.Rewind();
-        AnimationState animState;
-        animState = anim.PlayQueued(anim.clip.name, QueueMode.PlayNow);
+        AnimationState animState = anim.PlayQueued(anim.clip.name, QueueMode.PlayNow);
         while (animState.normalizedTime <= 1)
             yield return null;
 

@@ -15,9 +15,7 @@ public class DropAreaPenzolosoInput : DropArea
         Vector2 center = penzoloso.inputCamera.WorldToScreenPoint(penzoloso.center.position);
         Vector2 reference = penzoloso.inputCamera.WorldToScreenPoint(penzoloso.reference.position);
 
-        float distance;
-
-        distance = (center - reference).magnitude + penzoloso.extraArea * Screen.height;
+        float distance = (center - reference).magnitude + penzoloso.extraArea * Screen.height;
 
         if ((point - center).magnitude > distance)
             return null;

@@ -224,8 +224,7 @@ public class ObjectiveShower : MonoBehaviour {
     {
         if (ended)
         {
-            List<InputObject> noInputs = null;
-            inputStack.disableInputs(noInputs, true);
+            inputStack.disableInputs((List<InputObject>) null, true);
             anim.Play(endAnimName);
         }
         else

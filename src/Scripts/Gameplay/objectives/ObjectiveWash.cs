@@ -14,7 +14,7 @@ public class ObjectiveWash : Objective {
     {
         get
         {
-            return (DateTime.UtcNow.Ticks - lastTime) / (totalTime * 10000000f);
+            return (DateTime.UtcNow.Ticks - lastTime) / (totalTime * TimeSpan.TicksPerSecond);
         }
     }
 

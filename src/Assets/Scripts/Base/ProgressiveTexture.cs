@@ -53,7 +53,7 @@ public class ProgressiveTexture : MonoBehaviour {
         }
         else
         {
-            baseTexture = (Texture2D)Object.Instantiate(top);
+            baseTexture = Object.Instantiate(top);
             update();
         }
     }

@@ -75,7 +75,7 @@ public class Objective : MonoBehaviour
         {
             if (babyStatusData == null)
                 babyStatusData = SwapScene.GetScene(transform).data[babyStatusDataString].data as BabyStatusData;
-            return DateTime.Now.Subtract(babyStatusData.creationTime).Ticks / 10000000 / 86400;
+            return DateTime.Now.Subtract(babyStatusData.creationTime).Ticks / TimeSpan.TicksPerDay;
         }
     }
 
@@ -123,7 +123,7 @@ public class Objective : MonoBehaviour
                 && !manager.doneSetup)
                 return;
             updatePoints = true;
-            bool triggerTrigger = _done ? false : value;
+            bool triggerTrigger = !_done && value;
             _done = value;
             if(triggerTrigger)
                 doneTrigger();

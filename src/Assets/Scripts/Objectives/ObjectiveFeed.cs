@@ -30,7 +30,7 @@ public class ObjectiveFeed : Objective
     {
         get
         {
-            return (DateTime.UtcNow.Ticks - lastTime) / (totalTime * 10000000);
+            return (DateTime.UtcNow.Ticks - lastTime) / (totalTime * TimeSpan.TicksPerSecond);
         }
     }
 

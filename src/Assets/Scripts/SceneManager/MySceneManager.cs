@@ -35,7 +35,7 @@ public class MySceneManager : MonoBehaviour {
 
 
 	public static MySceneManager getManager() {
-		return (MySceneManager)UnityEngine.Object.FindObjectOfType(typeof(MySceneManager)) as MySceneManager;
+		return UnityEngine.Object.FindObjectOfType(typeof(MySceneManager)) as MySceneManager;
 	}
 
 	public static SwapScene getCurrent() {
@@ -155,11 +155,11 @@ public class MySceneManager : MonoBehaviour {
 
 	public static void addWeeklyNotification(int secondsInTheDay, int shiftDays, int id, string title, string text) {
 		MySceneManager.initializeNotifications ();
-		DateTime date = DateTime.Today.AddSeconds ((double)secondsInTheDay);
+		DateTime date = DateTime.Today.AddSeconds (secondsInTheDay);
 		if (date < DateTime.Now) {
 			date = date.AddDays (1);
 		}
-		date = date.AddDays ((double)shiftDays);
+		date = date.AddDays (shiftDays);
 		UTNotifications.Manager.Instance.ScheduleNotificationRepeating (date, 7 * 24 * 60 * 60, 
 			title, text, id, null, "defaultprofile");
 	}
@@ -174,7 +174,7 @@ public class MySceneManager : MonoBehaviour {
     public static void addDailyNotification(int secondsInTheDay, int id, string title, string text){
         MySceneManager.initializeNotifications();
 
-        DateTime date = DateTime.Today.AddSeconds((double)secondsInTheDay);
+        DateTime date = DateTime.Today.AddSeconds(secondsInTheDay);
         if (date < DateTime.Now)
         {
             date = date.AddDays(1);
@@ -200,7 +200,7 @@ public class MySceneManager : MonoBehaviour {
 	}
 
 
-    public void setupShadows(System.Nullable<bool> shadows = null)
+    public void setupShadows(bool? shadows = null)
     {
         GameData g = getCurrent().data[gameDataString].data as GameData;
         bool withShadows = false;

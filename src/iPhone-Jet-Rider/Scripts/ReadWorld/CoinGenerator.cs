@@ -18,7 +18,7 @@ public class CoinGenerator : MonoBehaviour {
         foreach( var group in chosenAchors ){
             var groupAnchor = group.OrderBy( x => random.NextDouble() ).First();
             
-            var parent = (Transform) Instantiate( coin ) .transform;
+            var parent = Instantiate( coin ).transform;
             var localPos = parent.localPosition;
             var localRot = parent.localRotation;
             var localScale = parent.localScale;

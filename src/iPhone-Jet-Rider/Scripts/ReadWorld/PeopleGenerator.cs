@@ -13,7 +13,7 @@ public class PeopleGenerator : MonoBehaviour {
 
 		foreach( var reference in peopleReferences.OrderBy( x => random.NextDouble() ).Take(numberOfPeople) ){
 			var personPrefab = people.OrderBy(x => random.NextDouble()).First();
-			var person = (Transform) Instantiate( personPrefab ).transform;
+			var person = Instantiate( personPrefab ).transform;
 			var localPos = person.localPosition;
 			var localScale = person.localScale;
 			var localRot = person.localRotation;
@@ -26,9 +26,9 @@ public class PeopleGenerator : MonoBehaviour {
 			person.gameObject.SetActive( true );
 
 			var withAnimations = person.GetComponentsInChildren<WalkingPerson>();
-			foreach(var sink in withAnimations ){
-                sink.secondAnim = baseAnim;
-                sink.initialize();
+			foreach(var walkingPerson in withAnimations ){
+                walkingPerson.secondAnim = baseAnim;
+                walkingPerson.initialize();
 			}
 		}
 	}

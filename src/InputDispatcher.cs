@@ -20,7 +20,7 @@ public class InputDispatcher : MonoBehaviour {
 		}
 	}
 
-	static Comparison<Controller> uc = delegate(Controller x, Controller y) {
+	static Comparison<Controller> controllerOrder = delegate(Controller x, Controller y) {
 		if (x.filtering && !y.filtering)
 			return -1;
 		if (y.filtering && !x.filtering)
@@ -31,7 +31,7 @@ public class InputDispatcher : MonoBehaviour {
 	public int dispatchEvent(InputTypes.Event ievt, int? initialMask = null) {
 		int mask = initialMask.HasValue ? initialMask.Value : InputTypes.All;
 
-		Array.Sort(controllers, uc);
+		Array.Sort(controllers, controllerOrder);
 
 		for (int i = 0; i < controllers.Length; i++) {
 			InputController controller = controllers[i].controller;

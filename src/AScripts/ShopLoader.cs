@@ -68,7 +68,7 @@ public class ShopLoader : MonoBehaviour {
 
 		if(!enabled || reversing)
 			return;
-		Sequence sequence=((SwapScene) SwapScene.GetScene(null)).GetComponentInChildren<Sequence>();
+		Sequence sequence=SwapScene.GetScene(null).GetComponentInChildren<Sequence>();
 		StopAllCoroutines();
 		StartCoroutine(connect(!sequence.tutorial));
 	}

@@ -111,16 +111,16 @@ public class SwipeAction : MonoBehaviour {
 			return;
 		}
 		int right = viewer.count(viewer.centralObject, left, false);
-		int escCount = viewer.count(viewer.centralObject, left, true);
-		if (right == 0 || escCount == 0) {
+		int leftCount = viewer.count(viewer.centralObject, left, true);
+		if (right == 0 || leftCount == 0) {
 			return;
 		}
-		float time = Mathf.Min(Mathf.Min(right, escCount) * singleTime, maximumTime);
+		float time = Mathf.Min(Mathf.Min(right, leftCount) * singleTime, maximumTime);
 
-		if (right < escCount) {
+		if (right < leftCount) {
 			viewer.multiSwipe(ObjectViewer.Swipe.Right, time/right, right);
 		} else {
-			viewer.multiSwipe(ObjectViewer.Swipe.Left, time/escCount, escCount);
+			viewer.multiSwipe(ObjectViewer.Swipe.Left, time/leftCount, leftCount);
 		}
 	}
 }

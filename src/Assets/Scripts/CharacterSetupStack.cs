@@ -20,7 +20,7 @@ public class CharacterSetupStack : CharacterModifier {
 	public override void initialize (Character _character) {
 		this.character = _character;
 
-		if (base.enabled) {
+		if (enabled) {
 			this.enable();
 		}
 	}
@@ -35,7 +35,7 @@ public class CharacterSetupStack : CharacterModifier {
 	private void enable() {
 
 		if (this.onlyTutorial) {
-			SwapScene scene = SwapScene.GetScene(base.transform);
+			SwapScene scene = SwapScene.GetScene(transform);
 			GameData gamedata = scene.data[this.gameDataString].data as GameData;
 
 			if (!gamedata.withTutorial) {
@@ -78,7 +78,7 @@ public class ColliderCreator : MonoBehaviour {
 
 	protected void Awake() {
 		// find subobject with creator name
-		foreach (Transform t in base.GetComponentsInChildren<Transform>(true)) {
+		foreach (Transform t in GetComponentsInChildren<Transform>(true)) {
 			if (t.name == this.creatorName) {
 				// add SphereCollider
 				SphereCollider col = t.gameObject.AddComponent<SphereCollider>();
@@ -87,9 +87,9 @@ public class ColliderCreator : MonoBehaviour {
 
 				// add DropAreaCollider
 				if (this.withDropAreaCollection) {
-					DropAreaCollider areacol = t.gameObject.AddComponent<DropAreaCollider>();
-					areacol.types = this.dropAreaTypes;
-					areacol.slotProperties = this.dropAreaSlotProperties;
+					DropAreaCollider areaCollider = t.gameObject.AddComponent<DropAreaCollider>();
+					areaCollider.types = this.dropAreaTypes;
+					areaCollider.slotProperties = this.dropAreaSlotProperties;
 				}
 				break;
 			}

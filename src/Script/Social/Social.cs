@@ -121,9 +121,9 @@ public class Social : MonoBehaviour
 		{
             if (!FB.IsInitialized)
             {
-                if (rx == null)
-                    rx = FB.ActivateApp;
-                FB.Init(rx);
+                if (activateApp == null)
+                    activateApp = FB.ActivateApp;
+                FB.Init(activateApp);
             }
             else
             {
@@ -132,7 +132,7 @@ public class Social : MonoBehaviour
 		}
 	}
 
-	static InitDelegate rx;
+	static InitDelegate activateApp;
 	
 	public void uploadScore(int score)
 	{

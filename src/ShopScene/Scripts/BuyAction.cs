@@ -70,7 +70,7 @@ public class BuyAction : MonoBehaviour
 
         if (viewer.nextCentralObject >= 0)
         {
-            float height = ((float)textMesh.fontSize) * sizeMultiplier;
+            float height = textMesh.fontSize * sizeMultiplier;
 
             ShopEntry entry = scene.shop[info.index];
             string priceText = String.Empty;

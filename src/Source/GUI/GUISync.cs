@@ -243,8 +243,8 @@ public class GUISync : MonoBehaviour
             }
             if (buttonInput != null)
             {
-                buttonInput.clickable = match ? clickable : false;
-                buttonInput.draggable = match ? draggable : false;
+                buttonInput.clickable = match && clickable;
+                buttonInput.draggable = match && draggable;
                 buttonInput.setupActions();
                 if (buttonInput.clicked && unclick)
                 {

@@ -23,7 +23,7 @@ public class DraggableObjectManager : MonoBehaviour {
 	}
 
 	public List<InputObject> add(GameObject prefab, Transform reference){
-		GameObject go = Instantiate(prefab, reference.position, reference.rotation) as GameObject;
+		GameObject go = Instantiate(prefab, reference.position, reference.rotation);
 
 		DraggableObject dbj = Utilities.Utilities.getChild<DraggableObject>(go);
 		dbj.transform.parent = reference;
